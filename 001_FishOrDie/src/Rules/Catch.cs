@@ -1,0 +1,8 @@
+namespace FishOrDie.Rules
+{
+    /// <summary>
+    /// Stored as a byte; adding values at the end keeps existing values stable.
+    /// </summary>
+    public enum FishClass : byte { Nibbler, Bruiser, Tank, Junk }
+    public enum FishMethod : byte { Shore, Bottom, Troll, Trawl, Any }
+}
