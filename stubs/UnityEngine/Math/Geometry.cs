@@ -1,0 +1,90 @@
+// Stands in for the engine: rectangles, bounds, matrices and rays.
+using System;
+
+namespace UnityEngine
+{
+    public struct Rect
+    {
+        public float x, y, width, height;
+
+        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
+
+        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
+
+        public float xMin => x;
+        public float yMin => y;
+        public float xMax => x + width;
+        public float yMax => y + height;
+        public Vector2 position => new Vector2(x, y);
+        public Vector2 size => new Vector2(width, height);
+        public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
+        public Vector2 min => new Vector2(x, y);
+        public Vector2 max => new Vector2(xMax, yMax);
+
+        public bool Contains(Vector2 p) => p.x >= x && p.x < xMax && p.y >= y && p.y < yMax;
+    }
+
+    public struct RectInt
+    {
+        public int x, y, width, height;
+
+        public RectInt(int x, int y, int width, int height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+    }
+
+    public struct Bounds
+    {
+        public Vector3 center, extents;
+
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
+
+        public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
+        public Vector3 min => center - extents;
+        public Vector3 max => center + extents;
+
+        public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+        public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
+
+        void SetMinMax(Vector3 lo, Vector3 hi)
+        {
+            extents = (hi - lo) * 0.5f;
+            center = lo + extents;
+        }
+    }
+
+    public struct Ray
+    {
+        public Vector3 origin, direction;
+
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Vector3 GetPoint(float distance) => origin + direction * distance;
+    }
+
+    /// <summary>A 4x4 matrix, rows r, columns c, stored as m[r, c].</summary>
+    public struct Matrix4x4
+    {
+        float[,] m_M;
+
+        float this[int r, int c]
+        {
+            get => m_M == null ? (r == c ? 1f : 0f) : m_M[r, c];
+            set { m_M ??= new float[4, 4] { { 1, 0, 0, 0 }, { 0, 1, 0, 0 }, { 0, 0, 1, 0 }, { 0, 0, 0, 1 } }; m_M[r, c] = value; }
+        }
+
+        public static Matrix4x4 identity => default;
+
+        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+        {
+            var m = new Matrix4x4();
+            Vector3[] cols = { q * new Vector3(s.x, 0f, 0f), q * new Vector3(0f, s.y, 0f), q * new Vector3(0f, 0f, s.z), pos };
+            for (int c = 0; c < 4; c++)
+                for (int r = 0; r < 3; r++) m[r, c] = cols[c][r];
+            return m;
+        }
+
+        public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
+            this[0, 0] * p.x + this[0, 1] * p.y + this[0, 2] * p.z + this[0, 3],
+            this[1, 0] * p.x + this[1, 1] * p.y + this[1, 2] * p.z + this[1, 3],
+            this[2, 0] * p.x + this[2, 1] * p.y + this[2, 2] * p.z + this[2, 3]);
+    }
+}
