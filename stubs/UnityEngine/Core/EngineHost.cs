@@ -17,6 +17,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> Routines = new List<Coroutine>();
         internal static readonly List<(MonoBehaviour, string, float)> Invokes = new List<(MonoBehaviour, string, float)>();
         static readonly List<Object> s_Doomed = new List<Object>();
+        static readonly List<(int, Action)> s_Later = new List<(int, Action)>();
         static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
         internal static string s_PendingScene;
         static double s_FixedTime;
@@ -36,6 +37,7 @@ namespace UnityEngine
         {
             if (s_PendingScene != null) LoadPending();
             Time.Advance(deltaTime);
+            InputSystem.InputSystem.Update();
 
             double frameTime = Time.s_Time;
             float frameDelta = Time.deltaTime;
@@ -58,6 +60,9 @@ namespace UnityEngine
                 if (!co.m_Done && co.Ready) co.Step();
             Routines.RemoveAll(co => co.m_Done);
             RunInvokes();
+            var later = s_Later.FindAll(l => l.Item1 < Time.frameCount);
+            s_Later.RemoveAll(l => l.Item1 < Time.frameCount);
+            foreach ((int _, Action a) in later) a();
             RunStarts();
             Each("LateUpdate");
             RunDestroys();
@@ -87,6 +92,9 @@ namespace UnityEngine
                 else try { m.Invoke(mb, null); } catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
             }
         }
+
+        /// <summary>Runs an engine callback during the next frame.</summary>
+        internal static void NextFrame(Action a) => s_Later.Add((Time.frameCount, a));
 
         internal static void QueueDestroy(Object obj)
         {

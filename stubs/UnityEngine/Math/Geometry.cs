@@ -82,6 +82,13 @@ namespace UnityEngine
             return m;
         }
 
+        public Vector3 MultiplyVector(Vector3 v) => new Vector3(
+            this[0, 0] * v.x + this[0, 1] * v.y + this[0, 2] * v.z,
+            this[1, 0] * v.x + this[1, 1] * v.y + this[1, 2] * v.z,
+            this[2, 0] * v.x + this[2, 1] * v.y + this[2, 2] * v.z);
+
+        public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
+
         public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
             this[0, 0] * p.x + this[0, 1] * p.y + this[0, 2] * p.z + this[0, 3],
             this[1, 0] * p.x + this[1, 1] * p.y + this[1, 2] * p.z + this[1, 3],
