@@ -1,7 +1,7 @@
 // Stands in for the engine: canvases, canvas groups, sprites and fonts (values only; nothing is drawn).
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay, WorldSpace }
 
     public sealed class Canvas : Behaviour
     {
@@ -42,17 +42,12 @@ namespace UnityEngine
 
     public enum SpriteMeshType { FullRect, Tight }
 
+    /// <summary>A part of a texture to draw; nothing is drawn, so it keeps only its name.</summary>
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
-        public Vector4 border { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f,
             uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default)
-            => new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, border = border };
+            => new Sprite();
     }
 
     /// <summary>A font file. None ships, so one is never loaded.</summary>

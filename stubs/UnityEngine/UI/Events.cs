@@ -11,8 +11,6 @@ namespace UnityEngine.Events
     {
         internal readonly List<System.Delegate> m_Calls = new List<System.Delegate>();
 
-        public void RemoveAllListeners() => m_Calls.Clear();
-
         /// <summary>Calls a snapshot, so a listener may add or remove listeners.</summary>
         internal IEnumerable<System.Delegate> Calls => m_Calls.ToArray();
     }
@@ -20,7 +18,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
 
         public void Invoke()
         {
@@ -31,7 +28,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
 
         public void Invoke(T0 arg0)
         {

@@ -17,7 +17,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple, Sliced }
 
         public Sprite sprite { get; set; }
         public Type type { get; set; }
@@ -35,8 +35,8 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : MonoBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
+        public enum ScreenMatchMode { MatchWidthOrHeight, Expand }
 
         public ScaleMode uiScaleMode { get; set; }
         public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
@@ -64,7 +64,7 @@ namespace UnityEngine.UI
 
     public class ContentSizeFitter : MonoBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public enum FitMode { Unconstrained, PreferredSize }
 
         public FitMode horizontalFit { get; set; }
         public FitMode verticalFit { get; set; }
@@ -78,7 +78,6 @@ namespace UnityEngine.UI
         public float preferredWidth { get; set; } = -1;
         public float preferredHeight { get; set; } = -1;
         public float flexibleWidth { get; set; } = -1;
-        public float flexibleHeight { get; set; } = -1;
     }
 
     public static class LayoutRebuilder

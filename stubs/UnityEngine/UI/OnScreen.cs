@@ -43,11 +43,11 @@ namespace UnityEngine.InputSystem.OnScreen
         public void OnPointerUp(PointerEventData eventData) => SendValueToControl(0f);
     }
 
-    /// <summary>A knob dragged within movementRange of where it rests; it sends the offset over the
-    /// range (a Vector2 up to length 1) and springs back on release.</summary>
+    /// <summary>A knob dragged within movementRange of where the press began; it sends the offset over
+    /// the range (a Vector2 up to length 1) and springs back on release.</summary>
     public class OnScreenStick : OnScreenControl, IPointerDownHandler, IDragHandler, IPointerUpHandler
     {
-        public enum Behaviour { RelativePositionWithStaticOrigin, ExactPositionWithStaticOrigin }
+        public enum Behaviour { RelativePositionWithStaticOrigin }
 
         [InputControl(layout = "Vector2")]
         string m_ControlPath;
@@ -62,7 +62,7 @@ namespace UnityEngine.InputSystem.OnScreen
         public void OnPointerDown(PointerEventData eventData)
         {
             m_Rest = Knob.anchoredPosition;
-            m_Origin = behaviour == Behaviour.RelativePositionWithStaticOrigin ? Local(eventData) : (Vector2)Knob.localPosition;
+            m_Origin = Local(eventData);
         }
 
         public void OnDrag(PointerEventData eventData)

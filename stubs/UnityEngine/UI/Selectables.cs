@@ -6,7 +6,7 @@ namespace UnityEngine.UI
 {
     public struct Navigation
     {
-        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public enum Mode { None = 0, Automatic = 3 }
 
         public Mode mode { get; set; }
     }
@@ -14,7 +14,7 @@ namespace UnityEngine.UI
     /// <summary>A control that can be interactable and selected; a press selects it.</summary>
     public class Selectable : MonoBehaviour, IPointerDownHandler, ISelectHandler, IDeselectHandler
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        public enum Transition { None, ColorTint }
 
         public bool interactable { get; set; } = true;
         public Transition transition { get; set; } = Transition.ColorTint;
@@ -72,11 +72,11 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>A value between min and max; a press or drag on the slide area sets it from the
-    /// pointer, and the fill and handle anchors follow it.</summary>
+    /// <summary>A value between min and max, left to right; a press or drag on the slide area sets it
+    /// from the pointer, and the fill and handle anchors follow it.</summary>
     public class Slider : Selectable, IDragHandler
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+        public enum Direction { LeftToRight }
 
         float m_Min, m_Max = 1f, m_Value;
 
@@ -89,43 +89,17 @@ namespace UnityEngine.UI
         public float maxValue { get => m_Max; set { m_Max = value; Set(m_Value, true); } }
         public float value { get => m_Value; set => Set(value, true); }
 
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_Min, m_Max) ? 0f : Mathf.InverseLerp(m_Min, m_Max, m_Value);
-            set => this.value = Mathf.Lerp(m_Min, m_Max, value);
-        }
-
         public void SetValueWithoutNotify(float input) => Set(input, false);
-
-        int Axis => direction == Direction.LeftToRight || direction == Direction.RightToLeft ? 0 : 1;
-        bool Reversed => direction == Direction.RightToLeft || direction == Direction.TopToBottom;
 
         void Set(float input, bool notify)
         {
             input = Mathf.Clamp(input, m_Min, m_Max);
             bool changed = m_Value != input;
             m_Value = input;
-            Show();
+            float n = m_Max > m_Min ? (m_Value - m_Min) / (m_Max - m_Min) : 0f;
+            if (fillRect != null) fillRect.anchorMax = new Vector2(n, 1f);
+            if (handleRect != null) { handleRect.anchorMin = new Vector2(n, 0f); handleRect.anchorMax = new Vector2(n, 1f); }
             if (changed && notify) onValueChanged.Invoke(input);
-        }
-
-        void Show()
-        {
-            float n = Reversed ? 1f - normalizedValue : normalizedValue;
-            if (fillRect != null)
-            {
-                Vector2 min = Vector2.zero, max = Vector2.one;
-                if (Reversed) min[Axis] = n; else max[Axis] = n;
-                fillRect.anchorMin = min;
-                fillRect.anchorMax = max;
-            }
-            if (handleRect != null)
-            {
-                Vector2 min = Vector2.zero, max = Vector2.one;
-                min[Axis] = max[Axis] = n;
-                handleRect.anchorMin = min;
-                handleRect.anchorMax = max;
-            }
         }
 
         public override void OnPointerDown(PointerEventData eventData)
@@ -140,9 +114,7 @@ namespace UnityEngine.UI
             if (area == null || !isActiveAndEnabled || !IsInteractable()) return;
             RectTransformUtility.ScreenPointToLocalPointInRectangle(area, eventData.position, eventData.pressEventCamera, out Vector2 local);
             Rect r = area.rect;
-            if (r.size[Axis] <= 0f) return;
-            float n = Mathf.Clamp01((local[Axis] - r.min[Axis]) / r.size[Axis]);
-            normalizedValue = Reversed ? 1f - n : n;
+            if (r.width > 0f) value = Mathf.Lerp(m_Min, m_Max, (local.x - r.xMin) / r.width);
         }
     }
 }

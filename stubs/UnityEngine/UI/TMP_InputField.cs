@@ -10,7 +10,7 @@ namespace TMPro
     /// through Type while it is focused; Enter or losing the selection ends the edit.</summary>
     public class TMP_InputField : Selectable, IPointerClickHandler
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum ContentType { Standard, IntegerNumber }
 
         string m_Text = "";
 

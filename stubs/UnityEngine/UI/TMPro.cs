@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine.TextCore.LowLevel
 {
-    public enum GlyphRenderMode { SDFAA = 4165 }
+    public enum GlyphRenderMode { SDFAA }
 }
 
 namespace TMPro
