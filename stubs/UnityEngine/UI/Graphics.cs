@@ -5,11 +5,11 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : MonoBehaviour
     {
-        public virtual Color color { get; set; } = Color.white;
+        public Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => (RectTransform)transform;
 
-        /// <summary>True if a pointer over it would hit it: shown, a raycast target, and no canvas group above lets presses through.</summary>
+        /// <summary>True if a pointer over it would hit it: shown, a raycast target, and under no canvas group that lets presses through.</summary>
         internal bool Raycastable => raycastTarget && isActiveAndEnabled && CanvasGroup.Allows(gameObject, true);
     }
 
