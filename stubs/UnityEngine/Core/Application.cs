@@ -48,7 +48,7 @@ namespace UnityEngine
         public override string ToString() => $"({x}, {y})";
     }
 
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+    public enum FullScreenMode { Windowed = 3 }
 
     public struct DisplayInfo
     {
@@ -91,7 +91,7 @@ namespace UnityEngine
         }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {

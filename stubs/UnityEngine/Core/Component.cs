@@ -122,22 +122,18 @@ namespace UnityEngine
             if (routine != null) routine.m_Done = true;
         }
 
-        public void StopAllCoroutines() => EngineHost.StopRoutines(this);
-
         /// <summary>Calls the named method after a delay in seconds of scaled time.</summary>
         public void Invoke(string methodName, float time) => EngineHost.Invokes.Add((this, methodName, Time.time + time));
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float m_Seconds;
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
     /// <summary>A running coroutine: a stack of enumerators, resumed by the frame loop.</summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour m_Owner;
         readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();

@@ -63,7 +63,6 @@ namespace UnityEngine
             var later = s_Later.FindAll(l => l.Item1 < Time.frameCount);
             s_Later.RemoveAll(l => l.Item1 < Time.frameCount);
             foreach ((int _, Action a) in later) a();
-            RunStarts();
             Each("LateUpdate");
             RunDestroys();
         }

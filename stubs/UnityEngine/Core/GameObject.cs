@@ -67,8 +67,7 @@ namespace UnityEngine
                 case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
                 case PrimitiveType.Capsule: go.AddComponent<CapsuleCollider>(); break;
                 case PrimitiveType.Cylinder: go.AddComponent<CapsuleCollider>(); break;
-                case PrimitiveType.Quad: break;
-                default: go.AddComponent<BoxCollider>().size = type == PrimitiveType.Plane ? new Vector3(10f, 0f, 10f) : Vector3.one; break;
+                default: go.AddComponent<BoxCollider>(); break;
             }
             return go;
         }
@@ -214,5 +213,5 @@ namespace UnityEngine
         }
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube }
 }

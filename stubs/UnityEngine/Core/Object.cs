@@ -8,14 +8,13 @@ namespace UnityEngine
     public class Object
     {
         static int s_NextId;
-        readonly int m_Id = ++s_NextId;
+        int m_Id = ++s_NextId;
         string m_Name = "";
         internal bool m_Destroyed;
 
         public virtual string name { get => m_Name; set => m_Name = value ?? ""; }
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() => m_Id;
         public override int GetHashCode() => m_Id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !Alive(this);
         public override string ToString() => $"{name} ({GetType().Name})";
@@ -102,7 +101,7 @@ namespace UnityEngine
         internal object MemberwiseCloneObject()
         {
             var o = (Object)MemberwiseClone();
-            typeof(Object).GetField(nameof(m_Id), BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, ++s_NextId);
+            o.m_Id = ++s_NextId;
             return o;
         }
 

@@ -2,8 +2,8 @@
 // gives back the value it was handed.
 namespace UnityEngine
 {
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum EventType { MouseDown = 0, Repaint = 7, Layout = 8 }
+    public enum FontStyle { Normal, Bold }
+    public enum EventType { Repaint = 7, Layout = 8 }
 
     public sealed class Event
     {

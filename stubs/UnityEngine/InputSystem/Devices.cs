@@ -56,7 +56,6 @@ namespace UnityEngine.InputSystem
     {
         public bool isPressed => ReadValue() >= 0.5f;
         public bool wasPressedThisFrame => isPressed && m_ChangedFrame == Time.frameCount;
-        public bool wasReleasedThisFrame => !isPressed && m_ChangedFrame == Time.frameCount;
     }
 
     public sealed class Vector2Control : InputControl<Vector2> { }

@@ -1,4 +1,4 @@
-// Stands in for the engine: rectangles, bounds, matrices and rays.
+// Stands in for the engine: rectangles, bounds and matrices.
 using System;
 
 namespace UnityEngine
@@ -23,6 +23,11 @@ namespace UnityEngine
         public Vector2 max => new Vector2(xMax, yMax);
 
         public bool Contains(Vector2 p) => p.x >= x && p.x < xMax && p.y >= y && p.y < yMax;
+
+        public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
+        public static bool operator !=(Rect a, Rect b) => !(a == b);
+        public override bool Equals(object o) => o is Rect r && this == r;
+        public override int GetHashCode() => HashCode.Combine(x, y, width, height);
     }
 
     public struct RectInt
@@ -50,14 +55,6 @@ namespace UnityEngine
             extents = (hi - lo) * 0.5f;
             center = lo + extents;
         }
-    }
-
-    public struct Ray
-    {
-        public Vector3 origin, direction;
-
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     /// <summary>A 4x4 matrix, rows r, columns c, stored as m[r, c].</summary>

@@ -29,19 +29,15 @@ namespace UnityEngine.Networking
 
     public sealed class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError }
 
-        UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
-
-        public string url { get; }
-        public string method { get; }
         public int timeout { get; set; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
         public long responseCode => 0;
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
 
-        public static UnityWebRequest Post(string uri, string postData, string contentType) => new UnityWebRequest(uri, "POST");
+        public static UnityWebRequest Post(string uri, string postData, string contentType) => new UnityWebRequest();
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

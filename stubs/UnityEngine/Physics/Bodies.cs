@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+    public enum ForceMode { Force = 0, VelocityChange = 2, Acceleration = 5 }
+    public enum RigidbodyInterpolation { None, Interpolate }
     public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
 
     [Flags]
@@ -26,7 +26,7 @@ namespace UnityEngine
     public sealed class Rigidbody : Component
     {
         Vector3 m_Velocity, m_Spin;
-        HashSet<Collider> m_Touching = new HashSet<Collider>();
+        Dictionary<Collider, Vector3> m_Touching = new Dictionary<Collider, Vector3>();
 
         public float mass { get; set; } = 1f;
         public bool isKinematic { get; set; }
@@ -44,7 +44,7 @@ namespace UnityEngine
 
         Vector3 WorldCenter => transform.TransformPoint(centerOfMass);
 
-        internal override void CloneFixup() => m_Touching = new HashSet<Collider>();
+        internal override void CloneFixup() => m_Touching = new Dictionary<Collider, Vector3>();
 
         public void WakeUp() { }
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
@@ -68,7 +68,6 @@ namespace UnityEngine
             {
                 case ForceMode.Force: return f * (Time.fixedDeltaTime / mass);
                 case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
-                case ForceMode.Impulse: return f / mass;
                 default: return f;
             }
         }
@@ -88,30 +87,30 @@ namespace UnityEngine
             Collider[] own = GetComponentsInChildren<Collider>();
             // Fast bodies move in short pieces so they do not pass through thin colliders.
             int steps = Math.Min(16, 1 + (int)(m_Velocity.magnitude * dt / 0.1f));
-            var touching = new HashSet<Collider>();
+            var touching = new Dictionary<Collider, Vector3>();
             for (int s = 0; s < steps; s++)
             {
                 transform.position += m_Velocity * (dt / steps);
                 float angle = m_Spin.magnitude * dt / steps * Mathf.Rad2Deg;
                 if (angle > 0f) transform.rotation = Quaternion.AngleAxis(angle, m_Spin) * transform.rotation;
                 foreach (Collider mine in own)
-                    if (mine.Live && !mine.isTrigger) PushOut(mine, own, touching);
+                    if (mine.Live) PushOut(mine, own, touching);
             }
-            foreach (Collider other in touching)
-                if (!m_Touching.Contains(other) && other)
+            foreach (var (other, hitVelocity) in touching)
+                if (!m_Touching.ContainsKey(other) && other)
                 {
-                    Vector3 rel = m_Velocity - (other.GetComponentInParent<Rigidbody>()?.m_Velocity ?? Vector3.zero);
+                    Vector3 rel = hitVelocity - (other.GetComponentInParent<Rigidbody>()?.m_Velocity ?? Vector3.zero);
                     Notify(gameObject, new Collision(other, rel));
                     if (own.Length > 0) Notify(other.gameObject, new Collision(own[0], -rel));
                 }
             m_Touching = touching;
         }
 
-        void PushOut(Collider mine, Collider[] own, HashSet<Collider> touching)
+        void PushOut(Collider mine, Collider[] own, Dictionary<Collider, Vector3> touching)
         {
             foreach (Collider other in Physics.Colliders.ToArray())
             {
-                if (!other.Live || other.isTrigger || Array.IndexOf(own, other) >= 0 || !Physics.Collides(mine, other)) continue;
+                if (!other.Live || Array.IndexOf(own, other) >= 0 || !Physics.Collides(mine, other)) continue;
                 float r = mine.ProbeRadius;
                 foreach (Vector3 p in mine.Probes())
                 {
@@ -119,9 +118,9 @@ namespace UnityEngine
                     if (d >= 0f) continue;
                     Vector3 n = other.Normal(p);
                     transform.position -= n * d;
+                    if (!touching.ContainsKey(other)) touching[other] = m_Velocity;
                     float into = Vector3.Dot(m_Velocity, n);
                     if (into < 0f) m_Velocity -= n * into;
-                    touching.Add(other);
                     break;
                 }
             }
@@ -160,11 +159,10 @@ namespace UnityEngine
         internal override Vector3[] Probes() { Ends(out Vector3 a, out Vector3 b); return new[] { a, (a + b) * 0.5f, b }; }
         internal override float ProbeRadius => radius;
 
-        public CollisionFlags Move(Vector3 motion)
+        public void Move(Vector3 motion)
         {
             Vector3 start = transform.position;
             isGrounded = false;
-            var flags = CollisionFlags.None;
             int steps = Math.Min(32, 1 + (int)(motion.magnitude / Math.Max(0.05f, radius * 0.5f)));
             float cosLimit = Mathf.Cos(slopeLimit * Mathf.Deg2Rad);
             for (int s = 0; s < steps; s++)
@@ -173,24 +171,19 @@ namespace UnityEngine
                 for (int pass = 0; pass < 3; pass++)
                     foreach (Collider other in Physics.Colliders.ToArray())
                     {
-                        if (other == this || !other.Live || other.isTrigger || !Physics.Collides(this, other)) continue;
+                        if (other == this || !other.Live || !Physics.Collides(this, other)) continue;
                         foreach (Vector3 p in Probes())
                         {
                             float d = other.Distance(p) - radius;
                             if (d >= 0f) continue;
                             Vector3 n = other.Normal(p);
                             transform.position -= n * d;
-                            if (n.y >= cosLimit * 0.99f || n.y > 0.1f && motion.y < 0f) { isGrounded = true; flags |= CollisionFlags.Below; }
-                            else flags |= n.y < -0.5f ? CollisionFlags.Above : CollisionFlags.Sides;
+                            if (n.y >= cosLimit * 0.99f || n.y > 0.1f && motion.y < 0f) isGrounded = true;
                             break;
                         }
                     }
             }
             velocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
-            return flags;
         }
     }
-
-    [Flags]
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 }

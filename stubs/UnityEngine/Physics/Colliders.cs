@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum PhysicsMaterialCombine { Average, Minimum, Multiply, Maximum }
+    public enum PhysicsMaterialCombine { Minimum = 2, Maximum = 3 }
 
     public sealed class PhysicsMaterial : Object
     {
@@ -18,7 +18,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         public PhysicsMaterial sharedMaterial { get; set; }
 
         internal bool Live => enabled && !m_Destroyed && gameObject.activeInHierarchy;
@@ -133,7 +132,7 @@ namespace UnityEngine
     /// <summary>Collides against the terrain's heights below and above its square.</summary>
     public class TerrainCollider : Collider
     {
-        public TerrainData terrainData { get; set; }
+        internal TerrainData terrainData { get; set; }
 
         internal override float Distance(Vector3 p)
         {

@@ -41,7 +41,7 @@ namespace UnityEngine
         static IEnumerable<Collider> Query(int layerMask, QueryTriggerInteraction triggers)
         {
             foreach (Collider c in Colliders.ToArray())
-                if (c.Live && (layerMask & (1 << c.gameObject.layer)) != 0 && !(c.isTrigger && triggers == QueryTriggerInteraction.Ignore))
+                if (c.Live && (layerMask & (1 << c.gameObject.layer)) != 0)
                     yield return c;
         }
 

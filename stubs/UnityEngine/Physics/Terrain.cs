@@ -50,7 +50,7 @@ namespace UnityEngine
 
     public sealed class Terrain : Behaviour
     {
-        public TerrainData terrainData { get; set; }
+        internal TerrainData terrainData { get; set; }
         public bool drawInstanced { get; set; }
         public float heightmapPixelError { get; set; } = 5f;
         public float basemapDistance { get; set; } = 1000f;

@@ -33,17 +33,10 @@ namespace UnityEngine
             float t = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), z = Mathf.Abs(l.z) < 1e-6f ? 1e-6f : l.z;
             return new Vector3((l.x / (z * t * Aspect) + 1f) * 0.5f * Screen.width, (l.y / (z * t) + 1f) * 0.5f * Screen.height, l.z);
         }
-
-        public Ray ScreenPointToRay(Vector3 pos)
-        {
-            float t = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-            var d = new Vector3((pos.x / Screen.width * 2f - 1f) * t * Aspect, (pos.y / Screen.height * 2f - 1f) * t, 1f);
-            return new Ray(transform.position, transform.rotation * d);
-        }
     }
 
     public enum LightType { Spot, Directional, Point }
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightShadows { None, Soft = 2 }
 
     public sealed class Light : Behaviour
     {
@@ -70,7 +63,7 @@ namespace UnityEngine
         public struct MinMaxCurve
         {
             public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
-            public float constantMin, constantMax;
+            internal float constantMin, constantMax;
         }
 
         public sealed record MainModule
@@ -123,7 +116,7 @@ namespace UnityEngine
 namespace UnityEngine.Rendering
 {
     public enum ShadowCastingMode { Off, On }
-    public enum IndexFormat { UInt16, UInt32 }
+    public enum IndexFormat { UInt32 = 1 }
 
     public struct ScriptableRenderContext { }
 

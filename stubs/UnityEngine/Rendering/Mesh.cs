@@ -76,19 +76,17 @@ namespace UnityEngine
 
         static readonly Dictionary<PrimitiveType, Mesh> s_Primitives = new Dictionary<PrimitiveType, Mesh>();
 
-        /// <summary>The built-in shapes: a unit cube, a 0.5-radius sphere, a 2 m cylinder and capsule, a 10 m plane, a 1 m quad.</summary>
+        /// <summary>The built-in shapes: a unit cube, a 0.5-radius sphere, a 2 m cylinder and capsule.</summary>
         internal static Mesh Primitive(PrimitiveType type)
         {
             if (s_Primitives.TryGetValue(type, out Mesh m) && m != null) return m;
             m = new Mesh { name = type.ToString() };
             switch (type)
             {
-                case PrimitiveType.Cube: m.Box(); break;
                 case PrimitiveType.Sphere: m.Lathe(16, i => { float a = Mathf.PI * i / 16; return new Vector2(0.5f * Mathf.Sin(a), -0.5f * Mathf.Cos(a)); }); break;
                 case PrimitiveType.Capsule: m.Lathe(16, i => { float a = Mathf.PI * i / 16; return new Vector2(0.5f * Mathf.Sin(a), -0.5f * Mathf.Cos(a) + (i < 8 ? -0.5f : 0.5f)); }); break;
                 case PrimitiveType.Cylinder: m.Lathe(3, i => new Vector2(i == 0 || i == 3 ? 0f : 0.5f, i < 2 ? -1f : 1f)); break;
-                case PrimitiveType.Plane: m.Flat(10f, Vector3.up); break;
-                default: m.Flat(1f, Vector3.back); break;
+                default: m.Box(); break;
             }
             return s_Primitives[type] = m;
         }
@@ -96,7 +94,7 @@ namespace UnityEngine
         void Box()
         {
             var v = new List<Vector3>(); var n = new List<Vector3>(); var t = new List<int>();
-            foreach (Vector3 f in new[] { Vector3.right, Vector3.left, Vector3.up, Vector3.down, Vector3.forward, Vector3.back })
+            foreach (Vector3 f in new[] { Vector3.right, -Vector3.right, Vector3.up, Vector3.down, Vector3.forward, Vector3.back })
             {
                 Vector3 u = Math.Abs(f.y) > 0.5f ? Vector3.forward : Vector3.up, r = Vector3.Cross(u, f);
                 int s = v.Count;
@@ -131,13 +129,6 @@ namespace UnityEngine
             }
             Set(v, null, t);
             RecalculateNormals();
-        }
-
-        void Flat(float size, Vector3 normal)
-        {
-            Vector3 a = Vector3.right, b = normal == Vector3.up ? Vector3.forward : Vector3.up;
-            var v = new List<Vector3> { (-a - b) * size / 2, (-a + b) * size / 2, (a + b) * size / 2, (a - b) * size / 2 };
-            Set(v, new List<Vector3> { normal, normal, normal, normal }, new List<int> { 0, 1, 2, 0, 2, 3 });
         }
 
         void Set(List<Vector3> v, List<Vector3> n, List<int> t)

@@ -36,7 +36,7 @@ namespace UnityEngine
             enableInstancing = source.enableInstancing;
         }
 
-        public Shader shader { get; }
+        internal Shader shader { get; }
         public bool enableInstancing { get; set; }
         public void SetColor(string name, Color value) => m_Values[name] = value;
         public void SetFloat(string name, float value) => m_Values[name] = value;
@@ -130,7 +130,14 @@ namespace UnityEngine
 
     public enum TextureFormat { RGBA32 = 4 }
 
-    public class Texture : Object { }
+    public enum FilterMode { Point, Bilinear }
+    public enum TextureWrapMode { Repeat, Clamp }
+
+    public class Texture : Object
+    {
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public TextureWrapMode wrapMode { get; set; }
+    }
 
     public sealed class Texture2D : Texture
     {
