@@ -99,8 +99,8 @@ namespace FishOrDie.UI
             var fishing = avatar != null ? avatar.GetComponent<FishingController>() : null;
             // Reel covers every phase in which line is out; any other phase, or no avatar, falls
             // through to Cast.
-            if (fishing != null && (fishing.Phase == CastPhase.Casting
-                || fishing.Phase == CastPhase.Submerged || fishing.Phase == CastPhase.Hooked))
+            if (fishing != null && (fishing.Phase == CastPhase.Flying
+                || fishing.Phase == CastPhase.Soaking || fishing.Phase == CastPhase.Fighting))
                 return Verb.Reel;
 
             return Verb.Cast;

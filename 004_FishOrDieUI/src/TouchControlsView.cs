@@ -121,7 +121,7 @@ namespace FishOrDie.UI
             var fishing = avatar != null ? avatar.GetComponent<FishingController>() : null;
             // Cancel is offered while a cast is under way with the rod equipped.
             bool showReset = fishing != null && fishing.RodEquipped
-                && fishing.Phase != CastPhase.None && fishing.Phase != CastPhase.Pulling;
+                && fishing.Phase != CastPhase.Idle && fishing.Phase != CastPhase.Charging;
             // Compared first so SetActive is not called every frame.
             if (_resetCast.activeSelf != showReset) _resetCast.SetActive(showReset);
         }
