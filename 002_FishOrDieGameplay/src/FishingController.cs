@@ -39,7 +39,7 @@ namespace FishOrDie.Gameplay
         /// <summary>The cast's simulation from the splash on; null while the line is in.</summary>
         public FightSim Fight { get; private set; }
 
-        /// <summary>Line out from a moving boat with the trolling rig: it stays out at the wheel.</summary>
+        /// <summary>Line out from the boat on the trolling rig: it stays out while the angler takes the wheel.</summary>
         public bool Trolling => Phase >= CastPhase.Flying && Phase <= CastPhase.Fighting
             && RodItem == Shop.TrollingRigId && Boat != null;
 
