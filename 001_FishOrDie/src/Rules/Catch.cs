@@ -4,5 +4,4 @@ namespace FishOrDie.Rules
     /// Stored as a byte; adding values at the end keeps existing values stable.
     /// </summary>
     public enum FishClass : byte { Nibbler, Bruiser, Tank, Junk }
-    public enum FishMethod : byte { Shore, Bottom, Troll, Trawl, Any }
 }

@@ -259,7 +259,7 @@ namespace FishOrDie.Rules
             // Failure paths leave method as Any.
             method = FishMethod.Any;
             // Dry land: nothing to fish.
-            if (band == DepthBand.None) return false;
+            if (band == DepthBand.Land) return false;
             if (!aboardBoat)
             {
                 // From land only Shallow and Mid bite; Deep is refused as too deep.
@@ -289,8 +289,8 @@ namespace FishOrDie.Rules
             // Calls Classify first so the text never disagrees with it; the checks below only
             // order the reasons.
             if (Classify(aboardBoat, boatSpeed, hasTrollingGear, band, out _)) return "";
-            if (band == DepthBand.None) return "that's dry land — cast into the water";
-            // Ashore only None or Deep fail, and None was handled above, so this must be Deep.
+            if (band == DepthBand.Land) return "that's dry land — cast into the water";
+            // Ashore only Land or Deep fail, and Land was handled above, so this must be Deep.
             if (!aboardBoat) return "too deep to fish from here";
             // Drifting boats fail only in Shallow water.
             if (boatSpeed < BottomMaxSpeedMps) return "too shallow here — take the boat out past the reef";

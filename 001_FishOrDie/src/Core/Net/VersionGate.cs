@@ -6,7 +6,7 @@ namespace FishOrDie.Core.Net
     {
         public const string UpdateMessage = "update required — get the latest Fish or Die";
 
-        public static string UpdateUrl(string platform) => "https://play.example/get/" + platform;
+        public static string UpdateUrl(string platform) => "https://" + WatchLink.Host + "/get/" + platform;
 
         /// <summary>
         /// Any missing or unparseable version counts as not too old, so a bad minimum never locks

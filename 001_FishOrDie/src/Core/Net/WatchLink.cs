@@ -11,7 +11,7 @@ namespace FishOrDie.Core.Net
     public static class WatchLink
     {
         public const string Host = "play.example";
-        public static readonly bool HasRealDomain = !Host.EndsWith(".example.com", StringComparison.Ordinal);
+        public static readonly bool HasRealDomain = !Host.EndsWith(".example", StringComparison.Ordinal);
 
         public struct Target
         {
@@ -23,9 +23,9 @@ namespace FishOrDie.Core.Net
             public bool IsEmpty => PlayerId == 0 && Seed == null;
         }
 
-        public static string ForPlayer(ulong playerId) => "https://play.example/w/" + playerId.ToString(CultureInfo.InvariantCulture);
+        public static string ForPlayer(ulong playerId) => "https://" + Host + "/w/" + playerId.ToString(CultureInfo.InvariantCulture);
 
-        public static string ForIsland(uint seed) => "https://play.example/w/0?seed=" + seed.ToString(CultureInfo.InvariantCulture);
+        public static string ForIsland(uint seed) => "https://" + Host + "/w/0?seed=" + seed.ToString(CultureInfo.InvariantCulture);
 
         public static bool TryParse(string url, out Target t)
         {

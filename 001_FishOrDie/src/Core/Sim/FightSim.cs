@@ -139,7 +139,7 @@ namespace FishOrDie.Core.Sim
             Running = MaxStamina > 0f; // junk never runs
             _runTimer = RunLength();
             _events.Add(FightEvent.Hooked);
-            if (Running) _events.Add(FightEvent.RunStarted);
+            if (Running) _events.Add(FightEvent.RunStart);
         }
 
         public void HookFailed()
@@ -147,7 +147,7 @@ namespace FishOrDie.Core.Sim
             // Only a bite still waiting for an answer can be missed. Any other phase leaves the
             // sim untouched.
             if (Phase != FightPhase.WaitingForHook && Phase != FightPhase.Nibbling) return;
-            _events.Add(FightEvent.HookMissed);
+            _events.Add(FightEvent.GotAway);
             StartSoaking(1f);
         }
 
@@ -234,7 +234,7 @@ namespace FishOrDie.Core.Sim
                     // for 0.5–1.5 s.
                     Running = U() < 0.75;
                     _runTimer = Running ? RunLength() : (float)(0.5 + U() * 1.0);
-                    if (Running && !wasRunning) _events.Add(FightEvent.RunStarted);
+                    if (Running && !wasRunning) _events.Add(FightEvent.RunStart);
                 }
             }
             else if (Running)
@@ -273,7 +273,7 @@ namespace FishOrDie.Core.Sim
 
             // No reel within the hookset window — the fish is lost.
             if (ElapsedFightS >= HooksetWindowS && !_reeledInHookset)
-            { _events.Add(FightEvent.EarlyReel); StartSoaking(1f); return; }
+            { _events.Add(FightEvent.HookPulled); StartSoaking(1f); return; }
 
             // Fish drifts off the cast axis: the bearing turns toward its target, faster in a
             // run, slower on a long line.
@@ -304,7 +304,7 @@ namespace FishOrDie.Core.Sim
             if (Tension > 1f) _overTension += dt; else _overTension = Math.Max(0f, _overTension - dt * 2f);
             if (_overTension >= SnapAfterS)
             {
-                _events.Add(FightEvent.LineSnapped);
+                _events.Add(FightEvent.Snap);
                 Phase = FightPhase.Lost;
                 Tension = 0f;
                 LoadN = 0f;
@@ -318,7 +318,7 @@ namespace FishOrDie.Core.Sim
                 Tension = 0f;
                 LoadN = 0f;
                 Running = false;
-                _events.Add(FightEvent.FishLanded);
+                _events.Add(FightEvent.Landed);
             }
         }
 

@@ -465,7 +465,7 @@ namespace FishOrDie.Core.Sim
 
         public static float[] Sea(int seed = 9)
         {
-            float[] a = Buffer(6f);
+            float[] a = Buffer(6.5f);
             var rng = new System.Random(seed);
             float x = 0, y = 0;
             for (int i = 0; i < a.Length; i++)
@@ -479,8 +479,8 @@ namespace FishOrDie.Core.Sim
                              + .15 * Math.Sin(Tau * t / 2.3 + 1);
                 a[i] = y * (float)swell * 2.2f;
             }
-            // The last half second is crossfaded into the first, so the clip loops without a click
-            // at the seam.
+            // The last half second is crossfaded into the first, and that first half second is then
+            // cut, so the 6 s clip loops without a click at the seam.
             int fade = SampleRate / 2;
             for (int i = 0; i < fade; i++)
             {
@@ -489,7 +489,7 @@ namespace FishOrDie.Core.Sim
                 a[j] = a[j] * (1 - w) + a[i] * w;
             }
 
-            return a;
+            return a[fade..];
         }
 
         public static float[] Step(int seed = 3)
