@@ -18,7 +18,7 @@ namespace FishOrDie.Gameplay
         /// <summary>
         /// While charging, the style follows the strength built so far rather than the final Power.
         /// </summary>
-        public CastStyle Style => CastCharge.StyleFor(Anim == PlayerAnim.Casting ? _chargePower : Power, AimDownDeg);
+        public CastStyle Style => CastCharge.StyleFor(Anim == PlayerAnim.Charging ? _chargePower : Power, AimDownDeg);
         /// <summary>0..1 cast strength.</summary>
         public float Power = 0.7f;
         float _chargePower;   // strength of the hold so far
@@ -41,9 +41,9 @@ namespace FishOrDie.Gameplay
             {
                 case PlayerAnim.Idle:
                     Lure = rodTip;   // the lure hangs at the rod tip until the cast starts
-                    if (_t >= IdleS) { Go(PlayerAnim.Casting); }
+                    if (_t >= IdleS) { Go(PlayerAnim.Charging); }
                     break;
-                case PlayerAnim.Casting:
+                case PlayerAnim.Charging:
                     // Charging: the lure stays on the tip while the hold builds.
                     Lure = rodTip;
                     // Charge builds at 1 per IdleS and stops at Power. With Power 0.7 it reaches
@@ -58,30 +58,30 @@ namespace FishOrDie.Gameplay
                         _vel = (_fwd * Mathf.Cos(p) + Vector3.up * Mathf.Sin(p)) * cms;
                         // Non-overhand casts start 0.3 m along the launch direction so the lure
                         // leaves the tip at once.
-                        Lure = rodTip + (Style == CastStyle.Overhand ? Vector3.zero : _vel.normalized * 0.3f);
-                        Go(PlayerAnim.CastFlying);
+                        Lure = rodTip + (Style == CastStyle.Overhead ? Vector3.zero : _vel.normalized * 0.3f);
+                        Go(PlayerAnim.Casting);
                     }
                     break;
-                case PlayerAnim.CastFlying:
+                case PlayerAnim.Casting:
                     // Drag removes 10 % of velocity per second on top of gravity.
                     _vel += Physics.gravity * dt; _vel *= (1f - 0.1f * dt);
                     Lure += _vel * dt;
                     var wy = FishingLine.WaterAt(Lure.x, Lure.z);
-                    if (Lure.y <= wy) { Lure = new Vector3(Lure.x, wy, Lure.z); Go(PlayerAnim.ReelingIdle); }
+                    if (Lure.y <= wy) { Lure = new Vector3(Lure.x, wy, Lure.z); Go(PlayerAnim.Soaking); }
                     break;
-                case PlayerAnim.ReelingIdle:
+                case PlayerAnim.Soaking:
                     Lure = OnWater(Lure);
-                    if (_t >= SoakS) { _fightT = 0; Go(Fight ? PlayerAnim.Pulling : PlayerAnim.TautLine); }
+                    if (_t >= SoakS) { _fightT = 0; Go(Fight ? PlayerAnim.Fighting : PlayerAnim.Reeling); }
                     break;
-                case PlayerAnim.Pulling:
-                case PlayerAnim.TautLine:
+                case PlayerAnim.Fighting:
+                case PlayerAnim.Reeling:
                     if (Fight)
                     {
                         _fightT += dt;
                         // Over each 2 s cycle the fish pulls for the last 0.8 s, when tension
                         // gains 0.2 and the lure is drawn in at 1.5 m/s rather than 0.2.
                         bool pulling = Mathf.Repeat(_fightT, 2f) > 1.2f;
-                        Anim = pulling ? PlayerAnim.TautLine : PlayerAnim.Pulling;
+                        Anim = pulling ? PlayerAnim.Reeling : PlayerAnim.Fighting;
                         Tension01 = Mathf.Clamp01(0.45f + 0.3f * Mathf.Sin(_fightT * 3.1f) + (pulling ? 0.2f : 0f));
                         var side = Vector3.Cross(Vector3.up, _fwd) * (Mathf.Sin(_fightT * 0.9f) * 0.8f * dt);
                         Lure = OnWater(Vector3.MoveTowards(Lure, _feet, (pulling ? 1.5f : 0.2f) * dt) + side);
@@ -101,8 +101,8 @@ namespace FishOrDie.Gameplay
             Pitch = AimDownDeg,
             Anim = Anim, HeldItemId = 100,
             LureX = Lure.x, LureY = Lure.y, LureZ = Lure.z,
-            Tension = (byte)Mathf.RoundToInt((Anim == PlayerAnim.Casting ? _chargePower
-                : Anim == PlayerAnim.CastFlying ? Power : Tension01) * 255),
+            Tension = (byte)Mathf.RoundToInt((Anim == PlayerAnim.Charging ? _chargePower
+                : Anim == PlayerAnim.Casting ? Power : Tension01) * 255),
         };
 
         void Go(PlayerAnim a) { Anim = a; _t = 0; }

@@ -81,7 +81,7 @@ namespace FishOrDie.Gameplay
             if (fc == null) return "no player";
             if (fc.Phase == CastPhase.Idle) return "line already in";
             // Ends the cast as a parted line, whatever phase the line is in.
-            fc.Abort(LoseReason.Parted);
+            fc.Abort(LoseReason.LineSnapped);
             return "line reset";
         }
 

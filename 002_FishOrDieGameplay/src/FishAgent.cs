@@ -104,7 +104,7 @@ namespace FishOrDie.Gameplay
             agent.SetLocal(isLocal);
             // A fish that arrives already dead or mounted goes straight to Dead, which also runs
             // the death visuals and settling.
-            if (info.State == FishState.Dead || info.State == FishState.Mounted) agent.SetState(FishAgentState.Dead);
+            if (info.State == FishState.Dead || info.State == FishState.Banked) agent.SetState(FishAgentState.Dead);
             return agent;
         }
 
@@ -154,7 +154,7 @@ namespace FishOrDie.Gameplay
             // The interpolation buffer lags, so a remote fish being swum to the surface arrives a
             // fraction below it and the body clips through. Keep it at or above the water line
             // while it is free.
-            if (Info.State == FishState.Free)
+            if (Info.State == FishState.Hooked)
                 pos.y = Mathf.Max(pos.y, WaterSurface.HeightAt(pos) - 0.08f);
             // Only yaw is carried, so the pitch slot is always 0.
             _interp.Push(Time.time, pos, s.Yaw, 0f, new Vector3(s.Vx, s.Vy, s.Vz));
@@ -297,20 +297,20 @@ namespace FishOrDie.Gameplay
                 switch (action)
                 {
                     case BrainAction.Hop:
-                        // Hop and Lunge add velocity only when grounded, so a fish already in the
-                        // air cannot jump again. Dart adds velocity even in mid-air.
+                        // Hop and the telegraph add velocity only when grounded, so a fish already in
+                        // the air cannot jump again. Lunge adds velocity even in mid-air.
                         if (grounded) _deckVel = dir * speed + Vector3.up * (speed * 0.55f);
                         SetState(FishAgentState.Flopping);
                         if (_rig != null) _rig.Kick(0.8f);
                         Sfx.PlayAt("flop", transform.position, 0.6f, Random.Range(0.85f, 1.2f));
                         _hopTime = Time.time;
                         break;
-                    case BrainAction.Lunge:
+                    case BrainAction.LungeTelegraph:
                         SetState(FishAgentState.Lunging);
                         Visual.Flash();
                         if (grounded) _deckVel = Vector3.up * 2.5f;
                         break;
-                    case BrainAction.Dart:
+                    case BrainAction.Lunge:
                         _deckVel = dir * speed + Vector3.up * (speed * 0.25f);
                         if (_rig != null) _rig.Kick(1f);
                         Sfx.PlayAt("flop", transform.position, 1f, 0.7f);
@@ -319,7 +319,7 @@ namespace FishOrDie.Gameplay
                     case BrainAction.Escape:
                         break;
                 }
-                if (action == BrainAction.Hop || action == BrainAction.Dart)
+                if (action == BrainAction.Hop || action == BrainAction.Lunge)
                     transform.localRotation = Quaternion.LookRotation(dir, Vector3.up);
             }
 
@@ -430,7 +430,7 @@ namespace FishOrDie.Gameplay
                              transform.eulerAngles.y, 0f, Vector3.zero);
             // Die is not announced here, so the popup and sound play only on the client that
             // landed the killing hit.
-            if ((info.State == FishState.Dead || info.State == FishState.Mounted) && State != FishAgentState.Dead && State != FishAgentState.Grabbed)
+            if ((info.State == FishState.Dead || info.State == FishState.Banked) && State != FishAgentState.Dead && State != FishAgentState.Grabbed)
                 Die(info.ValueCoins, false);
         }
 
@@ -604,7 +604,7 @@ namespace FishOrDie.Gameplay
             var act = _brain.Tick(Time.fixedDeltaTime, d, out float speed);
             // A fish below the water is being swum there, not choosing to flop — it only acts at the
             // surface or on the ground.
-            if ((act == BrainAction.Hop || act == BrainAction.Lunge) && depth <= 0f && !OnGround()) act = BrainAction.None;
+            if ((act == BrainAction.Hop || act == BrainAction.LungeTelegraph) && depth <= 0f && !OnGround()) act = BrainAction.None;
             switch (act)
             {
                 case BrainAction.Hop:
@@ -614,12 +614,12 @@ namespace FishOrDie.Gameplay
                     // reads as waking up before it starts hopping.
                     if (_rig != null) _rig.Kick(0.8f);
                     break;
-                case BrainAction.Lunge:
+                case BrainAction.LungeTelegraph:
                     SetState(FishAgentState.Lunging);
                     Visual.Flash();
                     Body.linearVelocity = new Vector3(0f, 2.5f, 0f);
                     break;
-                case BrainAction.Dart:
+                case BrainAction.Lunge:
                     Hop(target, speed, 0.25f);
                     if (_rig != null) _rig.Kick(1f);
                     Sfx.PlayAt("flop", transform.position, 1f, 0.7f);
@@ -763,7 +763,7 @@ namespace FishOrDie.Gameplay
             if (_body != null && State != FishAgentState.Dead && State != FishAgentState.Grabbed)
             {
                 float amp = RemoteAnim == FishAnim.Thrash ? 25f
-                          : RemoteAnim == FishAnim.Dart ? 12f
+                          : RemoteAnim == FishAnim.Run ? 12f
                           : RemoteAnim == FishAnim.Flop || RemoteAnim == FishAnim.Lunge ? 22f
                           : RemoteAnim == FishAnim.Spent ? 5f : 8f;
                 // A rigged fish takes its motion from the rig; only a fish without a rig uses the
@@ -772,8 +772,8 @@ namespace FishOrDie.Gameplay
                 else _body.localRotation = Quaternion.Euler(0f, 0f, Mathf.Sin(Time.time * 14f) * amp);
 
                 // Only a darting or thrashing free fish near the surface splashes.
-                if (Info.State == FishState.Free
-                    && (RemoteAnim == FishAnim.Dart || RemoteAnim == FishAnim.Thrash)
+                if (Info.State == FishState.Hooked
+                    && (RemoteAnim == FishAnim.Run || RemoteAnim == FishAnim.Thrash)
                     && Time.time >= _nextSplashAt
                     && WaterSurface.DepthAt(transform.position) > -0.5f)
                 {
@@ -798,7 +798,7 @@ namespace FishOrDie.Gameplay
             switch (a)
             {
                 case FishAnim.Thrash: return FishMotion.Thrash;
-                case FishAnim.Dart: return FishMotion.Run;
+                case FishAnim.Run: return FishMotion.Run;
                 case FishAnim.Spent: return FishMotion.Spent;
                 case FishAnim.Flop:
                 case FishAnim.Lunge: return FishMotion.Flop;

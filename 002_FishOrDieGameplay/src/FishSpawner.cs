@@ -76,11 +76,11 @@ namespace FishOrDie.Gameplay
         {
             foreach (var info in _server.Fish)
             {
-                if (info.State == FishState.Gone) continue;
+                if (info.State == FishState.Banked) continue;
                 if (_agents.TryGetValue(info.FishId, out var have) && have != null) continue;
                 // The local player's own pending fish are skipped; they are expected to appear
                 // through SpawnCorpseOnLine or SpawnLanded instead.
-                if (info.OwnerId == _server.LocalPlayerId && info.State == FishState.Pending) continue;
+                if (info.OwnerId == _server.LocalPlayerId && info.State == FishState.Hooked) continue;
                 OnFishSpawned(info);
             }
         }

@@ -50,7 +50,7 @@ namespace FishOrDie.Gameplay {
         Vector3 Offset() {
             // Pulls back further during a cast so the line stays in frame, for example from 5.5 m
             // to 8.5 m in Chase.
-            bool casting = View != null && View.Anim == PlayerAnim.Cast;
+            bool casting = View != null && View.Anim == PlayerAnim.Casting;
             switch (Current) {
                 case Framing.Shoulder: return new Vector3(0.6f, 1.75f, -1.6f);
                 case Framing.Orbit: return new Vector3(0f, 3f, casting ? -10f : -7f);
@@ -62,7 +62,7 @@ namespace FishOrDie.Gameplay {
             Vector3 look = Target.position + Vector3.up * 1.4f;
             // While a fish is on, the look point moves 35% of the way toward the lure, so both the
             // angler and the catch stay in view.
-            if (View != null && (View.Anim == PlayerAnim.Hooked || View.Anim == PlayerAnim.Reeling || View.Anim == PlayerAnim.Retrieve))
+            if (View != null && (View.Anim == PlayerAnim.Fighting || View.Anim == PlayerAnim.Reeling || View.Anim == PlayerAnim.Landing))
                 look = Vector3.Lerp(look, View.LurePosition, 0.35f);
             return look;
         }

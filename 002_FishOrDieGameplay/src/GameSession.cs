@@ -291,7 +291,7 @@ namespace FishOrDie.Gameplay
             // reused.
             if (Server == null || _profileSwitched ||
                 _serverMode != Mode || _serverSpectator != Spectator ||
-                Server.State == ConnState.Failed || Server.State == ConnState.Disconnected)
+                Server.State == ConnState.Error || Server.State == ConnState.Disconnected)
                 Connect();
         }
 
@@ -375,7 +375,7 @@ namespace FishOrDie.Gameplay
 
         void OnConnectionChanged(ConnState state, string msg)
         {
-            if (state == ConnState.Failed) LastError = msg;
+            if (state == ConnState.Error) LastError = msg;
         }
 
         // ---- deep links ----

@@ -24,8 +24,8 @@ namespace FishOrDie.Gameplay
         /// The default tropical keys.
         private static readonly BiomeArt Tropical = new BiomeArt
         {
-            // Index = PropKind ordinal: TREE=0, PALM=1, PLANT=2, ROCK=3, GRASS=4,
-            // REED=5, WASH=6, CORAL=7.
+            // Index = PropKind ordinal: TREE=Pine 0, PALM=Palm 1, PLANT=Bush 2, ROCK=Rock 3,
+            // GRASS=Cover 4, REED=Fringe 5, WASH=Shore 6, CORAL=Reef 7.
             Pools = new[]
             {
                 /* TREE  */ Scrub,
@@ -101,8 +101,8 @@ namespace FishOrDie.Gameplay
         /// </summary>
         public static BiomeArt For(Biome b) => b switch
         {
-            Biome.HIGHLAND => Highland,
-            Biome.MANGROVE => Mangrove,
+            Biome.Highland => Highland,
+            Biome.Mangrove => Mangrove,
             _              => Tropical,
         };
 
@@ -119,8 +119,8 @@ namespace FishOrDie.Gameplay
             var pool = Pool(biome, kind);
             // Take counts: PLANT 4, TREE and PALM 3, the rest their whole pool. An empty pool,
             // such as REED outside mangrove, returns an empty array.
-            int cap = kind == PropKind.PLANT ? 4
-                    : kind == PropKind.TREE || kind == PropKind.PALM ? 3
+            int cap = kind == PropKind.Bush ? 4
+                    : kind == PropKind.Pine || kind == PropKind.Palm ? 3
                     : pool.Length;
             // Partial Fisher-Yates over a local copy.
             var arr = (string[])pool.Clone();
@@ -143,8 +143,8 @@ namespace FishOrDie.Gameplay
         /// Whether a kind's batches should get a per-instance sway vector.
         public static bool Sways(PropKind k)
         {
-            return k == PropKind.TREE || k == PropKind.PALM || k == PropKind.PLANT
-                || k == PropKind.GRASS || k == PropKind.REED;
+            return k == PropKind.Pine || k == PropKind.Palm || k == PropKind.Bush
+                || k == PropKind.Cover || k == PropKind.Fringe;
         }
 
         /// The biome's pool for one prop kind.

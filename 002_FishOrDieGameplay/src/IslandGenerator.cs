@@ -346,12 +346,12 @@ namespace FishOrDie.Gameplay
                     pos.y = island.SurfaceHeight(pos) - 0.05f;
                     var rot = Quaternion.Euler(0f, pr.YawDeg, 0f);
                     // Low, snap and reef sway plants are drawn without shadows.
-                    bool unlit = pr.Kind == PropKind.SwayLow || pr.Kind == PropKind.SwaySnap || pr.Kind == PropKind.SwayReef;
+                    bool unlit = pr.Kind == PropKind.Cover || pr.Kind == PropKind.Bush || pr.Kind == PropKind.Reef;
                     scatter.Add(e.scatterMesh, IslandArt.Sways(pr.Kind) ? windMat : litMat,
                                 Matrix4x4.TRS(pos, rot, Vector3.one * pr.Scale), castShadows: !unlit);
 
                     // コライダ付きの部材は、コライダだけを個別に置く
-                    if (e.colliders != null && pr.Kind != PropKind.SwayReef)
+                    if (e.colliders != null && pr.Kind != PropKind.Reef)
                     {
                         var col = UnityEngine.Object.Instantiate(e.colliders, propsRoot);
                         col.transform.SetPositionAndRotation(pos, rot);
@@ -375,7 +375,7 @@ namespace FishOrDie.Gameplay
                     {
                         // The fallback set has no prefabs for other kinds, so they are dropped by
                         // the default case.
-                        case PropKind.Pine: case PropKind.Conifer: prefab = set.Pine; break;
+                        case PropKind.Pine: case PropKind.Fringe: prefab = set.Pine; break;
                         case PropKind.Palm: prefab = set.Palm; break;
                         case PropKind.Bush: prefab = set.Bush; break;
                         case PropKind.Rock: prefab = set.Rock; break;

@@ -228,7 +228,7 @@ namespace FishOrDie.Gameplay
 
         void TickFight(float dt)
         {
-            if (_fight.Phase != FightPhase.Fighting)
+            if (_fight.Phase != FightPhase.Hooked)
             {
                 // The first frame after the fight ends only arms a 2 s timer. A later frame past
                 // that time restages the fight, so a landed or snapped fight stays on screen
@@ -260,7 +260,7 @@ namespace FishOrDie.Gameplay
             float load = _fight.RodLoad01(FightProfile.RodRatedN(_trollingRig
                 ? (ushort)110 : (ushort)100));
             _fightAngler.Apply(new PresenceSnapshot { X = pivot.x, Y = pivot.y, Z = pivot.z,
-                Anim = pull > 0f ? PlayerAnim.Reel : PlayerAnim.Fight, HeldItemId = 100,
+                Anim = pull > 0f ? PlayerAnim.Reeling : PlayerAnim.Fighting, HeldItemId = 100,
                 LureX = mouth.x, LureY = _fightFish.transform.position.y, LureZ = mouth.z,
                 Tension = (byte)Mathf.RoundToInt(Mathf.Clamp01(load) * 255f) });
         }
@@ -321,7 +321,7 @@ namespace FishOrDie.Gameplay
             // The shot interval comes from the rate of fire: 60 / 600 rpm = 0.1 s before
             // hold-the-trigger fires again.
             _nextAutoShot = Time.time + 60f / wp.Rpm;
-            AimShooter(PlayerAnim.CastLight);
+            AimShooter(PlayerAnim.Shooting);
             // A melee hit lands 0.14 s after the swing starts. Time.time is scaled, so slow motion
             // stretches this delay too.
             if (wp.Melee) _strikeAt = Time.time + 0.14f;
@@ -332,7 +332,7 @@ namespace FishOrDie.Gameplay
             WeaponDef wp = _weapon.Value;
             float rest = wp.Melee ? 0.4f : 0.1f;
             if (_autoFire && Time.time >= _nextAutoShot) Shoot();
-            else AimShooter(Time.time - _nextAutoShot < rest ? PlayerAnim.CastLight : PlayerAnim.Idle);
+            else AimShooter(Time.time - _nextAutoShot < rest ? PlayerAnim.Shooting : PlayerAnim.Idle);
             // A negative _strikeAt means no hit is pending. It is reset before the hit, so each
             // swing strikes exactly once.
             if (_strikeAt > 0f && Time.time >= _strikeAt)
@@ -444,7 +444,7 @@ namespace FishOrDie.Gameplay
                 // The lure dot is hidden while idle or waiting for a bite, when no cast is in
                 // flight.
                 _lureDot.SetActive(_rehearsal.Anim != PlayerAnim.Idle &&
-                    _rehearsal.Anim != PlayerAnim.Bite);
+                    _rehearsal.Anim != PlayerAnim.Soaking);
                 // While rehearsing, clip sampling is skipped because the rehearsal drives the
                 // angler itself.
                 return;
@@ -651,7 +651,7 @@ namespace FishOrDie.Gameplay
                         float rated = FightProfile.RodRatedN(_trollingRig
                             ? (ushort)110 : (ushort)100);
                         string ph = _fight.Phase == FightPhase.Landed ? "LANDED"
-                            : (_fight.Phase == FightPhase.Broken ? "SNAPPED"
+                            : (_fight.Phase == FightPhase.Lost ? "SNAPPED"
                             : (_breach.Active ? "LEAPING" : (_fight.Spent ? "spent"
                             : (_fight.Running ? "running" : "shaking its head"))));
                         GUILayout.Label($"<b>{ph}</b>\n{fp.Style}  power {fp.Power:0.0}x body weight  runs at {fp.RunSpeedMps:0.0} m/s  leaps {fp.LeapChance:P0} of runs", RichLabel);

@@ -382,7 +382,7 @@ namespace FishOrDie.Gameplay
         public override void Interact(PlayerAvatar player)
         {
             Sfx.PlayAt("coin", transform.position, 0.6f, 0.8f);
-            Hud.OpenShop(Vendor.VendingMachine);
+            Hud.OpenShop(Vendor.Machine);
         }
     }
 }

@@ -100,7 +100,7 @@ namespace FishOrDie.Gameplay
             CameraShake.Add(1f);
             if (_motor != null) _motor.Frozen = true;
             if (_look != null) _look.Frozen = true;
-            GetComponent<FishingController>()?.Abort(LoseReason.OutOfWater); // dying at the rod
+            GetComponent<FishingController>()?.Abort(LoseReason.Cancelled); // dying at the rod
             GetComponent<WeaponController>()?.SetEnabled(false);
 
             // The death screen shows for 5s, then a respawn is asked for until the server

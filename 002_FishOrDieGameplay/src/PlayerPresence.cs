@@ -80,22 +80,22 @@ public class PlayerPresence : MonoBehaviour
         // Order sets priority: death beats boat, boat beats firing, firing beats fishing, and
         // fishing beats walking.
         if (PlayerHealth.Local != null && !PlayerHealth.Local.Alive) return PlayerAnim.Dead;
-        if (Boat != null) return PlayerAnim.Boat;
-        if (_weapons != null && _weapons.FiredRecently) return PlayerAnim.Firing;
+        if (Boat != null) return PlayerAnim.Boating;
+        if (_weapons != null && _weapons.FiredRecently) return PlayerAnim.Shooting;
         if (_fishing != null) switch (_fishing.Phase)
         {
-            case CastPhase.Charging: return PlayerAnim.Casting;
-            case CastPhase.Flying:   return PlayerAnim.Flying;
+            case CastPhase.Charging: return PlayerAnim.Charging;
+            case CastPhase.Flying:   return PlayerAnim.Casting;
             // Reeling shows the reel whether the lure is soaking or a fish is on.
-            case CastPhase.Soaking:  return _fishing.Reeling ? PlayerAnim.Reel : PlayerAnim.Soaking;
-            case CastPhase.Fighting: return _fishing.Reeling ? PlayerAnim.Reel : PlayerAnim.Fighting;
-            case CastPhase.Landing:  return PlayerAnim.Net;
+            case CastPhase.Soaking:  return _fishing.Reeling ? PlayerAnim.Reeling : PlayerAnim.Soaking;
+            case CastPhase.Fighting: return _fishing.Reeling ? PlayerAnim.Reeling : PlayerAnim.Fighting;
+            case CastPhase.Landing:  return PlayerAnim.Landing;
         }
         if (_motor != null)
         {
             var flat = Vector3.ProjectOnPlane(_motor.Velocity, Vector3.up);
             // 0.2 is squared, so horizontal speed must exceed about 0.45 m/s to count as moving.
-            if (flat.sqrMagnitude > 0.2f) return _motor.Sprinting ? PlayerAnim.Run : PlayerAnim.Walk;
+            if (flat.sqrMagnitude > 0.2f) return _motor.Sprinting ? PlayerAnim.Sprint : PlayerAnim.Walk;
         }
         return PlayerAnim.Idle;
     }

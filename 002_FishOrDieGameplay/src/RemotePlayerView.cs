@@ -322,30 +322,30 @@ namespace FishOrDie.Gameplay
             float distCull = cam != null ? Vec3.Distance(transform.position, cam.transform.position) : 0f;
 
             // riding a boat shows the boat and keeps the rod at rest; mining lays the primitive body down
-            bool onBoat = Anim == PlayerAnim.Vehicle;
+            bool onBoat = Anim == PlayerAnim.Boating;
             if (onBoat && _boat == null) BuildBoat();
             if (_boat != null && _boat.activeSelf != onBoat) _boat.SetActive(onBoat);
 
-            bool mining = Anim == PlayerAnim.Mining;
+            bool mining = Anim == PlayerAnim.Dead;
             bool walking = !onBoat && (Anim == PlayerAnim.Walk || Anim == PlayerAnim.Sprint);
             if (_figure != null)
             {
                 // the cast clip's style comes from charge and pitch, chosen while charging or when the cast begins
-                if (Anim == PlayerAnim.Windup || Anim == PlayerAnim.Cast)
+                if (Anim == PlayerAnim.Charging || Anim == PlayerAnim.Casting)
                 {
                     // The style is recomputed every Windup frame and once on the first Cast frame,
                     // then kept for the rest of the cast, so pitch changes mid-cast do not switch
                     // clips.
-                    if (Anim == PlayerAnim.Windup || _lastAnim != PlayerAnim.Cast)
+                    if (Anim == PlayerAnim.Charging || _lastAnim != PlayerAnim.Casting)
                         _castStyle = CastCharge.StyleFor(Tension, _pitch);
                     // fall back to the plain clip when the figure has no styled variant
-                    string chClip = (Anim == PlayerAnim.Windup ? "Charging" : "Casting")
+                    string chClip = (Anim == PlayerAnim.Charging ? "Charging" : "Casting")
                                     + FishingController.StyleSuffix(_castStyle);
-                    if (!_figure.Has(chClip)) chClip = Anim == PlayerAnim.Windup ? "Charging" : "Casting";
+                    if (!_figure.Has(chClip)) chClip = Anim == PlayerAnim.Charging ? "Charging" : "Casting";
                     _figure.Play(chClip, 0.15f);
                 }
                 // a melee swing was started by Shoot — playing the state here would cut it short
-                else if (Anim != PlayerAnim.ChainSwing || !(Weapons.TryGet(HeldItemId, out var rw) && rw.Melee))
+                else if (Anim != PlayerAnim.Shooting || !(Weapons.TryGet(HeldItemId, out var rw) && rw.Melee))
                     _figure.Play(Anim);
                 _lastAnim = Anim;
             }
@@ -367,11 +367,11 @@ namespace FishOrDie.Gameplay
                 // On a boat the rod is posed as Idle, so it stays unbent and at rest whatever the
                 // reported state.
                 PlayerAnim poseAnim = onBoat ? PlayerAnim.Idle : Anim;
-                bool hooked = poseAnim == PlayerAnim.Reel
-                    || (poseAnim == PlayerAnim.Fight && Tension > 0f);
+                bool hooked = poseAnim == PlayerAnim.Reeling
+                    || (poseAnim == PlayerAnim.Fighting && Tension > 0f);
                 // Bend follows tension only while waiting, fighting or reeling; every other state
                 // straightens the rod.
-                _rodBend = (poseAnim == PlayerAnim.Wait || poseAnim == PlayerAnim.Fight) || hooked
+                _rodBend = (poseAnim == PlayerAnim.Soaking || poseAnim == PlayerAnim.Fighting) || hooked
                     ? Tension : 0f;
                 // The pull direction comes from the rope only while the line is drawn; otherwise
                 // zero is passed.
@@ -380,16 +380,16 @@ namespace FishOrDie.Gameplay
                 if (_figure == null)
                 {
                     float rodPitch =
-                        poseAnim == PlayerAnim.Windup ? -55f :
-                        (poseAnim == PlayerAnim.Cast ? 15f :
-                        ((poseAnim == PlayerAnim.Wait || poseAnim == PlayerAnim.Fight) ? 5f :
+                        poseAnim == PlayerAnim.Charging ? -55f :
+                        (poseAnim == PlayerAnim.Casting ? 15f :
+                        ((poseAnim == PlayerAnim.Soaking || poseAnim == PlayerAnim.Fighting) ? 5f :
                         (hooked ? -20f * Tension : 0f)));
-                    _rod.SetCharge(poseAnim == PlayerAnim.Windup ? 1f : 0f);
+                    _rod.SetCharge(poseAnim == PlayerAnim.Charging ? 1f : 0f);
                     _hand.localRotation = Quaternion.Slerp(_hand.localRotation, Quaternion.Euler(rodPitch, 0f, 0f), Time.deltaTime * 10f);
                 }
 
                 // the line shows while a rod is cast out, waiting, reeling or fighting
-                _lineOut = !onBoat && !Weapons.IsWeapon(HeldItemId) && (Anim == PlayerAnim.Cast || Anim == PlayerAnim.Wait || Anim == PlayerAnim.Reel || Anim == PlayerAnim.Fight);
+                _lineOut = !onBoat && !Weapons.IsWeapon(HeldItemId) && (Anim == PlayerAnim.Casting || Anim == PlayerAnim.Soaking || Anim == PlayerAnim.Reeling || Anim == PlayerAnim.Fighting);
             }
             else
             {
@@ -427,7 +427,7 @@ namespace FishOrDie.Gameplay
             }
             _line.enabled = true;
 
-            if (Anim == PlayerAnim.Cast)
+            if (Anim == PlayerAnim.Casting)
             {
                 var path = _trail.Update(tip, lure, Time.deltaTime, out int pathLen);
                 FishingLine.LayAlong(_rope, path, pathLen);
@@ -436,7 +436,7 @@ namespace FishOrDie.Gameplay
             {
                 float len = Vec3.Distance(tip, lure);
                 // During Fight the ease strength is at least 1 regardless of reported tension.
-                FishingLine.Ease(_rope, len, Anim == PlayerAnim.Fight ? Mathf.Max(Tension, 1f) : Tension, Time.deltaTime);
+                FishingLine.Ease(_rope, len, Anim == PlayerAnim.Fighting ? Mathf.Max(Tension, 1f) : Tension, Time.deltaTime);
                 _rope.Step(Time.deltaTime, FishingLine.ToS(tip), FishingLine.ToS(lure), FishingLine.Gravity);
             }
 
@@ -456,7 +456,7 @@ namespace FishOrDie.Gameplay
         {
             // Runs after the animator has posed the head, so the pitch lean adds to the animated
             // pose instead of being overwritten; skipped while mining.
-            if (_figure != null && _head != null && Anim != PlayerAnim.Mining)
+            if (_figure != null && _head != null && Anim != PlayerAnim.Dead)
                 _head.localRotation *= Quaternion.Euler(_pitch * PitchBodyLean, 0f, 0f);
 
             // Drawn in LateUpdate so the line starts from the rod tip after this frame's animation

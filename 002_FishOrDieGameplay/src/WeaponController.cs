@@ -176,7 +176,7 @@ namespace FishOrDie.Gameplay
             {
                 // a half-cast at the wheel would orphan the Lure; a fight can't outlive the handoff either
                 if (_fishing.Phase == CastPhase.Charging) _fishing.CancelCharge();
-                else if (_fishing.Phase != CastPhase.Idle && !_fishing.Trolling) _fishing.Abort(LoseReason.Abandoned);
+                else if (_fishing.Phase != CastPhase.Idle && !_fishing.Trolling) _fishing.Abort(LoseReason.Cancelled);
                 _fishing.RodEquipped = false;
                 if (_fishing.Rod != null) _fishing.Rod.SetVisible(false);
             }

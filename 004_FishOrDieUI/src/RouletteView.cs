@@ -129,14 +129,14 @@ namespace FishOrDie.UI
                 float x = xEdge + wStep * (1.5f + col);
                 float y = topRow - hStep * (2.5f - row);
 
-                // Edge bets are named by their lowest number: Split joins n with n+1 in the same
-                // column of three, Tall joins n with n+3 in the next column, and Corner covers n,
+                // Edge bets are named by their lowest number: SplitUp joins n with n+1 in the same
+                // column of three, SplitAcross joins n with n+3 in the next column, and Corner covers n,
                 // n+1, n+3 and n+4; Describe relies on the same encoding.
                 if (row < 2)
-                    EdgeBet(p, BetKind.Split, (byte)n, new Vector2(x, y + hStep * 0.5f));
+                    EdgeBet(p, BetKind.SplitUp, (byte)n, new Vector2(x, y + hStep * 0.5f));
 
                 if (col < 11)
-                    EdgeBet(p, BetKind.Tall, (byte)n, new Vector2(x + wStep * 0.5f, y));
+                    EdgeBet(p, BetKind.SplitAcross, (byte)n, new Vector2(x + wStep * 0.5f, y));
 
                 if (row < 2 && col < 11)
                     EdgeBet(p, BetKind.Corner, (byte)n,
@@ -365,8 +365,8 @@ namespace FishOrDie.UI
         {
             switch (kind)
             {
-                case BetKind.Split:  return $"split {value}/{value + 1}";
-                case BetKind.Tall:   return $"split {value}/{value + 3}";
+                case BetKind.SplitUp:  return $"split {value}/{value + 1}";
+                case BetKind.SplitAcross:   return $"split {value}/{value + 3}";
                 case BetKind.Street: return $"street {3 * value + 1}–{3 * value + 3}";
                 case BetKind.Corner: return $"corner {value}/{value + 1}/{value + 3}/{value + 4}";
                 case BetKind.SixLine:return $"six line {3 * value + 1}–{3 * value + 6}";

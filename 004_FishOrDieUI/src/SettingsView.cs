@@ -149,8 +149,8 @@ namespace FishOrDie.UI
                 _bound = g;
                 if (g != null) { g.LinkCodeChanged += OnCode; g.LinkResult += OnResult; }
             }
-            // Only a hint; the caller still issues its request on a server that is not yet Ready.
-            if (g != null && g.State != ConnState.Ready) _linkStatus.text = "Connecting…";
+            // Only a hint; the caller still issues its request on a server that is not yet Connected.
+            if (g != null && g.State != ConnState.Connected) _linkStatus.text = "Connecting…";
             return g;
         }
 

@@ -16,7 +16,7 @@ namespace FishOrDie.UI
     public class ShopView : MonoBehaviour
     {
         private UIManager _ui;
-        private Vendor _vendor = Vendor.Cooler;
+        private Vendor _vendor = Vendor.Machine;
         private TMP_Text _title, _message;
         private HudStatView _wallet, _doubloons;
         private ToastView _toast;
@@ -157,9 +157,9 @@ namespace FishOrDie.UI
             if (_rows == null || (!gameObject.activeInHierarchy && _title == null)) return;
             var s = Server;
 
-            _title.text = _vendor == Vendor.Cooler ? "Vending machine" : "The old man";
+            _title.text = _vendor == Vendor.Machine ? "Vending machine" : "The old man";
             _wallet.Set(s != null ? s.Coins.ToString("N0") : "–");
-            _doubloons.gameObject.SetActive(_vendor == Vendor.Dock);
+            _doubloons.gameObject.SetActive(_vendor == Vendor.OldMan);
             _doubloons.Set(s != null ? s.Doubloons.ToString("N0") : "–");
 
             // Children are removed back to front so the indices still to visit stay valid while
@@ -181,7 +181,7 @@ namespace FishOrDie.UI
                 // even when their own vendor differs.
                 long doubloonPrice = Store.DoubloonPrice(item.Id);
                 bool doubloon = doubloonPrice > 0;
-                if (item.Vendor != _vendor && !(doubloon && _vendor == Vendor.Dock)) continue;
+                if (item.Vendor != _vendor && !(doubloon && _vendor == Vendor.OldMan)) continue;
 
                 var row = UIFactory.Card(_rows, "Row_" + item.Id, UIFactory.CardTone.Sunk, 12);
                 UIFactory.Size(row, -1, 38);
@@ -209,7 +209,7 @@ namespace FishOrDie.UI
                 Accent officialColor = Accent.Ink;
                 string label = "Buy";
 
-                if (item.Slot == Slot.Flair)
+                if (item.Slot == Slot.Skin)
                 {
                     if (wear) { official = "Wearing"; officialColor = Accent.Water; }
                     else if (has) { label = "Wear"; ushort id = item.Id; act = () => Equip(id); }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace FishOrDie.Core.Net
 {
-    public enum ConnState : byte { Disconnected, Connecting, Connected, Error }
+    public enum ConnState : byte { Disconnected, Connecting, Connected, Error, Subscribed, Reconnecting }
     public enum FishAnim : byte { Swim, Run, Thrash, Spent, Flop, Lunge, Dead }
     public enum FishState : byte { Hooked, Attacking, Dead, Banked }
     public enum LoseReason : byte { LineSnapped, HookPulled, Escaped, Timeout, Cancelled }
