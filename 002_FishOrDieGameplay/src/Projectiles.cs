@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using FishOrDie.Core.Sim;
+using FishOrDie.Rules;
 using UnityEngine;
 
 namespace FishOrDie.Gameplay

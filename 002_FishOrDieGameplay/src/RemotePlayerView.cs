@@ -1,6 +1,7 @@
 using System;
 using FishOrDie.Core.Net;
 using FishOrDie.Core.Sim;
+using FishOrDie.Core.Sim.Launch;
 using FishOrDie.Net;
 using FishOrDie.Rules;
 using UnityEngine;
@@ -505,7 +506,7 @@ namespace FishOrDie.Gameplay
             if (!session.InWorld)
             {
                 // with no mode chosen join right away; otherwise give the session 2 s to join on its own first
-                float grace = session.Mode == ConnectionMode.None ? 0f : 2f;
+                float grace = session.Mode == ServerMode.Auto ? 0f : 2f;
                 float t = 0f;
                 while (!session.InWorld && t < grace) { t += Time.deltaTime; yield return null; }
                 if (!session.InWorld) session.JoinWorld();
