@@ -10,12 +10,6 @@ namespace UnityEngine.InputSystem
         static readonly List<InputDevice> s_Devices = new List<InputDevice>();
         internal static readonly List<InputActionMap> s_EnabledMaps = new List<InputActionMap>();
 
-        static InputSystem()
-        {
-            Keyboard.current = AddDevice<Keyboard>();
-            Mouse.current = AddDevice<Mouse>();
-        }
-
         /// <summary>The project-wide actions (the host sets them from the project's actions file).</summary>
         public static InputActionAsset actions { get; set; }
 

@@ -85,7 +85,8 @@ namespace UnityEngine.InputSystem
 
     public sealed class Keyboard : InputDevice
     {
-        public static Keyboard current { get; internal set; }
+        /// <summary>A desktop player has a keyboard and a mouse from the start.</summary>
+        public static Keyboard current { get; } = InputSystem.AddDevice<Keyboard>();
 
         public ButtonControl aKey => Button("a");
         public ButtonControl cKey => Button("c");
@@ -104,7 +105,7 @@ namespace UnityEngine.InputSystem
 
     public sealed class Mouse : InputDevice
     {
-        public static Mouse current { get; internal set; }
+        public static Mouse current { get; } = InputSystem.AddDevice<Mouse>();
 
         public Vector2Control delta => Vector("delta");
         public ButtonControl leftButton => Button("leftButton");

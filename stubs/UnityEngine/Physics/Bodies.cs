@@ -25,7 +25,7 @@ namespace UnityEngine
 
     public sealed class Rigidbody : Component
     {
-        Vector3 m_Velocity, m_Spin;
+        Vector3 m_Velocity, m_Spin, m_Push, m_Twist;
         Dictionary<Collider, Vector3> m_Touching = new Dictionary<Collider, Vector3>();
 
         public float mass { get; set; } = 1f;
@@ -42,15 +42,44 @@ namespace UnityEngine
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
-        Vector3 WorldCenter => transform.TransformPoint(centerOfMass);
+        Vector3 WorldCenter => transform.position + transform.rotation * centerOfMass;
 
         internal override void CloneFixup() => m_Touching = new Dictionary<Collider, Vector3>();
 
         public void WakeUp() { }
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => m_Velocity += Change(force, mode);
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => m_Spin += Change(torque, mode);
+        /// <summary>Pushes add up and act at the next physics step, as in the engine.</summary>
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => m_Push += Change(force, mode);
+        /// <summary>A force-mode torque turns against the inertia of a solid box around the body's colliders.</summary>
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic) return;
+            if (mode != ForceMode.Force) { m_Twist += mode == ForceMode.Acceleration ? torque * Time.fixedDeltaTime : torque; return; }
+            Vector3 inertia = Inertia(), local = Quaternion.Inverse(transform.rotation) * torque;
+            m_Twist += transform.rotation * new Vector3(local.x / inertia.x, local.y / inertia.y, local.z / inertia.z) * Time.fixedDeltaTime;
+        }
+
+        Vector3 Inertia()
+        {
+            Vector3 lo = Vector3.zero, hi = Vector3.zero;
+            bool any = false;
+            foreach (Collider c in GetComponentsInChildren<Collider>())
+            {
+                Vector3 r = Vector3.one * c.ProbeRadius;
+                foreach (Vector3 p in c.Probes())
+                {
+                    Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+                    lo = any ? Vector3.Min(lo, l - r) : l - r;
+                    hi = any ? Vector3.Max(hi, l + r) : l + r;
+                    any = true;
+                }
+            }
+            Vector3 sz = any ? hi - lo : Vector3.one;
+            float k = mass / 12f;
+            return new Vector3(Math.Max(1e-4f, k * (sz.y * sz.y + sz.z * sz.z)), Math.Max(1e-4f, k * (sz.x * sz.x + sz.z * sz.z)),
+                               Math.Max(1e-4f, k * (sz.x * sz.x + sz.y * sz.y)));
+        }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
         {
@@ -60,7 +89,7 @@ namespace UnityEngine
 
         public Vector3 GetPointVelocity(Vector3 worldPoint) => m_Velocity + Vector3.Cross(m_Spin, worldPoint - WorldCenter);
 
-        /// <summary>Velocity change for a push; a force acts over one fixed step. Turning uses mass as inertia.</summary>
+        /// <summary>Velocity change for a push; a force acts over one fixed step.</summary>
         Vector3 Change(Vector3 f, ForceMode mode)
         {
             if (isKinematic) return Vector3.zero;
@@ -74,6 +103,9 @@ namespace UnityEngine
 
         internal void Integrate(float dt)
         {
+            m_Velocity += m_Push;
+            m_Spin += m_Twist;
+            m_Push = m_Twist = Vector3.zero;
             if (useGravity) m_Velocity += Physics.gravity * dt;
             m_Velocity *= 1f / (1f + dt * linearDamping);
             m_Spin *= 1f / (1f + dt * angularDamping);
@@ -92,7 +124,14 @@ namespace UnityEngine
             {
                 transform.position += m_Velocity * (dt / steps);
                 float angle = m_Spin.magnitude * dt / steps * Mathf.Rad2Deg;
-                if (angle > 0f) transform.rotation = Quaternion.AngleAxis(angle, m_Spin) * transform.rotation;
+                if (angle > 0f)
+                {
+                    // Turns about the centre of mass, which stays put.
+                    Vector3 com = WorldCenter;
+                    Quaternion turn = Quaternion.AngleAxis(angle, m_Spin);
+                    transform.rotation = turn * transform.rotation;
+                    transform.position = com + turn * (transform.position - com);
+                }
                 foreach (Collider mine in own)
                     if (mine.Live) PushOut(mine, own, touching);
             }
@@ -120,7 +159,12 @@ namespace UnityEngine
                     transform.position -= n * d;
                     if (!touching.ContainsKey(other)) touching[other] = m_Velocity;
                     float into = Vector3.Dot(m_Velocity, n);
-                    if (into < 0f) m_Velocity -= n * into;
+                    if (into >= 0f) break;
+                    // The push stops motion into the surface; sliding loses speed by friction times that push.
+                    m_Velocity -= n * into;
+                    Vector3 slide = m_Velocity - n * Vector3.Dot(m_Velocity, n);
+                    float cut = -into * (mine.sharedMaterial != null ? mine.sharedMaterial.dynamicFriction : 0.6f);
+                    m_Velocity -= slide.magnitude <= cut ? slide : slide.normalized * cut;
                     break;
                 }
             }
