@@ -38,7 +38,7 @@ namespace UnityEngine
             {
                 if (m_Enabled == value) return;
                 m_Enabled = value;
-                if (this is MonoBehaviour mb && gameObject.activeInHierarchy && !gameObject.m_Cloning)
+                if (this is MonoBehaviour mb && m_GameObject != null && gameObject.activeInHierarchy && !gameObject.m_Cloning)
                 {
                     if (value) mb.Activate();
                     else mb.Deactivate();
@@ -73,6 +73,19 @@ namespace UnityEngine
             if (m == null) return null;
             try { return m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { arg }); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
+        }
+
+        /// <summary>A fresh script of the same type holding this one's serialized fields (public, or marked
+        /// SerializeField); other fields start as a new script's do.</summary>
+        internal MonoBehaviour CloneSerialized()
+        {
+            var copy = (MonoBehaviour)Activator.CreateInstance(GetType(), true);
+            for (Type t = GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.IsPublic && !f.IsNotSerialized && !f.IsInitOnly || f.IsDefined(typeof(SerializeField)))
+                        f.SetValue(copy, f.GetValue(this));
+            copy.enabled = enabled;
+            return copy;
         }
 
         internal void Activate()

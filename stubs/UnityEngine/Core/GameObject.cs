@@ -143,7 +143,7 @@ namespace UnityEngine
             foreach (Component c in m_Components)
             {
                 if (c is Transform) continue;
-                var copy = (Component)c.MemberwiseCloneObject();
+                Component copy = c is MonoBehaviour mb ? mb.CloneSerialized() : (Component)c.MemberwiseCloneObject();
                 copy.CloneFixup();
                 map[c] = copy;
                 go.Attach(copy);
@@ -156,8 +156,6 @@ namespace UnityEngine
         internal void EndClone(Transform root)
         {
             m_Cloning = false;
-            foreach (Component c in m_Components)
-                if (c is MonoBehaviour mb) { mb.m_Awoken = mb.m_OnEnabled = mb.m_Started = false; }
             foreach (Transform child in transform.m_Children) child.gameObject.EndClone(root);
             if (transform == root && activeInHierarchy) ActiveChanged(true);
         }
