@@ -203,8 +203,10 @@ namespace UnityEngine
         internal override Vector3[] Probes() { Ends(out Vector3 a, out Vector3 b); return new[] { a, (a + b) * 0.5f, b }; }
         internal override float ProbeRadius => radius;
 
+        /// <summary>A disabled controller does not move.</summary>
         public void Move(Vector3 motion)
         {
+            if (!Live) return;
             Vector3 start = transform.position;
             isGrounded = false;
             int steps = Math.Min(32, 1 + (int)(motion.magnitude / Math.Max(0.05f, radius * 0.5f)));
