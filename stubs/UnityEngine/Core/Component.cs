@@ -82,7 +82,7 @@ namespace UnityEngine
             var copy = (MonoBehaviour)Activator.CreateInstance(GetType(), true);
             for (Type t = GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (f.IsPublic && !f.IsNotSerialized && !f.IsInitOnly || f.IsDefined(typeof(SerializeField)))
+                    if (f.IsPublic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) || f.IsDefined(typeof(SerializeField)))
                         f.SetValue(copy, f.GetValue(this));
             copy.enabled = enabled;
             return copy;
