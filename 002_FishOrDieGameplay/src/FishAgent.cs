@@ -8,6 +8,9 @@ using UnityEngine;
 
 namespace FishOrDie.Gameplay
 {
+    /// <summary>What a client-side fish is doing; Free until it first lands or flops.</summary>
+    public enum FishAgentState { Free, Flopping, Lunging, Landed, Dead, Grabbed, Escaped }
+
     /// <summary>
     /// One fish, client-side. Local fish are simulated here and published to the server; remote fish
     /// are snapshot-interpolated. In every mode the same GameObject carries the same visual stack,

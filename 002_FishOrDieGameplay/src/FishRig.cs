@@ -3,6 +3,9 @@ using UnityEngine;
 
 namespace FishOrDie.Gameplay
 {
+    /// <summary>How the rig moves: the swim-wave styles, plus Still for no wave.</summary>
+    public enum FishMotion { Swim, Run, Thrash, Spent, Flop, Still }
+
     /// <summary>The fish body as a chain of rigid segments: drifting, held, or flopping.</summary>
     [DisallowMultipleComponent]
     public class FishRig : MonoBehaviour

@@ -100,7 +100,7 @@ namespace FishOrDie.Gameplay
         void OnFishDied(ulong id, ulong killer, long value)
         {
             if (_agents.TryGetValue(id, out var a) && a != null)
-                a.Die(value, first: a.State != FishAgentState.Dead);
+                a.Die(value, announce: a.State != FishAgentState.Dead);
         }
 
         void OnFishGrabbed(ulong id, ulong grabber, long coins)
@@ -128,20 +128,20 @@ namespace FishOrDie.Gameplay
             // An existing live agent is returned unchanged, so calling twice for one fish never
             // makes a second body.
             if (_agents.TryGetValue(info.FishId, out var had) && had != null) return had;
-            var a = FishAgent.Create(info, mine: true);
+            var a = FishAgent.Create(info, isLocal: true);
             _agents[info.FishId] = a;
             a.BeginTow();
-            a.PlaceAt(at);
+            a.PlaceAt(at, a.transform.rotation);
             return a;
         }
 
         public FishAgent SpawnLanded(FishInfo info, Vector3 from, Vector3 to, BoatController boat = null)
         {
             if (_agents.TryGetValue(info.FishId, out var had) && had != null) return had;
-            var a = FishAgent.Create(info, mine: true);
+            var a = FishAgent.Create(info, isLocal: true);
             _agents[info.FishId] = a;
             if (boat != null) a.RideBoat(boat, from);
-            else a.Fling(from, to);
+            else a.Fling(from, to, 0.9f);
             return a;
         }
 
@@ -158,7 +158,7 @@ namespace FishOrDie.Gameplay
             bool mine = _server != null && info.OwnerId == _server.LocalPlayerId;
             var a = FishAgent.Create(info, mine);
             // Raised half a metre above the announced position.
-            a.PlaceAt(new Vector3(info.X, info.Y + 0.5f, info.Z));
+            a.PlaceAt(new Vector3(info.X, info.Y + 0.5f, info.Z), a.transform.rotation);
             _agents[info.FishId] = a;
         }
 

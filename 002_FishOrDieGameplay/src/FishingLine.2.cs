@@ -117,6 +117,9 @@ namespace FishOrDie.Gameplay
         public void Show(bool on) { if (_lr != null) _lr.enabled = on; }
     }
 
+    /// <summary>Onde a isca está: na mão, voando, boiando ou presa no terreno.</summary>
+    public enum LureState { Held, Flying, Floating, Grounded }
+
     /// <summary>
     /// A isca: voa ao ser arremessada, boia na superfície da água e para onde bater no terreno.
     /// </summary>

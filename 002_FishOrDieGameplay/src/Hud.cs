@@ -2,6 +2,23 @@ using Object = UnityEngine.Object;
 
 namespace FishOrDie.Gameplay
 {
+    /// <summary>What a HUD shows; the UI's HudView implements it.</summary>
+    public interface IHud
+    {
+        void SetPrompt(string text);
+        void SetWeapon(string text);
+        void SetTension(bool visible, float tension01, float stamina01);
+        void SetCastPower(bool visible, float power01);
+        void SetAmmo(string text);
+        void SetInteract(string text);
+        void Damage(float strength01);
+        void CoinBurst(long amount);
+        void ShowDeath(long coinsLost, float respawnSeconds);
+        void HideDeath();
+        void OpenRoulette();
+        void OpenShop(byte vendor);
+    }
+
     /// <summary>HUD readout state. Gameplay code calls <see cref="Prompt"/> and
     /// friends; each call goes to the current <see cref="IHud"/>, if there is one.</summary>
     public static class Hud

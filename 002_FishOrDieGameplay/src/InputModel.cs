@@ -4,6 +4,12 @@ using UnityEngine.InputSystem;
 
 namespace FishOrDie.Gameplay
 {
+    /// <summary>Columns of Controls.Names.</summary>
+    public enum ControlScheme { KeyboardMouse, Gamepad, Touch }
+
+    /// <summary>Rows of Controls.Names.</summary>
+    public enum Control { Interact }
+
     // Control scheme and the names of the controls per scheme.
     public static class Controls
     {

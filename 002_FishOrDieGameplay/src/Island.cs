@@ -56,7 +56,7 @@ namespace FishOrDie.Gameplay
         {
             float lx = world.x - Origin.x, lz = world.z - Origin.z;
             // Params is passed by ref, so a local copy of the struct is not made on each query.
-            return IslandShape.Height(ref Params, lx, lz);
+            return IslandShape.Height(in Params, lx, lz);
         }
 
         /// True if {@code world} is land here, i.e. the ground is above zero.

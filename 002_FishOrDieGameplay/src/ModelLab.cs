@@ -630,7 +630,7 @@ namespace FishOrDie.Gameplay
                         // button here.
                         if (m == FishMotion.Flop) continue;
                         float mps = m == FishMotion.Spent ? FishSwim.SpentMps(len)
-                            : (m == FishMotion.Run ? FishSwim.RunMps(ref prof, len)
+                            : (m == FishMotion.Run ? FishSwim.RunMps(in prof, len)
                                : (m == FishMotion.Swim ? FishSwim.CruiseMps(len) : 0f));
                         float hz = m == FishMotion.Thrash ? FishSwim.ThrashHz(s.TypKg)
                             : (m == FishMotion.Flop ? 0f : FishSwim.TailBeatHz(mps, len));
@@ -657,7 +657,7 @@ namespace FishOrDie.Gameplay
                         GUILayout.Label($"<b>{ph}</b>\n{fp.Style}  power {fp.Power:0.0}x body weight  runs at {fp.RunSpeedMps:0.0} m/s  leaps {fp.LeapChance:P0} of runs", RichLabel);
                         float flen = _fightFish != null ? _fightFish.LengthM : 0.5f;
                         GUILayout.Label($"{flen:0.00} m · tail {FightFishPose.BeatHz(flen, _fight.Running && !_breach.Active, _fight.Spent, in fp, _weightKg):0.0} Hz"
-                            + (_fight.Running ? $" running at {FishSwim.RunMps(ref fp, flen):0.0} m/s" : ""), RichLabel);
+                            + (_fight.Running ? $" running at {FishSwim.RunMps(in fp, flen):0.0} m/s" : ""), RichLabel);
                         GUILayout.Label($"pull {_fight.LoadN:0} N of {rated:0} N rod  → bend {_fight.RodLoad01(rated):P0}\n"
                             + $"danger {_fight.Tension:0.00}  stamina {_fight.Stamina01:P0}  line out {_fight.LineOut:0.0} m  {_fight.ElapsedFightS:0}s", RichLabel);
                         GUILayout.BeginHorizontal();

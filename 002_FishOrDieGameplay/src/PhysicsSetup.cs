@@ -2,6 +2,13 @@ using UnityEngine;
 
 namespace FishOrDie.Gameplay
 {
+    /// <summary>Nomes das layers do projeto.</summary>
+    public static class Layers
+    {
+        public const string Player = "Player", Lure = "Lure", Remote = "Remote", Water = "Water",
+            Fish = "Fish", Interactable = "Interactable";
+    }
+
     /// <summary>Desliga colisões entre layers do projeto (jogador, peixe, isca, remoto e interagíveis).</summary>
     public static class PhysicsSetup
     {

@@ -124,6 +124,9 @@ namespace FishOrDie.Gameplay {
         [Serializable] class TxPayload    { public string transactionId, productId; }
     }
 
+    /// <summary>A product as the store lists it; read from the store's ProductRow.</summary>
+    public struct StoreProduct { public string Id, Title, Price, Period; }
+
     // The Worker, the calls, and where they go.
     public static class StoreWorker {
         public static string DbOf(IGameServer server) =>

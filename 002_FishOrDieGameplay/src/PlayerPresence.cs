@@ -40,7 +40,7 @@ public class PlayerPresence : MonoBehaviour
         // bursting to catch up.
         _next = Time.time + 1f / Hz;
         var s = Snapshot();
-        Server.PublishPresence(ref s);
+        Server.PublishPresence(in s);
     }
 
     // Aboard the boat, its seat, velocity and heading stand in for the transform.

@@ -70,7 +70,7 @@ public class PlayerSkin : MonoBehaviour
         // the wait.
         if (_butt == null && _rodAccent == null) { Invoke(nameof(Apply), 0.5f); return; }
         // When the lookup fails, def stays default and its colours are zero.
-        Skins.TryGet(skin, ref def);
+        Skins.TryGet(skin, out def);
         if (_rodAccent != null)
         {
             _rodAccent.Apply(FodTintPart.Rgb(def.Accent)); // the one authored part is the accent

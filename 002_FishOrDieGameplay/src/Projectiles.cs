@@ -60,7 +60,7 @@ namespace FishOrDie.Gameplay
 
         /// <summary>Fire one round. <paramref name="origin"/> is linecast source, <paramref name="muzzle"/> the spawn point, <paramref name="mask"/>
         /// what it can hit (pass the clashing layers' bits), <paramref name="onHit"/> overrides the default fish/player/dig routing.</summary>
-        public static void Fire(Vector3 origin, Vector3 dir, in AmmoDef ammo, Vector3 muzzle, int mask, System.Action<RaycastHit, Vector3> onHit)
+        public static void Fire(Vector3 origin, Vector3 dir, in AmmoDef ammo, Vector3 muzzle, int mask, System.Action<RaycastHit, Vector3> onHit = null)
         {
             // Root() must run before the pool is touched, so a stale pool from a destroyed root is
             // cleared first.

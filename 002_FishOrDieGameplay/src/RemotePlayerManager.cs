@@ -95,7 +95,7 @@ public class RemotePlayerManager : MonoBehaviour
             string nm = "angler"; ushort skin = 700;
             WorldPlayer rp = default;
             // Falls back to the placeholder name and default skin when the roster has no row yet.
-            if (_server != null && _server.TryGetPlayer(pid, ref rp)) { nm = rp.Name; skin = rp.SkinItemId; }
+            if (_server != null && _server.TryGetPlayer(pid, out rp)) { nm = rp.Name; skin = rp.SkinItemId; }
             view = RemotePlayerView.Create(pid, nm, skin);
             _views[pid] = view;
         }

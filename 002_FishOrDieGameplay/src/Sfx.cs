@@ -53,6 +53,9 @@ namespace FishOrDie.Gameplay
             return Takes[name] = list.ToArray();
         }
 
+        /// <summary>Clip names the boat plays; the engine loops have no synth and need exported takes.</summary>
+        public const string Splash = "splash", EngineIdle = "engine_idle", EngineFull = "engine_full";
+
         static readonly Dictionary<string, Func<float[]>> Generators = new()
         {
             { "splash",       () => Synth.Splash(1) },

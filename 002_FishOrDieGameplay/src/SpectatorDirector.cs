@@ -7,6 +7,8 @@ using FishOrDie.Core.Net;
 using FishOrDie.Net;
 
 namespace FishOrDie.Gameplay {
+    public enum SpectatorState { Connecting, WaitingRoster, Probing, Following, Demo }
+
     /// <summary>
     /// Runs the spectator state machine: Connecting, then WaitingRoster, then Probing, then
     /// Following. Any timeout, an empty roster, or a long outage drops it into a local demo, and

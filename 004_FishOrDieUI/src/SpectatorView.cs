@@ -83,9 +83,9 @@ namespace FishOrDie.UI
             var d = SpectatorDirector.I;
             if (d == null) return;
 
-            // Name and location show while following a target, flying free or in demo; any other
-            // state clears them.
-            bool watching = d.State == SpectatorState.FollowingTarget || d.State == SpectatorState.FreeFly;
+            // Name and location show while following a target or in demo; any other state clears
+            // them.
+            bool watching = d.State == SpectatorState.Following;
             bool demo = d.State == SpectatorState.Demo;
             string who = demo || watching ? d.TargetName : "";
             if (_who.text != who) _who.text = who;
@@ -105,9 +105,9 @@ namespace FishOrDie.UI
             }
             if (_where.text != where) _where.text = where;
 
-            // Status stays hidden only while following a target; every other state, including free
-            // fly and demo, shows it.
-            bool showStatus = d.State != SpectatorState.FollowingTarget;
+            // Status stays hidden only while following a target; every other state, including demo,
+            // shows it.
+            bool showStatus = d.State != SpectatorState.Following;
             if (_statusPanel.gameObject.activeSelf != showStatus)
                 _statusPanel.gameObject.SetActive(showStatus);
 
