@@ -98,7 +98,7 @@ namespace FishOrDie.UI
                 RectTransform slot = UIFactory.Rect(_row, "Slot" + (i + 1));
                 UIFactory.Size(slot, TileSize, TileSize);
 
-                var face = UIFactory.Surface(slot, "Face", Glass, 10, 2, GlassRing, clip: true);
+                var face = UIFactory.Surface(slot, "Face", Glass, 10, 2, GlassRing, raycast: true);
                 UIFactory.Stretch(face.rectTransform);
                 _faces.Add(face);
 

@@ -115,16 +115,16 @@ namespace FishOrDie.UI
             group.rectTransform.pivot = new Vector2(0.5f, 0f);
             _tensionGroup = group.gameObject;
             _tension = UIFactory.ProgressBar(group.transform, "TensionBar", "Line tension",
-                Accent.Water, new Vector2(212f, 31f), time: 14f, thick: true);
+                Accent.Water, new Vector2(212f, 31f), trackHeight: 14f, dark: true);
             UIFactory.Anchor((RectTransform)_tension.transform, new Vector2(0.5f, 1f), new Vector2(0f, -10f), new Vector2(212f, 31f));
             _stamina = UIFactory.ProgressBar(group.transform, "StaminaBar", "Fish stamina",
-                Accent.Rope, new Vector2(212f, 25f), time: 8f, thick: true);
+                Accent.Rope, new Vector2(212f, 25f), trackHeight: 8f, dark: true);
             UIFactory.Anchor((RectTransform)_stamina.transform, new Vector2(0.5f, 1f), new Vector2(0f, -44f), new Vector2(212f, 25f));
             _tensionGroup.SetActive(false);
 
             // ── Cast power bar: hidden until a cast is being charged.
             _cast = UIFactory.ProgressBar(root, "CastPower", null, Accent.Rope, new Vector2(10f, 80f),
-                vertical: true, thick: true);
+                vertical: true, dark: true);
             UIFactory.Anchor((RectTransform)_cast.transform, new Vector2(0.5f, 0.5f), new Vector2(34f, 0f), new Vector2(10f, 80f));
             ((RectTransform)_cast.transform).pivot = new Vector2(0.5f, 0.5f);
             _castGroup = _cast.gameObject;

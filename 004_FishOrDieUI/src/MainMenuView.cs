@@ -86,14 +86,14 @@ namespace FishOrDie.UI
             UIFactory.Hug(column, false);
 
             var brand = UIFactory.Wordmark(column, "Title", 54f);
-            UIFactory.Size(brand, height: 96f);
+            UIFactory.Size(brand, h: 96f);
             UIFactory.Size(UIFactory.Text(column, "Subtitle", "Catch the fish before it catches you.",
-                15f, Theme.Ink2D, TextAlignmentOptions.Left), height: 20f);
+                15f, Theme.Ink2D, TextAlignmentOptions.Left), h: 20f);
 
             var fields = UIFactory.Rect(column, "Fields");
             var fieldsLayout = UIFactory.Row(fields, 10f);
             fieldsLayout.childForceExpandHeight = false;
-            UIFactory.Size(fields, height: 48f);
+            UIFactory.Size(fields, h: 48f);
 
             _xbox = UIFactory.Icon(fields, "XboxProfile", "gamepad-2", 24f, Theme.WaterD).gameObject;
             UIFactory.Size(_xbox.GetComponent<Image>(), 24f, 40f);
@@ -132,7 +132,7 @@ namespace FishOrDie.UI
 
             var actions = UIFactory.Rect(column, "Actions");
             UIFactory.Row(actions, 10f);
-            UIFactory.Size(actions, height: 58f);
+            UIFactory.Size(actions, h: 58f);
 
             // Doors, in order: Join (the world that has your character), then
             // Solo. Update takes Join's place when the game requires it.
@@ -155,7 +155,7 @@ namespace FishOrDie.UI
 
             var extras = UIFactory.Rect(column, "Extras");
             UIFactory.Row(extras, 4f);
-            UIFactory.Size(extras, height: 34f);
+            UIFactory.Size(extras, h: 34f);
             var settings = UIFactory.Button(extras, "SettingsButton", "Settings",
                 () => ui.Open(UIState.Settings), new Vector2(110, 34), Tone.Ghost, "settings");
             UIFactory.Size(settings, 110f, 34f);
@@ -229,10 +229,10 @@ namespace FishOrDie.UI
 
             _identityName = UIFactory.Text(lines, "Name", "",
                 16f, Theme.Ink, TextAlignmentOptions.Left, true);
-            UIFactory.Size(_identityName, height: 20f);
+            UIFactory.Size(_identityName, h: 20f);
             _identityLine = UIFactory.Text(lines, "How", "",
                 12f, Theme.Ink2, TextAlignmentOptions.Left, false);
-            UIFactory.Size(_identityLine, height: 15f);
+            UIFactory.Size(_identityLine, h: 15f);
             foreach (var t in new[] { _identityName, _identityLine })
             {
                 t.textWrappingMode = TextWrappingModes.NoWrap;

@@ -112,21 +112,21 @@ namespace FishOrDie.UI
         private Tag Make()
         {
             var root = UIFactory.Surface(_layer, "Tag", new Color(Theme.Ink.r, Theme.Ink.g, Theme.Ink.b, 0.86f),
-                radius: 10f, stroke: 0f);
+                radius: 10f, border: 0f);
             var rt = root.rectTransform;
             rt.anchorMin = rt.anchorMax = new Vector2(0.5f, 0.5f);
             rt.pivot = new Vector2(0.5f, 0f);   // rides above the head
 
-            UIFactory.Row(rt, spacing: 5f, TextAnchor.MiddleCenter, new RectOffset(7, 9, 3, 3));
-            UIFactory.Hug(rt, h: true, v: true);
+            UIFactory.Row(rt, gap: 5f, TextAnchor.MiddleCenter, new RectOffset(7, 9, 3, 3));
+            UIFactory.Hug(rt, width: true, height: true);
 
             // The player's own color, small and round.
             var dot = UIFactory.Image(rt, "Dot", Theme.Rope);
             dot.sprite = Shapes.Fill(4);
             UIFactory.Size(dot, 8f, 8f);
 
-            var text = UIFactory.Text(rt, "Name", "", 11f, Theme.Paper,
-                TextAlignmentOptions.Left, mono: true);
+            var text = UIFactory.Mono(rt, "Name", "", 11f, Theme.Paper,
+                TextAlignmentOptions.Left);
             text.textWrappingMode = TextWrappingModes.NoWrap;
 
             var group = root.gameObject.AddComponent<CanvasGroup>();

@@ -23,7 +23,7 @@ namespace FishOrDie.UI
 
             // Close = release, same as Escape.
             var close = UIFactory.IconButton(body.parent,
-                "Close", "x", () => ui.Open(UIState.Gameplay), size: 32f, tone: Tone.Ghost);
+                "Close", "x", () => ui.Open(UIState.Gameplay), box: 32f, tone: Tone.Ghost);
             UIFactory.Anchor((RectTransform)close.transform, new Vector2(1, 1), new Vector2(-16, -16), new Vector2(32, 32));
 
             // Every row fixes its OWN height: a layout group that doesn't
@@ -61,13 +61,13 @@ namespace FishOrDie.UI
             actions.padding = new RectOffset(0, 0, 4, 0);
             UIFactory.Size(UIFactory.Button(btns, "Resume", "Back in",
                 () => ui.Open(UIState.Gameplay), new Vector2(200, 44), Tone.Primary, "play"),
-                height: 44);
+                h: 44);
 
             // Share a link to the live game: the player's own, or the island's.
             // Hidden when there is no real domain to point at.
             var share = UIFactory.Button(btns, "Share", "Share my island", Share,
                 new Vector2(200, 44), Tone.Secondary, "share");
-            UIFactory.Size(share, height: 44);
+            UIFactory.Size(share, h: 44);
             // The button is still built and sized, only hidden, so the column's spacing logic
             // stays identical.
             if (!WatchLink.HasRealDomain)
@@ -75,15 +75,15 @@ namespace FishOrDie.UI
 
             UIFactory.Size(UIFactory.Button(btns, "Leave", "Back to the menu",
                 () => GameSession.I?.LeaveWorld(), new Vector2(200, 44), Tone.Secondary, "chevron-left"),
-                height: 44);
+                h: 44);
 
             // The last strip owns a real height, so it can't collapse.
             var last = UIFactory.Rect(btns, "Last");
             UIFactory.Row(last, 8f, TextAnchor.MiddleCenter);
-            UIFactory.Size(last, height: 34);
+            UIFactory.Size(last, h: 34);
             var quit = UIFactory.Button(last, "Quit", "Quit", Application.Quit,
                 new Vector2(96, 34), Tone.Ghost);   // mouse/desktop only: nothing to
-            UIFactory.Size(quit, width: 96, height: 34);  // quit on a phone or console
+            UIFactory.Size(quit, w: 96, h: 34);  // quit on a phone or console
             // Both guards are needed: isMobilePlatform is false on Xbox.
             if (Application.isMobilePlatform || Controls.IsXbox)
                 quit.gameObject.SetActive(false);
@@ -105,7 +105,7 @@ namespace FishOrDie.UI
             // The name, when given, keeps object names short and stable even if the label text
             // changes.
             var row = UIFactory.Rect(parent, (name ?? label) + " row");
-            UIFactory.Size(row, height: 46);
+            UIFactory.Size(row, h: 46);
 
             var lt = UIFactory.FieldLabel(row, label, label);
             lt.rectTransform.anchorMin = new Vector2(0, 1); lt.rectTransform.anchorMax = new Vector2(1, 1);

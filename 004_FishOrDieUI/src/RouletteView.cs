@@ -57,7 +57,7 @@ namespace FishOrDie.UI
             panel.gameObject.SetActive(false);
             body.gameObject.SetActive(false);
 
-            UIFactory.Anchor(UIFactory.IconButton(p, "Close", "x", () => _ui.Close(), 32).transform,
+            UIFactory.Anchor((RectTransform)UIFactory.IconButton(p, "Close", "x", () => _ui.Close(), 32).transform,
                 new Vector2(1, 1), new Vector2(-16, -16), new Vector2(32, 32));
 
             _wallet = UIFactory.Mono(p, "Wallet", "", 12, Theme.Ink2, TextAlignmentOptions.Right);

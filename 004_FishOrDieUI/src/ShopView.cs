@@ -43,17 +43,17 @@ namespace FishOrDie.UI
             root.offsetMin = new Vector2(24, 20);
 
             UIFactory.Anchor(UIFactory.IconButton(dom, "Close", "x", () => _ui.Close(),
-                size: 32, tone: Tone.Ghost).transform as RectTransform, new Vector2(1, 1), new Vector2(-16, -16), new Vector2(32, 32));
+                box: 32, tone: Tone.Ghost).transform as RectTransform, new Vector2(1, 1), new Vector2(-16, -16), new Vector2(32, 32));
 
-            _wallet = UIFactory.HudStat(dom, "Wallet", "You have", "0", "coins", Accent.Rope, valueSize: 16, grow: false);
+            _wallet = UIFactory.HudStat(dom, "Wallet", "You have", "0", "coins", Accent.Rope, valueSize: 16, dark: false);
             UIFactory.Anchor(_wallet.transform as RectTransform, new Vector2(1, 1), new Vector2(-60, -22), new Vector2(10, 32));
 
-            _doubloons = UIFactory.HudStat(dom, "Doubloons", "Doubloons", "0", "coins", Accent.Rope, valueSize: 16, grow: false);
+            _doubloons = UIFactory.HudStat(dom, "Doubloons", "Doubloons", "0", "coins", Accent.Rope, valueSize: 16, dark: false);
             UIFactory.Anchor(_doubloons.transform as RectTransform, new Vector2(1, 1), new Vector2(-180, -22), new Vector2(10, 32));
 
             var rows = UIFactory.Rect(root, "Rows");
             UIFactory.Stretch(rows, 0);
-            UIFactory.Column(rows, spacing: 6).childForceExpandWidth = true;
+            UIFactory.Column(rows, gap: 6).childForceExpandWidth = true;
             _rows = rows;
 
             _toast = UIFactory.Toast(panel.transform, "Message", new Vector2(0, -14));
@@ -186,7 +186,7 @@ namespace FishOrDie.UI
                 var row = UIFactory.Card(_rows, "Row_" + item.Id, UIFactory.CardTone.Sunk, 12);
                 UIFactory.Size(row, -1, 38);
 
-                var nm = UIFactory.Text(row, "Name", item.Name, 15, Theme.Ink, TextAlignmentOptions.MidlineLeft, bold: true);
+                var nm = UIFactory.Text(row, "Name", item.Name, 15, Theme.Ink, TextAlignmentOptions.MidlineLeft, strong: true);
                 UIFactory.Anchor(nm.rectTransform, new Vector2(0, .5f), new Vector2(14, 0), new Vector2(150, 30));
                 nm.rectTransform.pivot = new Vector2(0, .5f);
 

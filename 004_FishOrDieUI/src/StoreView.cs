@@ -189,7 +189,7 @@ namespace FishOrDie.UI
             col.childForceExpandWidth = true;
 
             var head = UIFactory.Rect(card, "Head");
-            UIFactory.Size(head, height: 18f);
+            UIFactory.Size(head, h: 18f);
             var title = UIFactory.Caps(head, "Name", name, 13f, Theme.Ink2, TextAlignmentOptions.Left);
             UIFactory.Stretch(title.rectTransform, 0f);
 
@@ -200,19 +200,19 @@ namespace FishOrDie.UI
 
             // The card shows what is kept, not what is lost: a loss of 25 reads "Keep 75%".
             var kept = UIFactory.Display(card, "Keep", $"Keep {100 - lossPercent}%", 30f, Theme.Ink, TextAlignmentOptions.Left);
-            UIFactory.Size(kept, height: 32f);
+            UIFactory.Size(kept, h: 32f);
             var keptSub = UIFactory.Text(card, "Of", "of your pocket when you die", 13f, Theme.Ink2, TextAlignmentOptions.Left, false);
-            UIFactory.Size(keptSub, height: 16f);
+            UIFactory.Size(keptSub, h: 16f);
 
             var bonus = UIFactory.Text(card, "Bonus", extra, 13f, Theme.Ink, TextAlignmentOptions.Left, true);
-            UIFactory.Size(bonus, height: 18f);
+            UIFactory.Size(bonus, h: 18f);
 
             var price = UIFactory.Mono(card, "Price", "–", 15f, Theme.Rope, TextAlignmentOptions.Left);
-            UIFactory.Size(price, height: 22f);
+            UIFactory.Size(price, h: 22f);
 
             // The id is captured per card, so each Subscribe button acts on its own product.
             var buy = UIFactory.Button(card, "Buy", "Subscribe", () => OnTier(id), new Vector2(10f, 34f), tone);
-            UIFactory.Size(buy, height: 34f);
+            UIFactory.Size(buy, h: 34f);
 
             return new Tier { Id = id, Price = price, Buy = buy, Active = badge };
         }
@@ -229,7 +229,7 @@ namespace FishOrDie.UI
             // the heading holds a fixed height whether or not the badge is there.
             var head = UIFactory.Rect(card, "Head");
             // Fixed height whether or not the badge exists, so amounts line up across cards.
-            UIFactory.Size(head, height: 22f);
+            UIFactory.Size(head, h: 22f);
             if (best)
             {
                 var badge = UIFactory.Badge(head, "Best", "Best value", Accent.Rope);
@@ -238,15 +238,15 @@ namespace FishOrDie.UI
             }
 
             var amount = UIFactory.Mono(card, "Amount", Store.DoubloonsIn(id).ToString("N0"), 30f, Theme.Ink, TextAlignmentOptions.Left);
-            UIFactory.Size(amount, height: 40f);
+            UIFactory.Size(amount, h: 40f);
             var label = UIFactory.Caps(card, "Label", "Doubloons", 13f, Theme.Ink2, TextAlignmentOptions.Left);
-            UIFactory.Size(label, height: 16f);
+            UIFactory.Size(label, h: 16f);
 
             var price = UIFactory.Mono(card, "Price", "–", 15f, Theme.Rope, TextAlignmentOptions.Left);
-            UIFactory.Size(price, height: 22f);
+            UIFactory.Size(price, h: 22f);
 
             var buy = UIFactory.Button(card, "Buy", "Buy", () => PlatformStore.Buy(id), new Vector2(10f, 34f), Tone.Secondary);
-            UIFactory.Size(buy, height: 34f);
+            UIFactory.Size(buy, h: 34f);
 
             return new Pack { Id = id, Price = price, Buy = buy };
         }

@@ -39,6 +39,8 @@ namespace FishOrDie.UI
         public static readonly Color Scrim = Hex(0x16262A, 0.55f);
         public static readonly Color HudPlate = Hex(0x0D1E20, 0.82f);
         public static readonly Color FloatShadow = Hex(0x16262A, 0.18f);
+        /// <summary>Name-tag hat dot for a skin without a hat colour (0xRRGGBB, rope).</summary>
+        public const uint HatDefault = 0xDDA02A;
 
         public const float RadiusXs = 4f;
         public const float RadiusS = 8f;

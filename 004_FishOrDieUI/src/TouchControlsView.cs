@@ -251,7 +251,7 @@ namespace FishOrDie.UI
             drop.rectTransform.offsetMax = new Vector2(0, -4);
 
             var face = UIFactory.Surface(root,
-                "Face", Glass, size * 0.5f, 3, GlassRing, childrenOnTop: true);
+                "Face", Glass, size * 0.5f, 3, GlassRing, raycast: true);
             UIFactory.Stretch(face.rectTransform);
 
             var content = UIFactory.Rect(face.transform, "Content");
@@ -292,7 +292,7 @@ namespace FishOrDie.UI
             drop.rectTransform.offsetMin = new Vector2(0, -4);
             drop.rectTransform.offsetMax = new Vector2(0, -4);
 
-            var face = UIFactory.Surface(root, "Face", fill, size * 0.5f, 3, GlassRing, childrenOnTop: true);
+            var face = UIFactory.Surface(root, "Face", fill, size * 0.5f, 3, GlassRing, raycast: true);
             UIFactory.Stretch(face.rectTransform);
 
             var content = UIFactory.Rect(face.transform, "Content");

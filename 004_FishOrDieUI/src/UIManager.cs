@@ -64,6 +64,7 @@ namespace FishOrDie.UI
                 hud.Build(this);
                 gameObject.AddComponent<NameTagsView>().Build(this);
                 gameObject.AddComponent<PauseView>().Build(this);
+                gameObject.AddComponent<ConsoleView>().Build(this);
                 var death = gameObject.AddComponent<DeathView>();
                 death.Build(this);
                 hud.BindDeath(death);
@@ -291,6 +292,9 @@ namespace FishOrDie.UI
                 else if (State == UIState.Pause) Open(UIState.Gameplay);
                 else if (State != UIState.Death) Back(); // Escape/Start closes the open menu
             }
+            // Backquote opens the dev console; ConsoleView strips the ` it leaves in the field.
+            else if (IsGameplay && Keyboard.current != null && Keyboard.current.backquoteKey.wasPressedThisFrame)
+                Open(UIState.Console);
         }
     }
 }

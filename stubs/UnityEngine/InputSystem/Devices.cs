@@ -96,6 +96,7 @@ namespace UnityEngine.InputSystem
         public ButtonControl wKey => Button("w");
         public ButtonControl leftShiftKey => Button("leftShift");
         public ButtonControl escapeKey => Button("escape");
+        public ButtonControl backquoteKey => Button("backquote");
         public ButtonControl leftArrowKey => Button("leftArrow");
         public ButtonControl rightArrowKey => Button("rightArrow");
         public ButtonControl f7Key => Button("f7");
