@@ -4,7 +4,11 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public sealed class TerrainLayer : Object { }
+    public sealed class TerrainLayer : Object
+    {
+        public Texture2D diffuseTexture { get; set; }
+        public Vector4 diffuseRemapMax { get; set; }
+    }
 
     public sealed class TerrainData : Object
     {
