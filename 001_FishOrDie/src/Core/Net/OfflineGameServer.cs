@@ -497,7 +497,7 @@ namespace FishOrDie.Core.Net
         public long Doubloons => 0;
         public long BasicUntilMs => 0;
         public long PremiumUntilMs => 0;
-        public byte Protection => (byte)ServerPerks.None;
+        public byte Protection => ServerPerks.None;
         public void BuyWithDoubloons(ushort itemId) => EconomyFailed(OnlineOnly);
         public void BeginLogin(string nonce, Action<string> done) => Raise(() => done?.Invoke(OnlineOnly));
         public event Action PerksChanged;
