@@ -1,107 +1,98 @@
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using FishOrDie.Core.Net;
 
 namespace FishOrDie.Net
 {
     /// <summary>
-    /// A viewer on the shared online server: no player of its own, it follows one target.
+    /// A viewer on the shared server: a fresh identity with no player of its own that sees every
+    /// row and follows one target. Island and AtSea are the target's. After a drop it reconnects
+    /// by itself, Reconnecting until the rows are back.
     /// </summary>
-    public class SpectatorGameServer : IGameServer
+    public sealed class SpectatorGameServer : RemoteGameServer
     {
-        public ServerConfig Config { get; }
+        const int RetryMs = 2_000;
+        uint? _wantedSeed;
+        bool _seen;
+        long _retryAt;
 
-        public SpectatorGameServer(ServerConfig config)
+        public SpectatorGameServer(ServerConfig config) : base(config)
         {
-            Config = config;
         }
 
-        public bool HasRoster => false;
-        public int OnlineCount => 0;
-        public ulong WantedIslandId { get; private set; }
+        public bool HasRoster => Applied;
+        public int OnlineCount => Players.Count(p => p.Connected);
+        /// <summary>The island of the link's seed, 0 when the link has none or it isn't known.</summary>
+        public ulong WantedIslandId =>
+            _wantedSeed.HasValue && Conn != null ? Conn.Db.Island.Seed.Find(_wantedSeed.Value)?.Id ?? 0 : 0;
         public ulong TargetId { get; private set; }
-        public bool SetTarget(ulong playerId) { return false; }
+        protected override ulong Subject => TargetId;
+
         public event Action<ulong> TargetPresence;
         public event Action<ulong> TargetPresenceLost;
         public event Action<ulong> TargetGone;
 
-        public ConnState State { get; private set; }
-        public ulong LocalPlayerId { get; private set; }
-        public string DisplayName { get; private set; } = "";
-        public void Connect(string displayName) { DisplayName = displayName ?? ""; }
-        public void Disconnect() { }
-        public void Dispose() { }
-        public void Pump() { }
-        public event Action<ConnState, string> ConnectionChanged;
-        public event Action LocalPlayerResolved;
-        public bool InWorld => Island.HasValue;
-        public bool AtSea { get; private set; }
-        public IslandInfo? Island { get; private set; }
-        public IReadOnlyList<IslandInfo> NearbyIslands => Array.Empty<IslandInfo>();
-        public IReadOnlyList<WorldPlayer> Players => Array.Empty<WorldPlayer>();
-        public bool TryGetPlayer(ulong playerId, out WorldPlayer p) { p = default; return false; }
-        public void JoinWorld() { }
-        public void JoinWorld(uint seed) { }
-        public void GoToIsland(uint seed) { }
-        public void SetSail() { }
-        public void Dock(ulong islandId) { }
-        public void LeaveWorld() { }
-        public event Action<IslandInfo> WorldJoined;
-        public event Action<IslandInfo> IslandChanged;
-        public event Action<bool> AtSeaChanged;
-        public event Action NearbyIslandsChanged;
-        public event Action<string> WorldError;
-        public event Action WorldLeft;
-        public event Action<WorldPlayer> PlayerSeen;
-        public event Action<WorldPlayer> PlayerUpdated;
-        public event Action<WorldPlayer> PlayerGone;
-        public void PublishPresence(in PresenceSnapshot p) { }
-        public void PublishFish(in FishSnapshot f) { }
-        public event Action<ulong, PresenceSnapshot> RemotePresence;
-        public event Action<ulong> RemotePresenceRemoved;
-        public event Action<FishSnapshot> RemoteFish;
-        public IEnumerable<FishInfo> Fish => Array.Empty<FishInfo>();
-        public void HookFish(ushort spotId, uint castSeq) { }
-        public void HookFishHere(uint castSeq) { }
-        public void LandFish(ulong fishId, int elapsedMs) { }
-        public void LoseFish(ulong fishId, LoseReason reason) { }
-        public event Action<HookedFish> FishHooked;
-        public event Action<uint, string> HookRejected;
-        public void HitFish(ulong fishId, ushort weaponItemId, int hits) { }
-        public void GrabFish(ulong fishId) { }
-        public void TakeDamage(ulong fishId, int amount) { }
-        public void Respawn() { }
-        public event Action<FishInfo> FishSpawned;
-        public event Action<ulong, int, ulong> FishHpChanged;
-        public event Action<ulong, ulong, long> FishDied;
-        public event Action<ulong, ulong, long> FishGrabbed;
-        public event Action<ulong> FishDespawned;
-        public event Action<ulong, int> HpChanged;
-        public event Action<ulong, long> PlayerDied;
-        public event Action<ulong> PlayerRespawned;
-        public long Coins { get; private set; }
-        public int Hp { get; private set; }
-        public IReadOnlyList<GearItem> Gear => Array.Empty<GearItem>();
-        public void Buy(ushort itemId) { }
-        public void Equip(ushort itemId) { }
-        public void SpinRoulette(byte betKind, byte betValue, long coins) { }
-        public event Action<long, long, WalletReason> WalletChanged;
-        public event Action<IReadOnlyList<GearItem>> GearChanged;
-        public event Action<RouletteOutcome> RouletteResolved;
-        public event Action<string> EconomyError;
-        public event Action<string, string> ReducerFailed;
-        public ulong AccountId { get; private set; }
-        public string LinkCode { get; private set; } = "";
-        public void CreateLinkCode() { }
-        public void RedeemLinkCode(string code) { }
-        public event Action<string> LinkCodeChanged;
-        public event Action<string> LinkResult;
-        public long Doubloons { get; private set; }
-        public long BasicUntilMs { get; private set; }
-        public long PremiumUntilMs { get; private set; }
-        public byte Protection { get; private set; }
-        public void BuyWithDoubloons(ushort itemId) { }
-        public void BeginLogin(string nonce, Action<string> done) { }
-        public event Action PerksChanged;
+        public override void Connect(string displayName)
+        {
+            DisplayName = displayName ?? "";
+            Open(null);
+        }
+
+        public override void JoinWorld()
+        {
+            _wantedSeed = null;
+            WatchWorld();
+        }
+
+        public override void JoinWorld(uint seed)
+        {
+            _wantedSeed = seed;
+            WatchWorld();
+        }
+
+        /// <summary>Only a connected player on the roster can be watched.</summary>
+        public bool SetTarget(ulong playerId)
+        {
+            if (!TryGetPlayer(playerId, out var p) || !SpectatorPolicy.IsLive(in p)) return false;
+            TargetId = playerId;
+            _seen = false;
+            Track();
+            return true;
+        }
+
+        protected override void Synced()
+        {
+            SetState(ConnState.Subscribed, "");
+            if (TargetId != 0) MemberChanged(TargetId);
+        }
+
+        protected override void MemberChanged(ulong playerId)
+        {
+            if (playerId == TargetId && !(TryGetPlayer(playerId, out var p) && p.Connected)) TargetGone?.Invoke(playerId);
+        }
+
+        protected override void PresenceGone(ulong playerId)
+        {
+            if (playerId != TargetId || !_seen) return;
+            _seen = false;
+            TargetPresenceLost?.Invoke(playerId);
+        }
+
+        protected override void Dropped(string reason)
+        {
+            SetState(ConnState.Reconnecting, reason);
+            Drop(true);
+            _seen = false;
+            _retryAt = Environment.TickCount64 + RetryMs;
+        }
+
+        /// <summary>Retries a dropped connection; tells of the target's presence once it is seen.</summary>
+        protected override void Tick()
+        {
+            if (State == ConnState.Reconnecting && Conn == null && Environment.TickCount64 >= _retryAt) Open(null);
+            if (TargetId == 0 || _seen || Conn == null || Conn.Db.Presence.PlayerId.Find(TargetId) == null) return;
+            _seen = true;
+            TargetPresence?.Invoke(TargetId);
+        }
     }
 }
