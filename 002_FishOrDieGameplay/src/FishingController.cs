@@ -382,6 +382,8 @@ namespace FishOrDie.Gameplay
             var fwd = from - transform.position;
             fwd.y = 0f;
             var to = transform.position + fwd.normalized * 1.5f + Vector3.up * 0.3f;
+            // Lifted out of the water to the angler's footing first, so a pier or a hull isn't in the way.
+            from.y = Mathf.Max(from.y, to.y);
             if (_corpse != null) _corpse.EndTow(to);
             else FishSpawner.Ensure().SpawnLanded(InfoOf(_hooked), from, to, Boat);
             Server?.LandFish(_hooked.FishId, Mathf.RoundToInt(Fight.ElapsedFightS * 1000f));
