@@ -9,9 +9,9 @@ namespace FishOrDie.Gameplay
     public enum IslandLod { Full, Far }
 
     /// <summary>
-    /// Brings the server's islands into the scene: its own island and the nearby ones, Full near
-    /// the viewer and Far beyond, and unloads those the server no longer lists. Also sets up the
-    /// sea and the layer collisions of the world it builds.
+    /// Brings the server's islands into the scene: its own island and those within reach of the
+    /// viewer, Full near it and Far beyond, and unloads those left behind or no longer listed.
+    /// Also sets up the sea and the layer collisions of the world it builds.
     /// </summary>
     public class WorldStreamer : MonoBehaviour
     {
@@ -19,6 +19,10 @@ namespace FishOrDie.Gameplay
         public const float FullRangeM = 600f;
         /// <summary>A Full island drops back to Far only past this, so a boat on the edge doesn't rebuild it.</summary>
         public const float FarAgainM = 800f;
+        /// <summary>Other islands load (Far) within this, past the camera's 1.6 km so they stand before they show.</summary>
+        public const float LoadRangeM = 2400f;
+        /// <summary>A loaded island is left behind past this.</summary>
+        public const float DropRangeM = 2800f;
 
         /// <summary>Where distances are measured from; the main camera when unset.</summary>
         public Transform Viewer;
@@ -96,7 +100,7 @@ namespace FishOrDie.Gameplay
             for (int i = 0; nearby != null && i < nearby.Count; i++)
                 Want(nearby[i], homeKey, eye);
 
-            // Islands the server no longer lists are left behind.
+            // Islands out of reach, or no longer listed, are left behind.
             _drop.Clear();
             foreach (var kv in _islands)
                 if (!_wanted.Contains(kv.Key)) _drop.Add(kv.Key);
@@ -120,13 +124,14 @@ namespace FishOrDie.Gameplay
         void Want(in IslandInfo info, ulong? homeKey, Vector3 eye)
         {
             ulong key = WorldGrid.PackCell(info.CellX, info.CellZ);
-            if (!_wanted.Add(key)) return;
+            bool home = key == homeKey;
             _islands.TryGetValue(key, out var isl);
-            if (isl != null && isl.Seed != info.Seed) { World.SafeDestroy(isl.gameObject); isl = null; }
-
             float dx = info.OriginX - eye.x, dz = info.OriginZ - eye.z;
             float d = Mathf.Sqrt(dx * dx + dz * dz);
-            bool home = key == homeKey;
+            if (!home && d > (isl != null ? DropRangeM : LoadRangeM)) return;
+            if (!_wanted.Add(key)) return;
+            if (isl != null && isl.Seed != info.Seed) { World.SafeDestroy(isl.gameObject); isl = null; }
+
             bool full = home || d <= FullRangeM || (isl != null && isl.Lod == IslandLod.Full && d <= FarAgainM);
             var lod = full ? IslandLod.Full : IslandLod.Far;
             if (isl == null || isl.Lod != lod)

@@ -58,7 +58,7 @@ namespace FishOrDie.Tests.Gameplay
         }
 
         [Fact]
-        public void Sailing_toward_a_neighbour_builds_it_full_and_leaving_unloads_all()
+        public void A_neighbour_goes_far_then_full_as_the_viewer_nears_it_and_is_left_behind()
         {
             // Travel on to a second island: the first stays nearby, 2 km behind the viewer.
             _server.Clock = 100;
@@ -75,6 +75,11 @@ namespace FishOrDie.Tests.Gameplay
             viewer.position = new Vector3(WorldStreamer.FullRangeM - 100f, 0f, 0f);
             FramesUntil(() => World.Get(0, 0).Lod == IslandLod.Full && World.Get(0, 0).Ready && World.All.Count == 2);
             Assert.NotEmpty(World.Get(0, 0).Spawns);
+
+            viewer.position = new Vector3(WorldStreamer.DropRangeM + 100f, 0f, 0f);
+            EngineHost.Frame(1f / 60f);
+            Assert.Null(World.Get(0, 0));
+            Assert.Single(World.All);
 
             _server.LeaveWorld();
             _server.Pump();
