@@ -164,6 +164,9 @@ namespace FishOrDie.Gameplay
                 if (SceneManager.GetActiveScene().name == MenuScene)
                     SceneManager.LoadScene(SpectatorScene);
             }
+            // An angler connects now, so the menu shows the server's state and its update gate
+            // before a join; the spectator connects its own way.
+            else if (!Spectator) EnsureConnected();
         }
 
         void Update()
@@ -177,6 +180,7 @@ namespace FishOrDie.Gameplay
                 _profileName = null;
                 if (pending.Length > 0)
                 {
+                    _realName = pending;
                     SetDisplayName(pending);
                     NameFromXbox = true;
                     string key = _profileKey;
