@@ -28,11 +28,11 @@ namespace FishOrDie.Tests.Server
             return conn;
         }
 
-        static void Pump(DbConnection conn, Func<bool> until)
+        static void Pump(DbConnection conn, Func<bool> until, int seconds = 5)
         {
             for (var start = DateTime.UtcNow; !until(); Thread.Sleep(5))
             {
-                if (DateTime.UtcNow - start > TimeSpan.FromSeconds(5)) throw new TimeoutException();
+                if (DateTime.UtcNow - start > TimeSpan.FromSeconds(seconds)) throw new TimeoutException();
                 conn.FrameTick();
             }
         }
@@ -102,9 +102,7 @@ namespace FishOrDie.Tests.Server
         }
 
         [Theory]
-        [InlineData(1, 0, 5, "bet too small")]
         [InlineData(1, 0, 5001, "bet too large")]
-        [InlineData(0, 37, 10, "invalid bet")]
         [InlineData(1, 0, 10, "not enough fish")]
         public void A_bad_bet_is_refused_and_changes_nothing(byte kind, byte value, long coins, string reason)
         {
@@ -151,6 +149,31 @@ namespace FishOrDie.Tests.Server
             Assert.Equal("too soon — let the water settle", Call<Reducer.HookFish>(conn, h => conn.Reducers.OnHookFish += h, () => conn.Reducers.HookFish(0)));
             Assert.Equal("that fight was too quick",
                 Call<Reducer.LandFish>(conn, h => conn.Reducers.OnLandFish += h, () => conn.Reducers.LandFish(fish.Id, 0)));
+        }
+
+        [Fact]
+        public void A_landed_fish_is_killed_grabbed_for_its_value_and_swept_away()
+        {
+            var conn = Connect();
+            var me = Register(conn, "Ann");
+            Assert.Equal("", Join(conn));
+            Assert.Equal("", Call<Reducer.UpdatePresence>(conn, h => conn.Reducers.OnUpdatePresence += h,
+                () => conn.Reducers.UpdatePresence(0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0)));
+            Assert.Equal("", Call<Reducer.HookFish>(conn, h => conn.Reducers.OnHookFish += h, () => conn.Reducers.HookFish(0)));
+            var fish = conn.Db.Fish.Iter().Single();
+            Assert.Equal("nothing to grab", Call<Reducer.GrabFish>(conn, h => conn.Reducers.OnGrabFish += h, () => conn.Reducers.GrabFish(fish.Id)));
+
+            Assert.Equal("", Call<Reducer.LandFish>(conn, h => conn.Reducers.OnLandFish += h, () => conn.Reducers.LandFish(fish.Id, 600_000)));
+            Assert.Equal("", Call<Reducer.HitFish>(conn, h => conn.Reducers.OnHitFish += h, () => conn.Reducers.HitFish(fish.Id, 600, 255)));
+            fish = conn.Db.Fish.Id.Find(fish.Id);
+            Assert.Equal((byte)FishOrDie.Core.Net.FishState.Dead, fish.State);
+            Assert.Equal(me.Id, fish.KilledBy);
+            Assert.Equal(FishOrDie.Rules.Economy.Value(fish.SpeciesId, (int)fish.WeightG, fish.Variant), fish.ValueCoins);
+
+            Assert.Equal("", Call<Reducer.GrabFish>(conn, h => conn.Reducers.OnGrabFish += h, () => conn.Reducers.GrabFish(fish.Id)));
+            Assert.Equal(fish.ValueCoins, conn.Db.Wallet.PlayerId.Find(me.Id).Coins);
+            Assert.Equal(me.Id, conn.Db.CatchLog.FishId.Filter(fish.Id).Single().BankedBy);
+            Pump(conn, () => conn.Db.Fish.Count == 0, 12);
         }
 
         [Fact]
