@@ -59,6 +59,7 @@ namespace FishOrDie.Server
             tables = new ITable[] { accountLinks, catchLog, clientGate, config, fish, gear, islands, members, linkAttempts, perks,
                 players, states, presence, spins, takeovers, wallets, entitlements, externalLogins, seaFish, storeEvents,
                 storeService, sweepTimer, throttles, motions, activity, loginNonces, linkCodes };
+            // The first 16 are the client tables.
             foreach (var t in tables.Take(16)) subscribable[t.Name] = t.RowType;
             RegisterReducers();
             Transact(null, 0, () =>
@@ -125,7 +126,7 @@ namespace FishOrDie.Server
                 var queries = new List<Query>();
                 foreach (var sql in m.Queries)
                 {
-                    var q = Query.Parse(sql, subscribable, c.Identity, out var error);
+                    var q = Query.Parse(sql, subscribable, out var error);
                     if (q == null) { c.Send(new ServerMessage.SubscriptionError(m.QueryId, error)); return; }
                     queries.Add(q);
                 }

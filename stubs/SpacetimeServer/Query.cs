@@ -1,5 +1,5 @@
 // Stand-in for the game database server's subscription SQL: "SELECT * FROM t", optionally with
-// "WHERE col = value [AND col = value …]"; a value is a number, 'text', true/false, 0x-hex or :sender.
+// "WHERE col = value"; a value is a number, 'text' or true/false.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -7,23 +7,22 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
-using SpacetimeDB;
 
 namespace FishOrDie.Server
 {
     sealed class Query
     {
-        static readonly Regex Select = new(@"^\s*SELECT\s+\*\s+FROM\s+(\w+)(?:\s+WHERE\s+(.+?))?\s*;?\s*$",
+        static readonly Regex Select = new(@"^\s*SELECT\s+\*\s+FROM\s+(\w+)(?:\s+WHERE\s+(\w+)\s*=\s*(.+?))?\s*;?\s*$",
             RegexOptions.IgnoreCase | RegexOptions.Singleline);
-        static readonly Regex Equal = new(@"^\s*(?:\w+\.)?(\w+)\s*=\s*(.+?)\s*$", RegexOptions.Singleline);
 
         public readonly string Table;
-        readonly List<(FieldInfo Field, string Value)> where = new();
+        FieldInfo field;
+        string value;
 
         Query(string table) => Table = table;
 
         /// <summary>Parses one query over the given tables; the error says why not.</summary>
-        public static Query Parse(string sql, IReadOnlyDictionary<string, Type> tables, Identity sender, out string error)
+        public static Query Parse(string sql, IReadOnlyDictionary<string, Type> tables, out string error)
         {
             error = null;
             var m = Select.Match(sql ?? "");
@@ -31,23 +30,16 @@ namespace FishOrDie.Server
             if (!tables.TryGetValue(m.Groups[1].Value, out var rowType)) { error = "no such table: " + m.Groups[1].Value; return null; }
             var q = new Query(m.Groups[1].Value);
             if (!m.Groups[2].Success) return q;
-            foreach (var term in Regex.Split(m.Groups[2].Value, @"\s+AND\s+", RegexOptions.IgnoreCase))
-            {
-                var t = Equal.Match(term);
-                var field = t.Success ? rowType.GetFields().FirstOrDefault(f => f.GetCustomAttribute<DataMemberAttribute>()?.Name == t.Groups[1].Value) : null;
-                if (field == null) { error = "unsupported condition: " + term; return null; }
-                var value = t.Groups[2].Value;
-                if (value == ":sender") value = sender.ToString();
-                else if (value.Length >= 2 && value[0] == '\'' && value[^1] == '\'') value = value[1..^1].Replace("''", "'");
-                else if (value.StartsWith("0x", StringComparison.OrdinalIgnoreCase)) value = value[2..];
-                q.where.Add((field, value));
-            }
+            q.field = rowType.GetFields().FirstOrDefault(f => f.GetCustomAttribute<DataMemberAttribute>()?.Name == m.Groups[2].Value);
+            if (q.field == null) { error = "no such column: " + m.Groups[2].Value; return null; }
+            q.value = m.Groups[3].Value;
+            if (q.value.Length >= 2 && q.value[0] == '\'' && q.value[^1] == '\'') q.value = q.value[1..^1].Replace("''", "'");
             return q;
         }
 
         public bool Matches(object row) =>
-            row != null && where.All(w => string.Equals(Text(w.Field.GetValue(row)), w.Value,
-            w.Field.FieldType == typeof(string) ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase));
+            row != null && (field == null || string.Equals(Text(field.GetValue(row)), value,
+                field.FieldType == typeof(string) ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase));
 
         static string Text(object value) => value switch
         {
