@@ -37,7 +37,7 @@ namespace FishOrDie.Net
         GearItem[] _gear = Array.Empty<GearItem>();
         readonly Queue<uint> _casts = new Queue<uint>();
         readonly Dictionary<string, Action<string>> _logins = new Dictionary<string, Action<string>>();
-        readonly List<(ulong, EventContext)> _deaths = new List<(ulong, EventContext)>();
+        readonly List<(ulong, ulong, EventContext)> _deaths = new List<(ulong, ulong, EventContext)>();
         readonly Dictionary<(ulong, EventContext), long> _drops = new Dictionary<(ulong, EventContext), long>();
 
         protected RemoteGameServer(ServerConfig config)
@@ -68,8 +68,8 @@ namespace FishOrDie.Net
         public void Pump()
         {
             Conn?.FrameTick();
-            foreach (var (id, ctx) in _deaths)
-                PlayerDied?.Invoke(id, _drops.TryGetValue((id, ctx), out long lost) ? lost : 0);
+            foreach (var (id, haul, ctx) in _deaths)
+                PlayerDied?.Invoke(id, _drops.TryGetValue((haul, ctx), out long lost) ? lost : 0);
             _deaths.Clear();
             _drops.Clear();
             Tick();
@@ -146,7 +146,7 @@ namespace FishOrDie.Net
             {
                 if (old == null || s == null) return;
                 if (s.Hp != old.Hp) HpChanged?.Invoke(s.PlayerId, s.Hp);
-                if (old.Alive && !s.Alive) _deaths.Add((s.PlayerId, ctx));
+                if (old.Alive && !s.Alive) _deaths.Add((s.PlayerId, HaulOf(s.PlayerId), ctx));
                 else if (!old.Alive && s.Alive) PlayerRespawned?.Invoke(s.PlayerId);
             });
             Watch(conn, db.Wallet, (ctx, old, w) =>
@@ -154,11 +154,11 @@ namespace FishOrDie.Net
                 if (w == null) return;
                 long delta = w.Coins - (old?.Coins ?? 0);
                 if (delta < 0) _drops[(w.PlayerId, ctx)] = -delta;
-                if (w.PlayerId == LocalPlayerId && delta != 0) WalletChanged?.Invoke(w.Coins, delta, ReasonOf(ctx));
+                if (w.PlayerId == Haul && delta != 0) WalletChanged?.Invoke(w.Coins, delta, ReasonOf(ctx));
             });
             Watch(conn, db.Gear, (ctx, old, g) =>
             {
-                if ((g ?? old).PlayerId != LocalPlayerId) return;
+                if (g?.PlayerId != Haul && old?.PlayerId != Haul) return;
                 ReadGear();
                 GearChanged?.Invoke(_gear);
             });
@@ -172,8 +172,14 @@ namespace FishOrDie.Net
                     BetValue = s.BetValue, BetCoins = s.BetCoins, Payout = s.Payout,
                 });
             });
-            Watch(conn, db.Perks, (ctx, old, p) => { if ((p ?? old).AccountId == PerksKey) PerksChanged?.Invoke(); });
-            Watch(conn, db.AccountLink, (ctx, old, a) => { if ((a ?? old).PlayerId == LocalPlayerId) PerksChanged?.Invoke(); });
+            Watch(conn, db.Perks, (ctx, old, p) => { if ((p ?? old).AccountId == Haul) PerksChanged?.Invoke(); });
+            Watch(conn, db.AccountLink, (ctx, old, a) =>
+            {
+                if ((a ?? old).PlayerId != LocalPlayerId) return;
+                ReadGear();
+                GearChanged?.Invoke(_gear);
+                PerksChanged?.Invoke();
+            });
             Watch(conn, db.LinkAttempt, (ctx, old, a) =>
             {
                 if (a != null && a.PlayerId == LocalPlayerId && ctx.Event is Event<Reducer>.Reducer) _attempt = a.Message;
@@ -499,11 +505,15 @@ namespace FishOrDie.Net
 
         #region Economy
 
-        public long Coins => Conn?.Db.Wallet.PlayerId.Find(LocalPlayerId)?.Coins ?? 0;
+        /// <summary>Whose wallet, gear and perks the player uses: its account's once linked, else its own.</summary>
+        ulong HaulOf(ulong playerId) => Conn?.Db.AccountLink.PlayerId.Find(playerId)?.AccountId ?? playerId;
+        ulong Haul => HaulOf(LocalPlayerId);
+
+        public long Coins => Conn?.Db.Wallet.PlayerId.Find(Haul)?.Coins ?? 0;
         public int Hp => Conn?.Db.PlayerState.PlayerId.Find(LocalPlayerId)?.Hp ?? FishCombat.PlayerMaxHp;
         public IReadOnlyList<GearItem> Gear => _gear;
 
-        void ReadGear() => _gear = Conn.Db.Gear.PlayerId.Filter(LocalPlayerId)
+        void ReadGear() => _gear = Conn.Db.Gear.PlayerId.Filter(Haul)
             .Select(g => new GearItem { ItemId = g.ItemId, Equipped = g.Equipped }).ToArray();
 
         public void Buy(ushort itemId) => Conn?.Reducers.Buy(itemId);
@@ -537,9 +547,7 @@ namespace FishOrDie.Net
         public event Action<string> LinkCodeChanged;
         public event Action<string> LinkResult;
 
-        /// <summary>Perks are the account's; a player with no linked account is its own.</summary>
-        ulong PerksKey => AccountId != 0 ? AccountId : LocalPlayerId;
-        Perks MyPerks => Conn?.Db.Perks.AccountId.Find(PerksKey);
+        Perks MyPerks => Conn?.Db.Perks.AccountId.Find(Haul);
 
         public long Doubloons => MyPerks?.Doubloons ?? 0;
         public long BasicUntilMs => MyPerks?.BasicUntilMs ?? 0;
