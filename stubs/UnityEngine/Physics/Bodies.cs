@@ -1,6 +1,7 @@
 // Stands in for the engine: rigidbodies (semi-implicit Euler with push-out contacts) and the character controller.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -27,6 +28,8 @@ namespace UnityEngine
     {
         Vector3 m_Velocity, m_Spin, m_Push, m_Twist;
         Dictionary<Collider, Vector3> m_Touching = new Dictionary<Collider, Vector3>();
+        int m_Rest;
+        Vector3 m_RestAt;
 
         public float mass { get; set; } = 1f;
         public bool isKinematic { get; set; }
@@ -46,7 +49,7 @@ namespace UnityEngine
 
         internal override void CloneFixup() => m_Touching = new Dictionary<Collider, Vector3>();
 
-        public void WakeUp() { }
+        public void WakeUp() => m_Rest = 0;
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
 
         /// <summary>Pushes add up and act at the next physics step, as in the engine.</summary>
@@ -101,8 +104,14 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A body that has rested on something for half a second sleeps, as in the engine, until
+        /// it is pushed, given a velocity, moved, or what it rests on goes.</summary>
+        bool Asleep => m_Rest >= 25 && m_Push == Vector3.zero && m_Twist == Vector3.zero && m_Velocity.sqrMagnitude < 0.01f
+            && transform.position == m_RestAt && m_Touching.Keys.All(c => c && c.Live);
+
         internal void Integrate(float dt)
         {
+            if (Asleep) return;
             m_Velocity += m_Push;
             m_Spin += m_Twist;
             m_Push = m_Twist = Vector3.zero;
@@ -143,13 +152,16 @@ namespace UnityEngine
                     if (own.Length > 0) Notify(other.gameObject, new Collision(own[0], -rel));
                 }
             m_Touching = touching;
+            m_Rest = touching.Count > 0 && m_Velocity.sqrMagnitude < 0.01f ? m_Rest + 1 : 0;
+            m_RestAt = transform.position;
         }
 
         void PushOut(Collider mine, Collider[] own, Dictionary<Collider, Vector3> touching)
         {
+            mine.Bound(out Vector3 c, out float br);
             foreach (Collider other in Physics.Colliders.ToArray())
             {
-                if (!other.Live || Array.IndexOf(own, other) >= 0 || !Physics.Collides(mine, other)) continue;
+                if (!other.Live || Array.IndexOf(own, other) >= 0 || !Physics.Collides(mine, other) || !other.MayTouch(c, Vector3.zero, 0f, br)) continue;
                 float r = mine.ProbeRadius;
                 foreach (Vector3 p in mine.Probes())
                 {
@@ -215,9 +227,11 @@ namespace UnityEngine
             {
                 transform.position += motion / steps;
                 for (int pass = 0; pass < 3; pass++)
+                {
+                    Bound(out Vector3 c, out float br);
                     foreach (Collider other in Physics.Colliders.ToArray())
                     {
-                        if (other == this || !other.Live || !Physics.Collides(this, other)) continue;
+                        if (other == this || !other.Live || !Physics.Collides(this, other) || !other.MayTouch(c, Vector3.zero, 0f, br)) continue;
                         foreach (Vector3 p in Probes())
                         {
                             float d = other.Distance(p) - radius;
@@ -228,6 +242,7 @@ namespace UnityEngine
                             break;
                         }
                     }
+                }
             }
             velocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
         }
