@@ -1,12 +1,14 @@
-// The start: does the engine's part and the scenes'. It declares each scene's root objects, sets the
-// input actions from the project's actions file, loads the menu and runs frames in real time until
-// the game quits or a signal arrives. The command line reaches LaunchArgs as it is.
+// The start: does the engine's part, the platform's and the scenes'. It sets the input actions from the
+// project's actions file, wires the app store and sign-in stand-ins, declares each scene's root objects,
+// loads the menu and runs frames in real time until the game quits or a signal arrives. The command line
+// reaches LaunchArgs as it is.
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 using FishOrDie.Gameplay;
+using FishOrDie.Platform;
 using FishOrDie.UI;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -20,7 +22,7 @@ namespace FishOrDie.Host
 
         public static void Main()
         {
-            DeclareScenes();
+            Setup();
             SceneManager.LoadScene(GameSession.MenuScene);
 
             bool stop = false;
@@ -41,12 +43,15 @@ namespace FishOrDie.Host
             if (!EngineHost.QuitRequested) Application.Quit();
         }
 
-        /// <summary>Sets the input actions and declares the scenes the game loads, each with the root
-        /// objects it holds.</summary>
-        public static void DeclareScenes()
+        /// <summary>What the engine and the platform provide before the first scene: the input actions, the
+        /// app store and sign-in, and the scenes the game loads, each with the root objects it holds.</summary>
+        public static void Setup()
         {
             InputSystem.actions = InputActionAsset.FromJson(
                 File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "InputSystem_Actions.inputactions")));
+            PlatformStore.Platform = new AppStore(PlatformStore.Receive).Request;
+            PlatformLogin.SteamTicket = SignIn.Ticket;
+            SignIn.Persona(PlatformLogin.Named);
 
             EngineHost.DefineScene(GameSession.MenuScene, () => new GameObject("UI").AddComponent<UIManager>());
             EngineHost.DefineScene(GameSession.WorldScene, () =>

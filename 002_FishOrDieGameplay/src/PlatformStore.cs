@@ -12,9 +12,15 @@ namespace FishOrDie.Gameplay {
     /// </summary>
     public static class PlatformStore {
         public static bool PretendSupported;
-        public static bool Supported => PretendSupported;
+        public static bool Supported => PretendSupported || Platform != null;
+
+        /// <summary>The platform's store, wired in by the host. Asked ("products", ""), ("buy", product id) or
+        /// ("restore", ""); it answers through Receive.</summary>
+        public static Action<string, string> Platform;
 
         static readonly ConcurrentQueue<(string kind, string payload)> Inbox = new ConcurrentQueue<(string, string)>();
+        /// <summary>The one way in for the platform's callbacks, from any thread; Pump handles them.</summary>
+        public static void Receive(string kind, string payload) => Inbox.Enqueue((kind, payload));
         static readonly List<StoreProduct> _products = new List<StoreProduct>();
         // A purchase this device has been handed but the Worker hasn't acknowledged yet.
         static readonly List<string> _toSend = new List<string>();
@@ -34,7 +40,7 @@ namespace FishOrDie.Gameplay {
 
         // --- buying ---------------------------------------------------------
         static bool _started;
-        public static void Load() { _ = Supported; }
+        public static void Load() { if (_started || !Supported) return; _started = true; Platform?.Invoke("products", ""); }
 
         public static void Buy(string productId) {
             var server = GameSession.I?.Server;
@@ -42,10 +48,12 @@ namespace FishOrDie.Gameplay {
             string db = StoreWorker.DbOf(server);
             if (db == null) { Set("connect to the server first", false); return; }
             Set("", true);
+            Platform?.Invoke("buy", productId);
         }
         public static void Restore() {
             if (!Supported || Busy) return;
             Set("Restoring…", true);
+            Platform?.Invoke("restore", "");
         }
         public static void Manage() { }
 

@@ -16,7 +16,7 @@ namespace FishOrDie.Tests.Host
     {
         public StartTests()
         {
-            Program.DeclareScenes();
+            Program.Setup();
             LaunchArgs.Parse();
             if (GameSession.I != null) Object.DestroyImmediate(GameSession.I.gameObject);
         }
