@@ -237,8 +237,10 @@ namespace UnityEngine
                             float d = other.Distance(p) - radius;
                             if (d >= 0f) continue;
                             Vector3 n = other.Normal(p);
-                            transform.position -= n * d;
-                            if (n.y >= cosLimit * 0.99f || n.y > 0.1f && motion.y < 0f) isGrounded = true;
+                            bool walkable = n.y >= cosLimit * 0.99f;
+                            // Ground it can walk on lifts it straight up, so it stands on a slope without sliding.
+                            transform.position -= walkable ? Vector3.up * (d / n.y) : n * d;
+                            if (walkable || n.y > 0.1f && motion.y < 0f) isGrounded = true;
                             break;
                         }
                     }
