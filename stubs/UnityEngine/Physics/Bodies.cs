@@ -135,21 +135,26 @@ namespace UnityEngine
                 foreach (Collider mine in own)
                     if (mine.Live) PushOut(mine, own, touching);
             }
+            Physics.Moved(own);
             foreach (var (other, hitVelocity) in touching)
                 if (!m_Touching.ContainsKey(other) && other)
                 {
+                    // The scripts told may move anything.
+                    Physics.Steady(false);
                     Vector3 rel = hitVelocity - (other.GetComponentInParent<Rigidbody>()?.m_Velocity ?? Vector3.zero);
                     Notify(gameObject, new Collision(other, rel));
                     if (own.Length > 0) Notify(other.gameObject, new Collision(own[0], -rel));
+                    Physics.Steady(true);
                 }
             m_Touching = touching;
         }
 
         void PushOut(Collider mine, Collider[] own, Dictionary<Collider, Vector3> touching)
         {
+            mine.Bound(out Vector3 bc, out float br);
             foreach (Collider other in Physics.Colliders.ToArray())
             {
-                if (!other.Live || Array.IndexOf(own, other) >= 0 || !Physics.Collides(mine, other)) continue;
+                if (!other.Live || Array.IndexOf(own, other) >= 0 || other.Beyond(bc, br) || !Physics.Collides(mine, other)) continue;
                 float r = mine.ProbeRadius;
                 foreach (Vector3 p in mine.Probes())
                 {
@@ -157,6 +162,7 @@ namespace UnityEngine
                     if (d >= 0f) continue;
                     Vector3 n = other.Normal(p);
                     transform.position -= n * d;
+                    mine.Bound(out bc, out br);
                     if (!touching.ContainsKey(other)) touching[other] = m_Velocity;
                     float into = Vector3.Dot(m_Velocity, n);
                     if (into >= 0f) break;
@@ -215,19 +221,23 @@ namespace UnityEngine
             {
                 transform.position += motion / steps;
                 for (int pass = 0; pass < 3; pass++)
+                {
+                    Bound(out Vector3 bc, out float br);
                     foreach (Collider other in Physics.Colliders.ToArray())
                     {
-                        if (other == this || !other.Live || !Physics.Collides(this, other)) continue;
+                        if (other == this || !other.Live || other.Beyond(bc, br) || !Physics.Collides(this, other)) continue;
                         foreach (Vector3 p in Probes())
                         {
                             float d = other.Distance(p) - radius;
                             if (d >= 0f) continue;
                             Vector3 n = other.Normal(p);
                             transform.position -= n * d;
+                            Bound(out bc, out br);
                             if (n.y >= cosLimit * 0.99f || n.y > 0.1f && motion.y < 0f) isGrounded = true;
                             break;
                         }
                     }
+                }
             }
             velocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
         }

@@ -32,6 +32,14 @@ namespace UnityEngine
         internal virtual Vector3[] Probes() => new[] { transform.position };
         internal virtual float ProbeRadius => 0f;
 
+        /// <summary>True when the shape's bound and the sphere (c, r) are apart, so no probe within that sphere reaches it.</summary>
+        internal bool Beyond(Vector3 c, float r)
+        {
+            Physics.Bound(this, out Vector3 b, out float rb);
+            r += rb + 1e-3f;
+            return (c - b).sqrMagnitude > r * r;
+        }
+
         internal bool MayTouch(Vector3 origin, Vector3 dir, float length, float radius)
         {
             Bound(out Vector3 c, out float r);

@@ -91,7 +91,7 @@ namespace UnityEngine
         {
             var list = new List<Collider>();
             foreach (Collider c in Query(layerMask, queryTriggerInteraction))
-                if (c.Distance(position) <= radius) list.Add(c);
+                if (!c.Beyond(position, radius) && c.Distance(position) <= radius) list.Add(c);
             return list.ToArray();
         }
 
@@ -100,18 +100,44 @@ namespace UnityEngine
                                     QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             foreach (Collider c in Query(layerMask, queryTriggerInteraction))
+            {
+                if (c.Beyond(center, halfExtents.magnitude)) continue;
                 for (int x = -1; x <= 1; x++)
                     for (int y = -1; y <= 1; y++)
                         for (int z = -1; z <= 1; z++)
                             if (c.Distance(center + orientation * Vector3.Scale(halfExtents, new Vector3(x, y, z))) <= 0f) return true;
+            }
             return false;
         }
 
         /// <summary>One fixed step: every dynamic body integrates, then is pushed out of what it hits.</summary>
         internal static void Step(float dt)
         {
-            foreach (Rigidbody rb in Bodies.ToArray())
-                if (!rb.m_Destroyed && !rb.isKinematic && rb.gameObject.activeInHierarchy) rb.Integrate(dt);
+            Steady(true);
+            try
+            {
+                foreach (Rigidbody rb in Bodies.ToArray())
+                    if (!rb.m_Destroyed && !rb.isKinematic && rb.gameObject.activeInHierarchy) rb.Integrate(dt);
+            }
+            finally { Steady(false); }
+        }
+
+        /// <summary>While steady (a step with no script running), bounds are kept until their body moves.</summary>
+        static readonly Dictionary<Collider, (Vector3, float)> s_Bounds = new Dictionary<Collider, (Vector3, float)>();
+        static bool s_Steady;
+
+        internal static void Steady(bool on) { s_Steady = on; s_Bounds.Clear(); }
+
+        internal static void Moved(Collider[] colliders)
+        {
+            foreach (Collider c in colliders) s_Bounds.Remove(c);
+        }
+
+        internal static void Bound(Collider c, out Vector3 center, out float radius)
+        {
+            if (!s_Steady) { c.Bound(out center, out radius); return; }
+            if (!s_Bounds.TryGetValue(c, out var b)) { c.Bound(out b.Item1, out b.Item2); s_Bounds[c] = b; }
+            (center, radius) = b;
         }
     }
 }
