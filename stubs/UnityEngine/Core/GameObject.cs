@@ -11,8 +11,6 @@ namespace UnityEngine
         internal bool m_Cloning;
         bool m_ActiveSelf = true;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -27,7 +25,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; private set; }
-        public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => m_ActiveSelf;
@@ -168,8 +165,6 @@ namespace UnityEngine
                 if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-
-        public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {

@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public override int GetHashCode() => m_Id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !Alive(this);
-        public override string ToString() => $"{name} ({GetType().Name})";
 
         static bool Alive(Object o) => (object)o != null && !o.m_Destroyed;
 
@@ -72,8 +71,6 @@ namespace UnityEngine
             ((copy as GameObject)?.transform ?? (copy as Component)?.transform)?.SetPositionAndRotation(position, rotation);
             return copy;
         }
-
-        public static T Instantiate<T>(T original) where T : Object => Clone(original, null, false);
 
         /// <summary>Copies a game object (or a component's object) with its children and components;
         /// references inside the copied hierarchy point at the copies. Scripts wake once it is placed.</summary>

@@ -76,8 +76,6 @@ namespace UnityEngine
             if (d != Vector3.zero) rotation = Quaternion.LookRotation(d);
         }
 
-        public void SetParent(Transform parent) => SetParent(parent, true);
-
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (parent == m_Parent) return;

@@ -35,7 +35,7 @@ namespace UnityEngine
         }
     }
 
-    public enum LightType { Spot, Directional, Point }
+    public enum LightType { Directional = 1, Point = 2 }
     public enum LightShadows { None, Soft = 2 }
 
     public sealed class Light : Behaviour

@@ -50,7 +50,6 @@ namespace UnityEngine
 
         public void SetColor(int nameID, Color value) => m_Values[nameID] = value;
         public void SetFloat(string name, float value) => m_Values[Shader.PropertyToID(name)] = value;
-        public void SetFloat(int nameID, float value) => m_Values[nameID] = value;
     }
 
     public class Renderer : Component
@@ -106,8 +105,6 @@ namespace UnityEngine
     {
         internal override Mesh BoundsMesh => GetComponent<MeshFilter>()?.sharedMesh;
     }
-
-    public sealed class SkinnedMeshRenderer : Renderer { }
 
     public sealed class LineRenderer : Renderer
     {

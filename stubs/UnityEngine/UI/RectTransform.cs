@@ -112,8 +112,7 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        UpperLeft, UpperCenter, UpperRight,
-        MiddleLeft, MiddleCenter, MiddleRight,
-        LowerLeft, LowerCenter, LowerRight
+        UpperLeft, UpperRight = 2,
+        MiddleLeft, MiddleCenter, MiddleRight
     }
 }

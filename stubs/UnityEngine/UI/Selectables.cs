@@ -89,8 +89,6 @@ namespace UnityEngine.UI
         public float maxValue { get => m_Max; set { m_Max = value; Set(m_Value, true); } }
         public float value { get => m_Value; set => Set(value, true); }
 
-        public void SetValueWithoutNotify(float input) => Set(input, false);
-
         void Set(float input, bool notify)
         {
             input = Mathf.Clamp(input, m_Min, m_Max);

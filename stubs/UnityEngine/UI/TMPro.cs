@@ -23,7 +23,7 @@ namespace TMPro
 
     public enum TextOverflowModes { Overflow, Ellipsis, Truncate }
 
-    public enum AtlasPopulationMode { Static, Dynamic }
+    public enum AtlasPopulationMode { Dynamic = 1 }
 
     public class TMP_FontAsset : Object
     {
