@@ -116,13 +116,17 @@ namespace FishOrDie.Tests.Net
         [Fact]
         public void Each_refusal_reaches_the_event_its_caller_listens_on()
         {
-            var s = Player("netclient-refused", "Ann", 7);
+            var s = new SpacetimeGameServer(config, new TokenStore("netclient-refused", config.Label));
             var seen = new List<string>();
+            s.LinkResult += why => seen.Add("link: " + why);
+            s.Connect("Ann");
+            s.RedeemLinkCode("000000");
+            s.JoinWorld(7);
+            Pump(() => s.InWorld && seen.Count == 1, s);
             s.WorldError += why => seen.Add("world: " + why);
             s.EconomyError += why => seen.Add("economy: " + why);
             s.HookRejected += (cast, why) => seen.Add($"hook {cast}: {why}");
             s.FishHooked += h => seen.Add($"hooked {h.CastSeq}");
-            s.LinkResult += why => seen.Add("link: " + why);
             s.LinkCodeChanged += code => seen.Add("code: " + code.Length);
             s.ReducerFailed += (call, why) => seen.Add(call + ": " + why);
 
@@ -131,15 +135,14 @@ namespace FishOrDie.Tests.Net
             s.HookFish(0, 7);
             s.HookFish(0, 8);
             s.CreateLinkCode();
-            s.RedeemLinkCode("000000");
             s.GrabFish(99);
             string login = null;
             s.BeginLogin("n0nce", why => login = why);
             Pump(() => seen.Count == 7 && login != null, s);
             Assert.Equal(new[]
             {
-                "world: no such island", "economy: that's not for sale", "hooked 7",
-                "hook 8: too soon — let the water settle", "code: 6", "link: that code didn't work — check it on your other device",
+                "link: that code didn't work — check it on your other device", "world: no such island",
+                "economy: that's not for sale", "hooked 7", "hook 8: too soon — let the water settle", "code: 6",
                 "grab_fish: nothing to grab",
             }, seen);
             Assert.Equal("", login);

@@ -30,7 +30,7 @@ namespace FishOrDie.Net
         IslandInfo? _island;
         bool _atSea, _wantWorld;
         Action<RemoteReducers> _pendingJoin;
-        string _refused, _attempt;
+        string _refused, _attempt, _redeem;
         FishRow _hooked;
         IslandInfo[] _islands = Array.Empty<IslandInfo>();
         WorldPlayer[] _players = Array.Empty<WorldPlayer>();
@@ -287,6 +287,9 @@ namespace FishOrDie.Net
             var join = _pendingJoin;
             _pendingJoin = null;
             if (Conn != null) join?.Invoke(Conn.Reducers);
+            string code = _redeem;
+            _redeem = null;
+            if (Conn != null && code != null) Conn.Reducers.RedeemLinkCode(code);
         }
 
         /// <summary>Forgets the connection and what it showed: its fish and presences go; the
@@ -542,7 +545,12 @@ namespace FishOrDie.Net
         /// <summary>Six digits, made here; the server keeps it for Limits.LinkCodeTtlMs.</summary>
         public void CreateLinkCode() => Conn?.Reducers.CreateLinkCode(RandomNumberGenerator.GetInt32(1_000_000).ToString("D6"));
 
-        public void RedeemLinkCode(string code) => Conn?.Reducers.RedeemLinkCode(code);
+        /// <summary>Its outcome comes in link_attempt, so a code given while connecting waits for the rows.</summary>
+        public void RedeemLinkCode(string code)
+        {
+            if (Conn != null && Applied) Conn.Reducers.RedeemLinkCode(code);
+            else _redeem = code;
+        }
 
         public event Action<string> LinkCodeChanged;
         public event Action<string> LinkResult;
