@@ -58,7 +58,6 @@ namespace SpacetimeDB.ClientApi
         /// <summary>Opens the session on a database; Token is "" for a new identity.</summary>
         public sealed record Hello(string Database, string Token) : ClientMessage;
         public sealed record Subscribe(uint QueryId, string[] Queries) : ClientMessage;
-        public sealed record Unsubscribe(uint QueryId) : ClientMessage;
         public sealed record CallReducer(uint RequestId, string Reducer, byte[] Args) : ClientMessage;
 
         public byte[] Encode()
@@ -78,12 +77,8 @@ namespace SpacetimeDB.ClientApi
                     w.Write((uint)m.Queries.Length);
                     foreach (var q in m.Queries) TableUpdate.Str.Write(w, q);
                     break;
-                case Unsubscribe m:
-                    w.Write((byte)2);
-                    w.Write(m.QueryId);
-                    break;
                 case CallReducer m:
-                    w.Write((byte)3);
+                    w.Write((byte)2);
                     w.Write(m.RequestId);
                     TableUpdate.Str.Write(w, m.Reducer);
                     w.Write((uint)m.Args.Length);
@@ -107,8 +102,6 @@ namespace SpacetimeDB.ClientApi
                     for (int i = 0; i < queries.Length; i++) queries[i] = str.Read(r);
                     return new Subscribe(id, queries);
                 case 2:
-                    return new Unsubscribe(r.ReadUInt32());
-                case 3:
                     return new CallReducer(r.ReadUInt32(), str.Read(r), r.ReadBytes((int)r.ReadUInt32()));
                 default:
                     throw new InvalidDataException("unknown client message");
@@ -123,17 +116,14 @@ namespace SpacetimeDB.ClientApi
         public sealed record IdentityToken(Identity Identity, string Token, ConnectionId ConnectionId) : ServerMessage;
         /// <summary>A subscription's initial rows, as inserts.</summary>
         public sealed record SubscribeApplied(uint QueryId, List<TableUpdate> Tables) : ServerMessage;
-        /// <summary>The rows the client no longer sees, as deletes.</summary>
-        public sealed record UnsubscribeApplied(uint QueryId, List<TableUpdate> Tables) : ServerMessage;
         public sealed record SubscriptionError(uint QueryId, string Error) : ServerMessage;
         /// <summary>Row changes made by someone else's call.</summary>
-        public sealed record TransactionUpdate(Timestamp Timestamp, List<TableUpdate> Tables) : ServerMessage;
+        public sealed record TransactionUpdate(List<TableUpdate> Tables) : ServerMessage;
         /// <summary>The outcome of the client's own call, with the row changes it made.</summary>
-        public sealed record ReducerResult(uint RequestId, Identity Caller, Status Status, Timestamp Timestamp, List<TableUpdate> Tables) : ServerMessage;
+        public sealed record ReducerResult(uint RequestId, Status Status, List<TableUpdate> Tables) : ServerMessage;
 
         static readonly Identity.BSATN IdentityRW = new();
         static readonly ConnectionId.BSATN ConnectionIdRW = new();
-        static readonly Timestamp.BSATN TimestampRW = new();
 
         public byte[] Encode()
         {
@@ -153,25 +143,18 @@ namespace SpacetimeDB.ClientApi
                     w.Write(m.QueryId);
                     TableUpdate.WriteAll(w, m.Tables);
                     break;
-                case UnsubscribeApplied m:
-                    w.Write((byte)2);
-                    w.Write(m.QueryId);
-                    TableUpdate.WriteAll(w, m.Tables);
-                    break;
                 case SubscriptionError m:
-                    w.Write((byte)3);
+                    w.Write((byte)2);
                     w.Write(m.QueryId);
                     str.Write(w, m.Error);
                     break;
                 case TransactionUpdate m:
-                    w.Write((byte)4);
-                    TimestampRW.Write(w, m.Timestamp);
+                    w.Write((byte)3);
                     TableUpdate.WriteAll(w, m.Tables);
                     break;
                 case ReducerResult m:
-                    w.Write((byte)5);
+                    w.Write((byte)4);
                     w.Write(m.RequestId);
-                    IdentityRW.Write(w, m.Caller);
                     if (m.Status is Status.Failed failed)
                     {
                         w.Write((byte)1);
@@ -181,7 +164,6 @@ namespace SpacetimeDB.ClientApi
                     {
                         w.Write((byte)0);
                     }
-                    TimestampRW.Write(w, m.Timestamp);
                     TableUpdate.WriteAll(w, m.Tables);
                     break;
             }
@@ -199,16 +181,13 @@ namespace SpacetimeDB.ClientApi
                 case 1:
                     return new SubscribeApplied(r.ReadUInt32(), TableUpdate.ReadAll(r));
                 case 2:
-                    return new UnsubscribeApplied(r.ReadUInt32(), TableUpdate.ReadAll(r));
-                case 3:
                     return new SubscriptionError(r.ReadUInt32(), str.Read(r));
+                case 3:
+                    return new TransactionUpdate(TableUpdate.ReadAll(r));
                 case 4:
-                    return new TransactionUpdate(TimestampRW.Read(r), TableUpdate.ReadAll(r));
-                case 5:
                     var id = r.ReadUInt32();
-                    var caller = IdentityRW.Read(r);
                     Status status = r.ReadByte() == 0 ? new Status.Committed() : new Status.Failed(str.Read(r));
-                    return new ReducerResult(id, caller, status, TimestampRW.Read(r), TableUpdate.ReadAll(r));
+                    return new ReducerResult(id, status, TableUpdate.ReadAll(r));
                 default:
                     throw new InvalidDataException("unknown server message");
             }

@@ -19,8 +19,7 @@ namespace SpacetimeDB
     public interface IDbConnection
     {
         void InternalCallReducer<T>(T args) where T : IReducerArgs, IStructuralReadWrite;
-        uint InternalSubscribe(string[] querySqls, Action<ISubscriptionEventContext> applied, Action<IErrorContext, Exception> error);
-        void InternalUnsubscribe(uint queryId);
+        void InternalSubscribe(string[] querySqls, Action<ISubscriptionEventContext> applied, Action<IErrorContext, Exception> error);
     }
 
     public interface IEventContext { }
@@ -44,7 +43,7 @@ namespace SpacetimeDB
     }
 
     /// <summary>A reducer call this client made, and its outcome.</summary>
-    public sealed record ReducerEvent<TReducer>(Timestamp Timestamp, Status Status, Identity CallerIdentity, TReducer Reducer);
+    public sealed record ReducerEvent<TReducer>(Status Status, TReducer Reducer);
 
     /// <summary>What caused a row change.</summary>
     public abstract record Event<TReducer>
@@ -53,7 +52,6 @@ namespace SpacetimeDB
 
         public sealed record Reducer(ReducerEvent<TReducer> ReducerEvent) : Event<TReducer>;
         public sealed record SubscribeApplied : Event<TReducer>;
-        public sealed record UnsubscribeApplied : Event<TReducer>;
         /// <summary>Another client's call.</summary>
         public sealed record Transaction : Event<TReducer>;
     }
@@ -76,25 +74,12 @@ namespace SpacetimeDB
         where TSubscriptionEventContext : ISubscriptionEventContext
         where TErrorContext : IErrorContext
     {
-        readonly IDbConnection conn;
-        readonly uint queryId;
-
-        public bool IsActive { get; private set; }
-
         protected SubscriptionHandleBase(IDbConnection conn, Action<TSubscriptionEventContext> onApplied,
             Action<TErrorContext, Exception> onError, string[] querySqls)
         {
-            this.conn = conn;
-            queryId = conn.InternalSubscribe(querySqls,
-                ctx => { IsActive = true; onApplied?.Invoke((TSubscriptionEventContext)ctx); },
+            conn.InternalSubscribe(querySqls,
+                ctx => onApplied?.Invoke((TSubscriptionEventContext)ctx),
                 (ctx, e) => onError?.Invoke((TErrorContext)ctx, e));
-        }
-
-        /// <summary>Drops this subscription's rows from the cache.</summary>
-        public void Unsubscribe()
-        {
-            IsActive = false;
-            conn.InternalUnsubscribe(queryId);
         }
     }
 
@@ -261,9 +246,6 @@ namespace SpacetimeDB
                     Db.Apply(m.Tables, ToEventContext(new Event<TReducer>.SubscribeApplied()));
                     if (subscriptions.TryGetValue(m.QueryId, out var applied)) applied.applied(MakeSubscriptionEventContext());
                     break;
-                case ServerMessage.UnsubscribeApplied m:
-                    Db.Apply(m.Tables, ToEventContext(new Event<TReducer>.UnsubscribeApplied()));
-                    break;
                 case ServerMessage.SubscriptionError m:
                     if (subscriptions.Remove(m.QueryId, out var failed))
                     {
@@ -276,7 +258,7 @@ namespace SpacetimeDB
                     break;
                 case ServerMessage.ReducerResult m:
                     if (!pendingCalls.Remove(m.RequestId, out var args)) break;
-                    var reducerEvent = new ReducerEvent<TReducer>(m.Timestamp, m.Status, m.Caller, (TReducer)args);
+                    var reducerEvent = new ReducerEvent<TReducer>(m.Status, (TReducer)args);
                     Db.Apply(m.Tables, ToEventContext(new Event<TReducer>.Reducer(reducerEvent)));
                     Dispatch(ToReducerEventContext(reducerEvent), reducerEvent.Reducer);
                     break;
@@ -289,17 +271,10 @@ namespace SpacetimeDB
             outgoing.Writer.TryWrite(new ClientMessage.CallReducer(nextRequestId, args.ReducerName, IStructuralReadWrite.ToBytes(args)).Encode());
         }
 
-        uint IDbConnection.InternalSubscribe(string[] querySqls, Action<ISubscriptionEventContext> applied, Action<IErrorContext, Exception> error)
+        void IDbConnection.InternalSubscribe(string[] querySqls, Action<ISubscriptionEventContext> applied, Action<IErrorContext, Exception> error)
         {
             subscriptions[++nextRequestId] = (applied, error);
             outgoing.Writer.TryWrite(new ClientMessage.Subscribe(nextRequestId, querySqls).Encode());
-            return nextRequestId;
-        }
-
-        void IDbConnection.InternalUnsubscribe(uint queryId)
-        {
-            subscriptions.Remove(queryId);
-            outgoing.Writer.TryWrite(new ClientMessage.Unsubscribe(queryId).Encode());
         }
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the database client SDK's typed query builder: tables and columns that write SQL.
+// No query here filters by a column, so columns are only carried.
 namespace SpacetimeDB
 {
     public interface IQuery<TRow>
@@ -10,14 +11,10 @@ namespace SpacetimeDB
     public sealed class Table<TRow, TCols, TIxCols> : IQuery<TRow>
     {
         readonly string tableName;
-        public readonly TCols Cols;
-        public readonly TIxCols IxCols;
 
         public Table(string tableName, TCols cols, TIxCols ixCols)
         {
             this.tableName = tableName;
-            Cols = cols;
-            IxCols = ixCols;
         }
 
         public string ToSql() => $"SELECT * FROM {tableName}";
@@ -26,26 +23,16 @@ namespace SpacetimeDB
     /// <summary>A column of a table.</summary>
     public sealed class Col<TRow, TValue>
     {
-        public readonly string TableName;
-        public readonly string ColumnName;
-
         public Col(string tableName, string columnName)
         {
-            TableName = tableName;
-            ColumnName = columnName;
         }
     }
 
     /// <summary>An indexed column of a table.</summary>
     public sealed class IxCol<TRow, TValue>
     {
-        public readonly string TableName;
-        public readonly string ColumnName;
-
         public IxCol(string tableName, string columnName)
         {
-            TableName = tableName;
-            ColumnName = columnName;
         }
     }
 }

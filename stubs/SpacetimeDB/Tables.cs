@@ -57,8 +57,6 @@ namespace SpacetimeDB
 
         protected abstract object GetPrimaryKey(TRow row);
 
-        public int Count => rows.Count;
-
         public IEnumerable<TRow> Iter() => rows.Values;
 
         void IRemoteTable.Apply(TableUpdate update, object eventContext, List<Action> callbacks)

@@ -45,7 +45,7 @@ namespace FishOrDie.Server
         readonly Table<LinkCode> linkCodes = new("link_code", r => r.Code);
 
         readonly ITable[] tables;
-        readonly Dictionary<string, Type> subscribable = new();
+        readonly HashSet<string> subscribable = new();
         readonly Dictionary<string, Func<Identity, byte[], string>> reducers = new();
         readonly List<Client> clients = new();
         readonly Random rng = new();
@@ -60,7 +60,7 @@ namespace FishOrDie.Server
                 players, states, presence, spins, takeovers, wallets, entitlements, externalLogins, seaFish, storeEvents,
                 storeService, sweepTimer, throttles, motions, activity, loginNonces, linkCodes };
             // The first 16 are the client tables.
-            foreach (var t in tables.Take(16)) subscribable[t.Name] = t.RowType;
+            foreach (var t in tables.Take(16)) subscribable.Add(t.Name);
             RegisterReducers();
             Transact(null, 0, () =>
             {
@@ -89,59 +89,31 @@ namespace FishOrDie.Server
             var changes = tables.Select(t => (t.Name, Changes: t.Commit())).Where(t => t.Changes.Count > 0).ToList();
             foreach (var c in clients)
             {
-                var all = c.Subscriptions.Values.SelectMany(q => q).ToList();
-                var seen = new List<TableUpdate>();
-                foreach (var (name, rows) in changes)
-                {
-                    var inserts = rows.Where(r => r.New != null && Sees(all, name, r.New)).Select(r => r.NewBytes).ToList();
-                    var deletes = rows.Where(r => r.Old != null && Sees(all, name, r.Old)).Select(r => r.OldBytes).ToList();
-                    if (inserts.Count + deletes.Count > 0) seen.Add(new TableUpdate(name, inserts, deletes));
-                }
+                var seen = changes.Where(t => c.Tables.Contains(t.Name)).Select(t => new TableUpdate(t.Name,
+                    t.Changes.Where(r => r.New != null).Select(r => r.New).ToList(),
+                    t.Changes.Where(r => r.Old != null).Select(r => r.Old).ToList())).ToList();
                 if (c == caller)
-                    c.Send(new ServerMessage.ReducerResult(requestId, caller.Identity,
-                        error == null ? new Status.Committed() : new Status.Failed(error), Now, seen));
-                else if (seen.Count > 0) c.Send(new ServerMessage.TransactionUpdate(Now, seen));
+                    c.Send(new ServerMessage.ReducerResult(requestId, error == null ? new Status.Committed() : new Status.Failed(error), seen));
+                else if (seen.Count > 0) c.Send(new ServerMessage.TransactionUpdate(seen));
             }
             return error;
         }
 
-        static bool Sees(IEnumerable<Query> queries, string table, object row) => queries.Any(q => q.Table == table && q.Matches(row));
-
-        /// <summary>The rows the given queries see and the others don't, as one update per table.</summary>
-        List<TableUpdate> RowsOf(IReadOnlyCollection<Query> queries, List<Query> others, bool insert)
-        {
-            var result = new List<TableUpdate>();
-            foreach (var t in tables.Where(t => subscribable.ContainsKey(t.Name)))
-            {
-                var rows = t.Snapshot().Where(r => Sees(queries, t.Name, r.Row) && !Sees(others, t.Name, r.Row)).Select(r => r.Bytes).ToList();
-                if (rows.Count > 0) result.Add(insert ? new TableUpdate(t.Name, rows, new()) : new TableUpdate(t.Name, new(), rows));
-            }
-            return result;
-        }
-
+        /// <summary>Sends the rows of the tables the client had not subscribed to yet, as inserts.</summary>
         public void Subscribe(Client c, ClientMessage.Subscribe m)
         {
             lock (gate)
             {
-                var queries = new List<Query>();
+                var fresh = new List<string>();
                 foreach (var sql in m.Queries)
                 {
-                    var q = Query.Parse(sql, subscribable, out var error);
-                    if (q == null) { c.Send(new ServerMessage.SubscriptionError(m.QueryId, error)); return; }
-                    queries.Add(q);
+                    var table = Query.TableOf(sql, subscribable, out var error);
+                    if (table == null) { c.Send(new ServerMessage.SubscriptionError(m.QueryId, error)); return; }
+                    if (!c.Tables.Contains(table)) fresh.Add(table);
                 }
-                var before = c.Subscriptions.Values.SelectMany(q => q).ToList();
-                c.Subscriptions[m.QueryId] = queries.ToArray();
-                c.Send(new ServerMessage.SubscribeApplied(m.QueryId, RowsOf(queries, before, true)));
-            }
-        }
-
-        public void Unsubscribe(Client c, ClientMessage.Unsubscribe m)
-        {
-            lock (gate)
-            {
-                if (!c.Subscriptions.Remove(m.QueryId, out var gone)) return;
-                c.Send(new ServerMessage.UnsubscribeApplied(m.QueryId, RowsOf(gone, c.Subscriptions.Values.SelectMany(q => q).ToList(), false)));
+                c.Tables.UnionWith(fresh);
+                c.Send(new ServerMessage.SubscribeApplied(m.QueryId, tables.Where(t => fresh.Contains(t.Name))
+                    .Select(t => new TableUpdate(t.Name, t.Snapshot().ToList(), new())).Where(u => u.Inserts.Count > 0).ToList()));
             }
         }
 

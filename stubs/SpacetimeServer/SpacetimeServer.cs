@@ -18,12 +18,12 @@ using SpacetimeDB.ClientApi;
 
 namespace FishOrDie.Server
 {
-    /// <summary>One open connection: who it is and what it subscribed to.</summary>
+    /// <summary>One open connection: who it is and the tables it subscribed to.</summary>
     sealed class Client
     {
         readonly Channel<byte[]> outgoing = Channel.CreateUnbounded<byte[]>();
         public Identity Identity;
-        public readonly Dictionary<uint, Query[]> Subscriptions = new();
+        public readonly HashSet<string> Tables = new();
 
         public void Send(ServerMessage message) => outgoing.Writer.TryWrite(message.Encode());
         public void Close() => outgoing.Writer.TryComplete();
@@ -149,9 +149,6 @@ namespace FishOrDie.Server
                             break;
                         case ClientMessage.Subscribe m when module != null:
                             module.Subscribe(client, m);
-                            break;
-                        case ClientMessage.Unsubscribe m when module != null:
-                            module.Unsubscribe(client, m);
                             break;
                         case ClientMessage.CallReducer m when module != null:
                             module.Call(client, m);

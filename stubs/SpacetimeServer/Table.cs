@@ -1,5 +1,5 @@
 // Stand-in for the game database server's storage: one table of rows in memory, by primary key.
-// A transaction's changes are kept until Commit hands them out as row pairs, or Rollback undoes them.
+// A transaction's changes are kept until Commit hands them out as row bytes, or Rollback undoes them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,14 +8,13 @@ using SpacetimeDB.BSATN;
 namespace FishOrDie.Server
 {
     /// <summary>One row change of a transaction: Old is null for an insert, New null for a delete.</summary>
-    sealed record RowChange(object Old, byte[] OldBytes, object New, byte[] NewBytes);
+    sealed record RowChange(byte[] Old, byte[] New);
 
     interface ITable
     {
         string Name { get; }
-        Type RowType { get; }
-        /// <summary>Every row with its bytes, as the last commit left them.</summary>
-        IEnumerable<(object Row, byte[] Bytes)> Snapshot();
+        /// <summary>Every row's bytes, as the last commit left them.</summary>
+        IEnumerable<byte[]> Snapshot();
         List<RowChange> Commit();
         void Rollback();
     }
@@ -37,8 +36,7 @@ namespace FishOrDie.Server
             this.key = key;
         }
 
-        public Type RowType => typeof(TRow);
-        public IEnumerable<(object Row, byte[] Bytes)> Snapshot() => rows.Select(kv => ((object)kv.Value, committed[kv.Key]));
+        public IEnumerable<byte[]> Snapshot() => committed.Values;
         public IEnumerable<TRow> Iter() => rows.Values.ToArray();
         public IEnumerable<TRow> Filter(Func<TRow, bool> where) => rows.Values.Where(where).ToArray();
         public TRow Find(object id) => rows.TryGetValue(id, out var row) ? row : null;
@@ -76,7 +74,7 @@ namespace FishOrDie.Server
                 var row = Find(id);
                 var newBytes = row == null ? null : IStructuralReadWrite.ToBytes(row);
                 if (oldBytes != null && newBytes != null && oldBytes.AsSpan().SequenceEqual(newBytes)) continue;
-                changes.Add(new RowChange(oldBytes == null ? null : IStructuralReadWrite.FromBytes<TRow>(oldBytes), oldBytes, row, newBytes));
+                changes.Add(new RowChange(oldBytes, newBytes));
                 if (newBytes == null) committed.Remove(id);
                 else committed[id] = newBytes;
             }

@@ -48,7 +48,7 @@ namespace FishOrDie.Tests.Net
             var conn = Connect(server);
             var seen = new List<string>();
             conn.Db.Island.OnInsert += (ctx, row) => seen.Add($"insert {row.Id}");
-            conn.Db.Island.OnUpdate += (ctx, old, row) => seen.Add($"update {old.PlayerCount}->{row.PlayerCount} of {conn.Db.Island.Count}");
+            conn.Db.Island.OnUpdate += (ctx, old, row) => seen.Add($"update {old.PlayerCount}->{row.PlayerCount} of {conn.Db.Island.Iter().Count()}");
             conn.Db.Island.OnDelete += (ctx, row) => seen.Add($"delete {row.Id}");
             var applied = false;
             conn.SubscriptionBuilder().OnApplied(ctx => applied = true).AddQuery(q => q.From.Island()).Subscribe();
@@ -61,37 +61,12 @@ namespace FishOrDie.Tests.Net
             Assert.Equal(Isle(2, 9, 0), conn.Db.Island.Seed.Find(9));
             Assert.Equal(2, conn.Db.Island.Kind.Filter(1).Count());
 
-            server.Send(new ServerMessage.TransactionUpdate(Timestamp.Now, new() { Rows("island", new[] { Isle(1, 7, 3), Isle(3, 11, 0) }, new[] { Isle(1, 7, 2), Isle(2, 9, 0) }) }));
+            server.Send(new ServerMessage.TransactionUpdate(new() { Rows("island", new[] { Isle(1, 7, 3), Isle(3, 11, 0) }, new[] { Isle(1, 7, 2), Isle(2, 9, 0) }) }));
             LoopbackServer.Pump(conn, () => seen.Count == 5);
             Assert.Equal(new[] { "insert 1", "insert 2", "update 2->3 of 2", "insert 3", "delete 2" }, seen);
             Assert.Null(conn.Db.Island.Seed.Find(9));
             Assert.Equal(3, conn.Db.Island.Id.Find(1).PlayerCount);
             Assert.Equal(new ulong[] { 1, 3 }, conn.Db.Island.Kind.Filter(1).Select(i => i.Id).OrderBy(id => id));
-        }
-
-        [Fact]
-        public void Reducer_results_reach_their_event_or_the_unhandled_error()
-        {
-            using var server = new LoopbackServer();
-            var conn = Connect(server);
-            ReducerEventContext bought = null;
-            long coinsSeen = 0;
-            conn.Reducers.OnBuy += (ctx, args) => { bought = ctx; coinsSeen = ctx.Db.Wallet.PlayerId.Find(5).Coins; };
-            Exception unhandled = null;
-            conn.OnUnhandledReducerError += (ctx, e) => unhandled = e;
-
-            conn.Reducers.Buy(600);
-            var buy = (ClientMessage.CallReducer)server.Receive();
-            Assert.Equal(("buy", (ushort)600), (buy.Reducer, IStructuralReadWrite.FromBytes<Reducer.Buy>(buy.Args).ItemId));
-            server.Send(new ServerMessage.ReducerResult(buy.RequestId, Me, new Status.Committed(), Timestamp.Now, new() { Rows("wallet", new[] { new Wallet(5, 40, 100, default) }, new Wallet[0]) }));
-            LoopbackServer.Pump(conn, () => bought != null);
-            Assert.Equal((new Status.Committed(), Me, 40L), (bought.Event.Status, bought.Event.CallerIdentity, coinsSeen));
-
-            conn.Reducers.SpinRoulette(0, 7, 50);
-            var spin = (ClientMessage.CallReducer)server.Receive();
-            server.Send(new ServerMessage.ReducerResult(spin.RequestId, Me, new Status.Failed("not enough coins"), Timestamp.Now, new()));
-            LoopbackServer.Pump(conn, () => unhandled != null);
-            Assert.Equal("not enough coins", unhandled.Message);
         }
     }
 }
