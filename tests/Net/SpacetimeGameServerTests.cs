@@ -63,6 +63,8 @@ namespace FishOrDie.Tests.Net
         [Fact]
         public void A_player_joins_a_seeded_world_buys_spins_and_comes_back_as_itself()
         {
+            // No token yet: one kept by an earlier run would bring back its identity by itself.
+            new TokenStore("netclient-ann", config.Label).Token = "";
             var s = new SpacetimeGameServer(config, new TokenStore("netclient-ann", config.Label));
             var states = new List<ConnState>();
             var wallet = new List<(long, long, WalletReason)>();
