@@ -124,6 +124,30 @@ namespace FishOrDie.Tests.Net
         }
 
         [Fact]
+        public void A_shotgun_blast_counts_each_pellet_once_within_the_hit_interval()
+        {
+            var s = Joined();
+            Assert.True(Weapons.TryGet(603, out var gun));
+            Assert.True(Shop.TryGet(603, out var item));
+            int blast = gun.Damage * gun.Pellets;
+            ulong fish;
+            int hp;
+            while (true)
+            {
+                s.Clock += 10;
+                fish = Land(s, 5);
+                hp = s.Fish.Single(f => f.FishId == fish).Hp;
+                if (s.Coins >= item.Price && hp > blast) break;
+                ShootDead(s, fish);
+                s.GrabFish(fish);
+                s.Pump();
+            }
+            s.Buy(603);
+            for (int i = 0; i <= gun.Pellets; i++) s.HitFish(fish, 603, 1);
+            Assert.Equal(hp - blast, s.Fish.Single(f => f.FishId == fish).Hp);
+        }
+
+        [Fact]
         public void Bitten_to_death_loses_the_pocket_share_and_respawns_only_after_the_delay()
         {
             var s = Joined();

@@ -16,7 +16,7 @@ namespace FishOrDie.Core.Net
         public double Clock { get; set; }
 
         /// <summary>The one player; spawn point id % 4 is 1.</summary>
-        public const ulong PlayerId = 1;
+        const ulong PlayerId = 1;
 
         const string OnlineOnly = "can't do that offline — it needs the online server";
 
@@ -38,6 +38,7 @@ namespace FishOrDie.Core.Net
         readonly List<double> _landings = new List<double>();
         PresenceSnapshot _presence;
         ulong _lastFishId, _lastSpinId;
+        int _shotHits;   // hits counted since _hitAt
         double _joinAt = double.NegativeInfinity, _sailAt = double.NegativeInfinity, _hookAt = double.NegativeInfinity,
                _hitAt = double.NegativeInfinity, _bittenAt = double.NegativeInfinity, _spinAt = double.NegativeInfinity,
                _diedAt = double.NegativeInfinity;
@@ -334,12 +335,16 @@ namespace FishOrDie.Core.Net
             if (_fish.TryGetValue(fishId, out var f) && f.Info.State != FishState.Banked) Despawn(fishId);
         }
 
-        /// <summary>Damage is the weapon's per hit; hits closer than Limits.HitMinIntervalMs are dropped.</summary>
+        /// <summary>Damage is the weapon's per hit. Hits within Limits.HitMinIntervalMs count as one shot:
+        /// up to the weapon's pellets (a shotgun's land together), the rest are dropped.</summary>
         public void HitFish(ulong fishId, ushort weaponItemId, int hits)
         {
             if (!_fish.TryGetValue(fishId, out var f) || !Alive(f) || hits <= 0) return;
-            if (!Owns(weaponItemId) || !Weapons.TryGet(weaponItemId, out var w) || Now - _hitAt < Limits.HitMinIntervalMs) return;
-            _hitAt = Now;
+            if (!Owns(weaponItemId) || !Weapons.TryGet(weaponItemId, out var w)) return;
+            if (Now - _hitAt >= Limits.HitMinIntervalMs) { _hitAt = Now; _shotHits = 0; }
+            hits = Math.Min(hits, Math.Max(1, w.Pellets) - _shotHits);
+            if (hits <= 0) return;
+            _shotHits += hits;
             f.Info.Hp = Math.Max(0, f.Info.Hp - w.Damage * hits);
             int hp = f.Info.Hp;
             Raise(() => FishHpChanged?.Invoke(fishId, hp, LocalPlayerId));
