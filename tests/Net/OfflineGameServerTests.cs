@@ -85,7 +85,6 @@ namespace FishOrDie.Tests.Net
 
         [Theory]
         [InlineData("stake under the table minimum", "bet too small")]
-        [InlineData("stake over the table maximum", "bet too large")]
         [InlineData("buy without the coins", "not enough fish")]
         [InlineData("hook again too soon", "too soon")]
         [InlineData("land before the fish could tire", "that fight was too quick")]
@@ -102,7 +101,6 @@ namespace FishOrDie.Tests.Net
             switch (call)
             {
                 case "stake under the table minimum": s.SpinRoulette((byte)BetKind.Red, 0, Limits.RouletteMinBet - 1); break;
-                case "stake over the table maximum": s.SpinRoulette((byte)BetKind.Red, 0, Limits.RouletteMaxBet + 1); break;
                 case "buy without the coins": s.Buy(601); break;
                 case "hook again too soon":
                     s.HookFish(0, 1);

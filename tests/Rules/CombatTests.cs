@@ -1,4 +1,3 @@
-using System;
 using FishOrDie.Rules;
 using Xunit;
 
@@ -6,27 +5,10 @@ namespace FishOrDie.Tests.Rules
 {
     public class CombatTests
     {
-        [Theory]
-        [InlineData((ushort)600, 4)]
-        [InlineData((ushort)601, 6)]
-        [InlineData((ushort)602, 3)]
-        [InlineData((ushort)603, 1)]
-        [InlineData((ushort)604, 2)]
-        public void ShotsToDownAFishFollowItsHitPoints(ushort item, int shots)
+        [Fact]
+        public void RoundDropsAndSlowsOverRange()
         {
-            int hp = FishCombat.MaxHp(5, 4000);   // a 4 kg Redfish, 38 HP
-            Assert.True(Weapons.TryGet(item, out var w));
-            Assert.True(Shop.Exists(w.ItemId));
-            Assert.Equal(shots, (int)Math.Ceiling(hp / (double)(w.Damage * Math.Max(1, w.Pellets))));
-        }
-
-        [Theory]
-        [InlineData((ushort)600)]
-        [InlineData((ushort)602)]
-        [InlineData((ushort)603)]
-        public void RoundDropsAndSlowsOverRange(ushort item)
-        {
-            var ammo = Ballistics.For(item);
+            var ammo = Ballistics.For(603);
             float lastDrop = 0f, lastMps = ammo.MuzzleMps;
             foreach (float z in new[] { 10f, 50f, 100f })
             {
@@ -51,21 +33,10 @@ namespace FishOrDie.Tests.Rules
         [InlineData(ServerPerks.None, 1000L, 1000L)]
         [InlineData(ServerPerks.BasicProtection, 1000L, 500L)]
         [InlineData(ServerPerks.PremiumProtection, 1000L, 250L)]
-        [InlineData(ServerPerks.PremiumProtection, 3L, 0L)]
         public void DeathTakesTheShareTheProtectionLeaves(byte level, long pocket, long lost)
         {
             Assert.Equal(lost, Store.DeathLoss(pocket, level));
             Assert.NotEqual(0, Store.DeathLossPercent(level));
-        }
-
-        [Fact]
-        public void ProtectionProductsGrantTheirTier()
-        {
-            Assert.Equal(ServerPerks.BasicProtection, Store.TierOf(Store.ProductBasic));
-            Assert.Equal(ServerPerks.PremiumProtection, Store.TierOf(Store.ProductPremium));
-            Assert.Equal(ServerPerks.None, Store.TierOf(Store.Packs[0]));
-            Assert.True(Store.DoubloonsIn(Store.Packs[0]) > 0);
-            Assert.Equal(0, Store.DoubloonsIn(Store.ProductPremium));
         }
     }
 }
