@@ -346,7 +346,7 @@ namespace FishOrDie.Gameplay
                     pos.y = island.SurfaceHeight(pos) - 0.05f;
                     var rot = Quaternion.Euler(0f, pr.YawDeg, 0f);
                     // Low, snap and reef sway plants are drawn without shadows.
-                    bool unlit = pr.Kind == PropKind.Cover || pr.Kind == PropKind.Bush || pr.Kind == PropKind.Reef;
+                    bool unlit = pr.Kind == PropKind.Cover || pr.Kind == PropKind.Shore || pr.Kind == PropKind.Reef;
                     scatter.Add(e.scatterMesh, IslandArt.Sways(pr.Kind) ? windMat : litMat,
                                 Matrix4x4.TRS(pos, rot, Vector3.one * pr.Scale), castShadows: !unlit);
 

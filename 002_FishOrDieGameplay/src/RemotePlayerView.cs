@@ -322,7 +322,7 @@ namespace FishOrDie.Gameplay
             // being culled.
             float distCull = cam != null ? Vec3.Distance(transform.position, cam.transform.position) : 0f;
 
-            // riding a boat shows the boat and keeps the rod at rest; mining lays the primitive body down
+            // riding a boat shows the boat and keeps the rod at rest; a dead angler's primitive body lies down
             bool onBoat = Anim == PlayerAnim.Boating;
             if (onBoat && _boat == null) BuildBoat();
             if (_boat != null && _boat.activeSelf != onBoat) _boat.SetActive(onBoat);
@@ -456,7 +456,7 @@ namespace FishOrDie.Gameplay
         void LateUpdate()
         {
             // Runs after the animator has posed the head, so the pitch lean adds to the animated
-            // pose instead of being overwritten; skipped while mining.
+            // pose instead of being overwritten; skipped while dead.
             if (_figure != null && _head != null && Anim != PlayerAnim.Dead)
                 _head.localRotation *= Quaternion.Euler(_pitch * PitchBodyLean, 0f, 0f);
 
