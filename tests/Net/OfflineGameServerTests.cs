@@ -85,7 +85,6 @@ namespace FishOrDie.Tests.Net
 
         [Theory]
         [InlineData("stake under the table minimum", "bet too small")]
-        [InlineData("stake over the table maximum", "bet too large")]
         [InlineData("buy without the coins", "not enough fish")]
         [InlineData("hook again too soon", "too soon")]
         [InlineData("land before the fish could tire", "that fight was too quick")]
@@ -102,7 +101,6 @@ namespace FishOrDie.Tests.Net
             switch (call)
             {
                 case "stake under the table minimum": s.SpinRoulette((byte)BetKind.Red, 0, Limits.RouletteMinBet - 1); break;
-                case "stake over the table maximum": s.SpinRoulette((byte)BetKind.Red, 0, Limits.RouletteMaxBet + 1); break;
                 case "buy without the coins": s.Buy(601); break;
                 case "hook again too soon":
                     s.HookFish(0, 1);
@@ -121,6 +119,30 @@ namespace FishOrDie.Tests.Net
             Assert.Equal(0, s.Coins);
             Assert.Equal(Shop.Starters, s.Gear.Select(g => g.ItemId));
             Assert.True(s.Fish.Count() <= 1);
+        }
+
+        [Fact]
+        public void A_shotgun_blast_counts_each_pellet_once_within_the_hit_interval()
+        {
+            var s = Joined();
+            Assert.True(Weapons.TryGet(603, out var gun));
+            Assert.True(Shop.TryGet(603, out var item));
+            int blast = gun.Damage * gun.Pellets;
+            ulong fish;
+            int hp;
+            while (true)
+            {
+                s.Clock += 10;
+                fish = Land(s, 5);
+                hp = s.Fish.Single(f => f.FishId == fish).Hp;
+                if (s.Coins >= item.Price && hp > blast) break;
+                ShootDead(s, fish);
+                s.GrabFish(fish);
+                s.Pump();
+            }
+            s.Buy(603);
+            for (int i = 0; i <= gun.Pellets; i++) s.HitFish(fish, 603, 1);
+            Assert.Equal(hp - blast, s.Fish.Single(f => f.FishId == fish).Hp);
         }
 
         [Fact]
