@@ -1,6 +1,7 @@
 // Stand-in for the game's database module: its 28 reducers, each applied to the tables under the
 // Rules and Limits. A reducer returns null when done, else the reason it refused (nothing changes).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using FishOrDie.Core.Net;
@@ -380,9 +381,12 @@ namespace FishOrDie.Server
             return null;
         }
 
-        /// <summary>Anyone may hit a live fish with a weapon of theirs, one message per
-        /// Limits.HitMinIntervalMs, a sea fish from within Limits.SeaHitRangeM; the last hit kills it and
-        /// prices it by Economy.Value.</summary>
+        /// <summary>Hits each player landed in the current Limits.HitMinIntervalMs (one shot).</summary>
+        readonly Dictionary<ulong, int> shotHits = new();
+
+        /// <summary>Anyone may hit a live fish with a weapon of theirs; hits within
+        /// Limits.HitMinIntervalMs count as one shot, up to the weapon's pellets (a shotgun's land together);
+        /// a sea fish from within Limits.SeaHitRangeM; the last hit kills it and prices it by Economy.Value.</summary>
         string HitFish(Identity caller, Reducer.HitFish a)
         {
             var me = PlayerOf(caller);
@@ -391,13 +395,15 @@ namespace FishOrDie.Server
             if (f == null || !Alive(f)) return "that fish is gone";
             if (a.Hits == 0) return null;
             if (!Owns(HaulOf(me.Id), a.WeaponItemId) || !Weapons.TryGet(a.WeaponItemId, out var w)) return "you don't have that";
-            var t = ThrottleOf(me.Id);
-            if (Within(t.LastHitAt, Limits.HitMinIntervalMs)) return null;
             var p = presence.Find(me.Id);
             if (seaFish.Find(f.Id) != null && (p == null || Distance(p, f) > Limits.SeaHitRangeM)) return "too far away";
-            t.LastHitAt = Now;
-            throttles.Update(t);
-            f.Hp = Math.Max(0, f.Hp - w.Damage * a.Hits);
+            var t = ThrottleOf(me.Id);
+            if (!Within(t.LastHitAt, Limits.HitMinIntervalMs)) { t.LastHitAt = Now; throttles.Update(t); shotHits[me.Id] = 0; }
+            shotHits.TryGetValue(me.Id, out int shot);
+            int hits = Math.Min(a.Hits, Math.Max(1, w.Pellets) - shot);
+            if (hits <= 0) return null;
+            shotHits[me.Id] = shot + hits;
+            f.Hp = Math.Max(0, f.Hp - w.Damage * hits);
             if (f.Hp == 0)
             {
                 f.State = (byte)FishState.Dead;
