@@ -1,7 +1,6 @@
 // Stands in for the engine: rigidbodies (semi-implicit Euler with push-out contacts) and the character controller.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -13,7 +12,7 @@ namespace UnityEngine
     public enum RigidbodyConstraints
     {
         None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112,
+        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
     }
 
     public sealed class Collision
@@ -28,8 +27,6 @@ namespace UnityEngine
     {
         Vector3 m_Velocity, m_Spin, m_Push, m_Twist;
         Dictionary<Collider, Vector3> m_Touching = new Dictionary<Collider, Vector3>();
-        int m_Rest;
-        Vector3 m_RestAt;
 
         public float mass { get; set; } = 1f;
         public bool isKinematic { get; set; }
@@ -49,7 +46,7 @@ namespace UnityEngine
 
         internal override void CloneFixup() => m_Touching = new Dictionary<Collider, Vector3>();
 
-        public void WakeUp() => m_Rest = 0;
+        public void WakeUp() { }
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
 
         /// <summary>Pushes add up and act at the next physics step, as in the engine.</summary>
@@ -104,14 +101,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A body that has rested on something for half a second sleeps, as in the engine, until
-        /// it is pushed, given a velocity, moved, or what it rests on goes.</summary>
-        bool Asleep => m_Rest >= 25 && m_Push == Vector3.zero && m_Twist == Vector3.zero && m_Velocity.sqrMagnitude < 0.01f
-            && transform.position == m_RestAt && m_Touching.Keys.All(c => c && c.Live);
-
         internal void Integrate(float dt)
         {
-            if (Asleep) return;
             m_Velocity += m_Push;
             m_Spin += m_Twist;
             m_Push = m_Twist = Vector3.zero;
@@ -144,24 +135,26 @@ namespace UnityEngine
                 foreach (Collider mine in own)
                     if (mine.Live) PushOut(mine, own, touching);
             }
+            Physics.Moved(own);
             foreach (var (other, hitVelocity) in touching)
                 if (!m_Touching.ContainsKey(other) && other)
                 {
+                    // The scripts told may move anything.
+                    Physics.Steady(false);
                     Vector3 rel = hitVelocity - (other.GetComponentInParent<Rigidbody>()?.m_Velocity ?? Vector3.zero);
                     Notify(gameObject, new Collision(other, rel));
                     if (own.Length > 0) Notify(other.gameObject, new Collision(own[0], -rel));
+                    Physics.Steady(true);
                 }
             m_Touching = touching;
-            m_Rest = touching.Count > 0 && m_Velocity.sqrMagnitude < 0.01f ? m_Rest + 1 : 0;
-            m_RestAt = transform.position;
         }
 
         void PushOut(Collider mine, Collider[] own, Dictionary<Collider, Vector3> touching)
         {
-            mine.Bound(out Vector3 c, out float br);
+            mine.Bound(out Vector3 bc, out float br);
             foreach (Collider other in Physics.Colliders.ToArray())
             {
-                if (!other.Live || Array.IndexOf(own, other) >= 0 || !Physics.Collides(mine, other) || !other.MayTouch(c, Vector3.zero, 0f, br)) continue;
+                if (!other.Live || Array.IndexOf(own, other) >= 0 || other.Beyond(bc, br) || !Physics.Collides(mine, other)) continue;
                 float r = mine.ProbeRadius;
                 foreach (Vector3 p in mine.Probes())
                 {
@@ -169,6 +162,7 @@ namespace UnityEngine
                     if (d >= 0f) continue;
                     Vector3 n = other.Normal(p);
                     transform.position -= n * d;
+                    mine.Bound(out bc, out br);
                     if (!touching.ContainsKey(other)) touching[other] = m_Velocity;
                     float into = Vector3.Dot(m_Velocity, n);
                     if (into >= 0f) break;
@@ -228,10 +222,10 @@ namespace UnityEngine
                 transform.position += motion / steps;
                 for (int pass = 0; pass < 3; pass++)
                 {
-                    Bound(out Vector3 c, out float br);
+                    Bound(out Vector3 bc, out float br);
                     foreach (Collider other in Physics.Colliders.ToArray())
                     {
-                        if (other == this || !other.Live || !Physics.Collides(this, other) || !other.MayTouch(c, Vector3.zero, 0f, br)) continue;
+                        if (other == this || !other.Live || other.Beyond(bc, br) || !Physics.Collides(this, other)) continue;
                         foreach (Vector3 p in Probes())
                         {
                             float d = other.Distance(p) - radius;
@@ -240,6 +234,7 @@ namespace UnityEngine
                             bool walkable = n.y >= cosLimit * 0.99f;
                             // Ground it can walk on lifts it straight up, so it stands on a slope without sliding.
                             transform.position -= walkable ? Vector3.up * (d / n.y) : n * d;
+                            Bound(out bc, out br);
                             if (walkable || n.y > 0.1f && motion.y < 0f) isGrounded = true;
                             break;
                         }
