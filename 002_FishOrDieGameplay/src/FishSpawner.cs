@@ -108,7 +108,7 @@ namespace FishOrDie.Gameplay
             bool local = _server != null && grabber == _server.LocalPlayerId;
             // Coins are credited on the HUD only for the local grabber, even when no agent exists
             // for the fish.
-            if (local) Hud.Coins(coins);
+            if (local) { Hud.Coins(coins); Debug.Log($"[FOD] grabbed fish {id} for {coins} coins — wallet {_server.Coins}"); }
             if (_agents.TryGetValue(id, out var a) && a != null)
             {
                 Sfx.PlayAt("grab", a.transform.position, 0.9f, 1f);

@@ -304,6 +304,7 @@ namespace FishOrDie.Gameplay
             _lure.Hold();
             _lureOut = false;
             Phase = CastPhase.Fighting;
+            Debug.Log($"[FOD] hooked fish {h.FishId} ({def.Name}, {h.WeightG / 1000f:0.00} kg)");
             Sfx.PlayAt("bite", LurePosition);
             CameraShake.Add(0.15f);
         }
@@ -387,6 +388,7 @@ namespace FishOrDie.Gameplay
             if (_corpse != null) _corpse.EndTow(to);
             else FishSpawner.Ensure().SpawnLanded(InfoOf(_hooked), from, to, Boat);
             Server?.LandFish(_hooked.FishId, Mathf.RoundToInt(Fight.ElapsedFightS * 1000f));
+            Debug.Log($"[FOD] landed fish {_hooked.FishId} after {Fight.ElapsedFightS:0.0} s");
             Sfx.Play("land", 0.9f, 1f);
             EndFight();
             Phase = CastPhase.Landing;
@@ -396,6 +398,7 @@ namespace FishOrDie.Gameplay
         void Lose(LoseReason reason, string prompt)
         {
             Server?.LoseFish(_hooked.FishId, reason);
+            Debug.Log($"[FOD] lost fish {_hooked.FishId}: {reason}");
             Hud.Prompt(prompt);
             var at = LurePosition;
             EndFight();

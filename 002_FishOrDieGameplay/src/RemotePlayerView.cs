@@ -544,6 +544,7 @@ namespace FishOrDie.Gameplay
 
             LocalPlayer = PlayerFactory.Build(null);
             LocalPlayer.transform.SetPositionAndRotation(at, facing);
+            Debug.Log($"[FOD] spawned at {(spawn != null ? spawn.name : "the fallback spot")} on {(World.Home != null ? World.Home.name : "no island")}");
 
             // The preview camera is switched off only once the local player exists.
             if (previewCamera != null) previewCamera.gameObject.SetActive(false);
