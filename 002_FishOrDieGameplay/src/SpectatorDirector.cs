@@ -108,6 +108,7 @@ namespace FishOrDie.Gameplay {
 
         void Enter(SpectatorState s, string status) {
             State = s; Status = status; _since = 0f;
+            Debug.Log($"[FOD] spectator: {s} {(s == SpectatorState.Following ? TargetName : status)}");
             StateChanged?.Invoke(s);
         }
 
