@@ -29,7 +29,7 @@ namespace FishOrDie.Tests.Host
         }
 
         /// <summary>Runs frames of real length until <paramref name="done"/>, for at most 60 s.</summary>
-        static void Frames(Func<bool> done)
+        internal static void Frames(Func<bool> done)
         {
             var clock = Stopwatch.StartNew();
             double last = 0;

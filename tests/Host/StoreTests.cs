@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using FishOrDie.Core.Net;
 using FishOrDie.Gameplay;
@@ -45,19 +44,6 @@ namespace FishOrDie.Tests.Host
             _server.Dispose();
         }
 
-        static void Frames(Func<bool> done)
-        {
-            var clock = Stopwatch.StartNew();
-            double last = 0;
-            while (!done() && clock.Elapsed.TotalSeconds < 60)
-            {
-                double now = clock.Elapsed.TotalSeconds;
-                EngineHost.Frame((float)(now - last));
-                last = now;
-            }
-            Assert.True(done());
-        }
-
         static void Click(string card) => Assert.True(InputSystemUIInputModule.Click(UIManager.I.Canvas.GetComponentsInChildren<Transform>()
             .First(t => t.name == card).GetComponentInChildren<Button>().transform.Find("Face").gameObject));
 
@@ -67,25 +53,25 @@ namespace FishOrDie.Tests.Host
             LaunchArgs.Mode = ServerMode.Cloud;
             LaunchArgs.AutoWorld = true;
             SceneManager.LoadScene(GameSession.MenuScene);
-            Frames(() => PlayerAvatar.Local != null);
+            StartTests.Frames(() => PlayerAvatar.Local != null);
             IGameServer server = GameSession.I.Server;
             Assert.IsType<SpacetimeGameServer>(server);
 
             UIManager.I.Store.Open(StoreView.Tab.Protection, UIState.Gameplay);
-            Frames(() => PlatformStore.Products.Count == 5);
+            StartTests.Frames(() => PlatformStore.Products.Count == 5);
             Assert.Equal(new[] { "$1.99 / month", "$4.99 / month", "$0.99", "$1.99", "$3.99" },
                 UIManager.I.Canvas.GetComponentsInChildren<TMP_Text>(true).Where(t => t.name == "Price").Select(t => t.text));
 
             Click("Basic");
             Assert.True(PlatformStore.Busy);
-            Frames(() => !PlatformStore.Busy);
+            StartTests.Frames(() => !PlatformStore.Busy);
             Assert.Equal("", PlatformStore.Status);
             UIManager.I.Store.Show(StoreView.Tab.Doubloons);
             Click("Pack_2800");
-            Frames(() => !PlatformStore.Busy);
+            StartTests.Frames(() => !PlatformStore.Busy);
             Assert.Equal("", PlatformStore.Status);
             Click("Restore");
-            Frames(() => PlatformStore.Status == "Nothing to restore.");
+            StartTests.Frames(() => PlatformStore.Status == "Nothing to restore.");
 
             Assert.Equal(ServerPerks.None, server.Protection);
             Assert.Equal(0, server.Doubloons);
