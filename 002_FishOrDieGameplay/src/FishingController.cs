@@ -174,7 +174,7 @@ namespace FishOrDie.Gameplay
             get
             {
                 var s = Server;
-                if (s != null) foreach (var g in s.Gear) if (g.Equipped && g.ItemId == Shop.TrollingRigId) return g.ItemId;
+                if (s != null) foreach (var g in s.Gear) if (g.ItemId == Shop.TrollingRigId) return g.ItemId;
                 return Shop.StarterRodId;
             }
         }

@@ -66,9 +66,9 @@ namespace FishOrDie.UI
         {
             _session = GameSession.Ensure();
             _ui = ui;
-            // Auto is not a switch position, so it resolves to the platform default; any explicit
-            // mode from the session is kept as the switch's starting value.
-            _worldMode = _session.Mode == ServerMode.Auto ? DefaultWorldMode : _session.Mode;
+            // Auto and Offline are not switch positions, so they resolve to the platform default;
+            // any other mode from the session is kept as the switch's starting value.
+            _worldMode = _session.Mode == ServerMode.Auto || _session.Mode == ServerMode.Offline ? DefaultWorldMode : _session.Mode;
             PlayLobbyMusic();
 
             var panel = UIFactory.Panel(ui.Canvas.transform, "MenuPanel", Theme.PaperD);
@@ -389,10 +389,10 @@ namespace FishOrDie.UI
             {
                 _autoDone = true;
                 // A seed on the command line alone is enough to auto-join; a launch mode of Auto
-                // means Solo, any other mode means Join with the switch's mode.
+                // or Offline means Solo, any other mode means Join with the switch's mode.
                 if (LaunchArgs.AutoWorld || LaunchArgs.Seed.HasValue)
                 {
-                    if (LaunchArgs.Mode == ServerMode.Auto) OnOffline();
+                    if (LaunchArgs.Mode == ServerMode.Auto || LaunchArgs.Mode == ServerMode.Offline) OnOffline();
                     else OnJoinWorld();
                 }
             }

@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using FishOrDie.Core.Net;
+using FishOrDie.Core.Sim;
 using FishOrDie.Gameplay;
+using FishOrDie.Rules;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -97,6 +99,19 @@ namespace FishOrDie.Tests.Gameplay
             EngineHost.Frame(Dt);
             Assert.Equal(after, _fc.Phase);
             Assert.Empty(Server.Fish);
+        }
+
+        [Fact]
+        public void A_bought_trolling_rig_takes_the_fight_at_its_rating()
+        {
+            Shop.TryGet(Shop.TrollingRigId, out var rig);
+            Tests.UI.UiTests.Earn(rig.Price);
+            Server.Buy(Shop.TrollingRigId);
+            Hook();
+            _fc.SetReeling(true);
+            RunUntil(() => false, 0.5f);
+            Assert.Equal(_fc.Fight.RodLoad01(FightProfile.TrollingRigN), _fc.LineLoad01);
+            Assert.NotEqual(_fc.Fight.RodLoad01(FightProfile.StarterRodN), _fc.LineLoad01);
         }
 
         [Fact]

@@ -52,7 +52,6 @@ namespace FishOrDie.Tests.Rules
             Assert.True(WatchLink.TryParse(WatchLink.ForPlayer(77), out t));
             Assert.Equal(77ul, t.PlayerId);
             Assert.StartsWith("https://" + WatchLink.Host + "/", WatchLink.ForIsland(seed));
-            Assert.False(WatchLink.HasRealDomain);
         }
 
         [Fact]

@@ -2,7 +2,9 @@ using System;
 using System.Linq;
 using FishOrDie.Core.Net;
 using FishOrDie.Gameplay;
+using FishOrDie.Net;
 using FishOrDie.Rules;
+using FishOrDie.Server;
 using FishOrDie.UI;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -80,7 +82,7 @@ namespace FishOrDie.Tests.UI
         static void Wait(float seconds) => Until(() => (seconds -= 0.05f) <= 0f);
 
         /// <summary>Fishes for coins on the server as the rod and gun do: hook, land, shoot, grab.</summary>
-        static void Earn(long coins)
+        internal static void Earn(long coins)
         {
             var s = GameSession.I.Server;
             while (s.Coins < coins)
@@ -109,6 +111,32 @@ namespace FishOrDie.Tests.UI
             Assert.IsType<OfflineGameServer>(GameSession.I.Server);
             Assert.True(GameSession.I.InWorld);
             Assert.Equal(UIState.Gameplay, UIManager.I.State);
+        }
+
+        [Fact]
+        public void Join_the_world_shows_the_connection_error_then_joins_on_the_server()
+        {
+            ToMenu();
+            GameSession.I.Mode = ServerMode.Offline;
+            var server = SpacetimeServer.Start(0);
+            server.Dispose();
+            Environment.SetEnvironmentVariable("FOD_SERVER_OVERRIDE", server.Uri);
+            try
+            {
+                Click("JoinWorldButton");
+                Host.StartTests.Frames(() => Find("Status").GetComponent<TMPro.TMP_Text>().text.StartsWith("error  —  "));
+                Assert.Equal(GameSession.MenuScene, SceneManager.GetActiveScene().name);
+
+                using (server = SpacetimeServer.Start(0))
+                {
+                    Environment.SetEnvironmentVariable("FOD_SERVER_OVERRIDE", server.Uri);
+                    Click("JoinWorldButton");
+                    Host.StartTests.Frames(() => PlayerAvatar.Local != null);
+                    Assert.IsType<SpacetimeGameServer>(GameSession.I.Server);
+                    ToMenu();
+                }
+            }
+            finally { Environment.SetEnvironmentVariable("FOD_SERVER_OVERRIDE", null); }
         }
 
         [Fact]
@@ -157,11 +185,13 @@ namespace FishOrDie.Tests.UI
         }
 
         [Fact]
-        public void Pause_then_back_to_the_menu_leaves_the_world()
+        public void Pause_shares_the_island_then_back_to_the_menu_leaves_the_world()
         {
             Solo();
             Press(Keyboard.current.escapeKey);
             Assert.Equal(UIState.Pause, UIManager.I.State);
+            Click("Share");
+            Assert.Equal(WatchLink.ForIsland(GameSession.I.Server.Island.Value.Seed), GUIUtility.systemCopyBuffer);
 
             Click("Leave");
             Until(() => SceneManager.GetActiveScene().name == "MainMenu" && UIManager.I != null);

@@ -1,5 +1,6 @@
 // Stands in for the engine: the application as a desktop player, its window and the machine.
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -123,10 +124,42 @@ namespace UnityEngine
         public static uint GetLatestTimings(uint numFrames, FrameTiming[] timings) => 0;
     }
 
-    /// <summary>No frame is rendered, so a screenshot writes nothing.</summary>
+    /// <summary>No frame is rendered, so a screenshot is a blank placeholder: a PNG of the screen's size in one grey.</summary>
     public static class ScreenCapture
     {
-        public static void CaptureScreenshot(string filename) => Debug.Log("[Screenshot] nothing rendered for " + filename);
+        public static void CaptureScreenshot(string filename)
+        {
+            var idat = new MemoryStream();
+            using (var z = new System.IO.Compression.ZLibStream(idat, System.IO.Compression.CompressionLevel.Optimal, true))
+            {
+                var row = new byte[1 + Screen.width * 3];
+                Array.Fill(row, (byte)128, 1, row.Length - 1);
+                for (int y = 0; y < Screen.height; y++) z.Write(row);
+            }
+            var ihdr = new byte[13];
+            BinaryPrimitives.WriteInt32BigEndian(ihdr, Screen.width);
+            BinaryPrimitives.WriteInt32BigEndian(ihdr.AsSpan(4), Screen.height);
+            ihdr[8] = 8; ihdr[9] = 2;   // 8 bits per channel, RGB
+            using var f = File.Create(filename);
+            f.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+            Chunk(f, "IHDR", ihdr);
+            Chunk(f, "IDAT", idat.ToArray());
+            Chunk(f, "IEND", Array.Empty<byte>());
+        }
+
+        static void Chunk(Stream f, string type, byte[] data)
+        {
+            var head = new byte[8];
+            BinaryPrimitives.WriteInt32BigEndian(head, data.Length);
+            System.Text.Encoding.ASCII.GetBytes(type, 0, 4, head, 4);
+            var crc = new System.IO.Hashing.Crc32();
+            crc.Append(head.AsSpan(4));
+            crc.Append(data);
+            f.Write(head);
+            f.Write(data);
+            BinaryPrimitives.WriteUInt32BigEndian(head, crc.GetCurrentHashAsUInt32());
+            f.Write(head, 0, 4);
+        }
     }
 
     public static class GUIUtility

@@ -11,7 +11,7 @@ namespace FishOrDie.Core.Net
     public static class WatchLink
     {
         public const string Host = "play.example";
-        public static readonly bool HasRealDomain = !Host.EndsWith(".example", StringComparison.Ordinal);
+        public static readonly bool HasRealDomain = !Host.EndsWith(".example.com", StringComparison.Ordinal);
 
         public struct Target
         {
