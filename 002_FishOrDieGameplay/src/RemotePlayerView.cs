@@ -494,6 +494,7 @@ namespace FishOrDie.Gameplay
         public const float HomeReadyTimeoutS = 15f;
         public static GameBootstrap I { get; private set; }
         public GameObject LocalPlayer { get; private set; }
+        IGameServer _server;
 
         /// <summary>
         /// The latest instance to wake replaces I.
@@ -531,6 +532,26 @@ namespace FishOrDie.Gameplay
                 Debug.LogError($"[FOD] the home island was not ready after {HomeReadyTimeoutS:0} s — spawning anyway");
 
             SpawnLocalPlayer(session.Server);
+            _server = session.Server;
+            if (_server != null) _server.IslandChanged += OnIslandChanged;
+        }
+
+        void OnDestroy() { if (_server != null) _server.IslandChanged -= OnIslandChanged; }
+
+        /// <summary>
+        /// The server moved the player to another island (the island command, or docking): once it stands,
+        /// the player goes to its spawn point, unless already on it, as after stepping ashore from the boat.
+        /// </summary>
+        void OnIslandChanged(IslandInfo island) => StartCoroutine(ToHome());
+
+        System.Collections.IEnumerator ToHome()
+        {
+            // The streamer makes the new island Home on the same event; waiting a frame doesn't hang on their order.
+            do yield return null; while (!World.Streamer.HomeReady);
+            var spawn = SpawnPoint.Get(World.Home, (int)(_server.LocalPlayerId % 4ul));
+            var motor = LocalPlayer.GetComponent<PlayerMotor>();
+            if (spawn != null && !World.Home.Contains(motor.transform.position))
+                motor.Teleport(spawn.transform.position, spawn.transform.rotation);
         }
 
         void SpawnLocalPlayer(IGameServer server)

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using FishOrDie.Core.Net;
 using FishOrDie.Gameplay;
 using FishOrDie.Host;
+using FishOrDie.Rules;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -24,6 +25,7 @@ namespace FishOrDie.Tests.Host
         public void Dispose()
         {
             LaunchArgs.AutoWorld = false;
+            LaunchArgs.Seed = null;
             GameSession.I?.LeaveWorld();
             Frames(() => SceneManager.GetActiveScene().name == GameSession.MenuScene);
         }
@@ -57,6 +59,23 @@ namespace FishOrDie.Tests.Host
             Vector3 at = PlayerAvatar.Local.transform.position;
             Assert.True(World.Home.Contains(at));
             Assert.Equal(at, SpawnPoint.Get(World.Home, (int)(GameSession.I.Server.LocalPlayerId % 4)).transform.position);
+        }
+
+        [Fact]
+        public void The_island_command_puts_the_player_on_the_new_home_islands_spawn_point()
+        {
+            LaunchArgs.Mode = ServerMode.Offline;
+            LaunchArgs.Seed = 7;
+            SceneManager.LoadScene(GameSession.MenuScene);
+            Frames(() => PlayerAvatar.Local != null);
+            double joined = Time.timeAsDouble;
+            Frames(() => Time.timeAsDouble - joined >= Limits.JoinCooldownMs / 1000.0);
+            Assert.Equal(7u, World.Home.Seed);
+            Assert.Equal("going to island 42", DevCommands.Run("island 42"));
+
+            Frames(() => World.Home.Seed == 42 && World.Home.Contains(PlayerAvatar.Local.transform.position));
+            Assert.Equal(SpawnPoint.Get(World.Home, (int)(GameSession.I.Server.LocalPlayerId % 4)).transform.position,
+                PlayerAvatar.Local.transform.position);
         }
     }
 }
