@@ -104,6 +104,66 @@ namespace FishOrDie.Gameplay
         }
         void OnDestroy() { if (_i == this) _i = null; }
 
+        void Update()
+        {
+            // Everything is placed around the camera; until one exists there is nothing to do.
+            if (_cam == null)
+            {
+                var cam = Camera.main;
+                if (cam == null) return;
+                _cam = cam.transform;
+                // First sight of the camera spreads the clouds over the sky around it and
+                // picks the water the gulls circle.
+                foreach (var c in _clouds)
+                    c.position = new Vector3(_cam.position.x + Random.Range(-300f, 300f), Random.Range(60f, 90f), _cam.position.z + Random.Range(-300f, 300f));
+                _gullCentre = OpenWater(_cam.position);
+            }
+            Vector3 eye = _cam.position;
+            float dt = Time.deltaTime, t = Time.time;
+            // Clouds ride the wind; one more than 300 off the camera on an axis wraps to the other side.
+            foreach (var c in _clouds)
+            {
+                Vector3 p = c.position + Wind * dt;
+                p.x = eye.x + Mathf.Repeat(p.x - eye.x + 300f, 600f) - 300f;
+                p.z = eye.z + Mathf.Repeat(p.z - eye.z + 300f, 600f) - 300f;
+                c.position = p;
+            }
+            // Gulls circle open water near the camera, picked again once the camera has left it behind.
+            if (new Vector2(_gullCentre.x - eye.x, _gullCentre.z - eye.z).magnitude > 200f) _gullCentre = OpenWater(eye);
+            foreach (var g in _gulls)
+            {
+                // Speed is along the circle, so the angle turns by Speed / Radius a second.
+                float a = g.Phase + t * g.Speed / g.Radius;
+                g.Body.position = _gullCentre + new Vector3(Mathf.Cos(a) * g.Radius, g.Height, Mathf.Sin(a) * g.Radius);
+                g.Body.rotation = Quaternion.LookRotation(new Vector3(-Mathf.Sin(a), 0f, Mathf.Cos(a)) * Mathf.Sign(g.Speed));
+                // The left wing is mirrored, so the same flap goes the other way round Z.
+                float flap = Mathf.Sin(t * 5f + g.Flap) * 30f;
+                g.WingR.localRotation = Quaternion.Euler(0f, 0f, flap);
+                g.WingL.localRotation = Quaternion.Euler(0f, 0f, -flap);
+            }
+            // Drift pieces not placed yet or left 150 behind are put back on open water; they bob and turn.
+            foreach (var d in _drift)
+            {
+                if (float.IsNaN(d.Pos.x) || new Vector2(d.Pos.x - eye.x, d.Pos.z - eye.z).magnitude > 150f) d.Pos = OpenWater(eye);
+                d.Yaw += d.Spin * dt;
+                d.T.SetPositionAndRotation(d.Pos + Vector3.up * (Mathf.Sin(t * 1.5f + d.Spin) * 0.08f), Quaternion.Euler(0f, d.Yaw, 0f));
+            }
+            // The baitfish waits _nextJump seconds, then leaps a 0.8 s arc out of open water and hides again.
+            if (_jumpT < 0f)
+            {
+                if ((_nextJump -= dt) > 0f) return;
+                _jumpFrom = OpenWater(eye);
+                _jumpTo = _jumpFrom + Quaternion.Euler(0f, Random.Range(0f, 360f), 0f) * Vector3.forward * Random.Range(1f, 2.5f);
+                _jumpT = 0f;
+                _jumper.gameObject.SetActive(true);
+            }
+            float u = (_jumpT += dt) / 0.8f;
+            if (u >= 1f) { _jumpT = -1f; _nextJump = Random.Range(4f, 12f); _jumper.gameObject.SetActive(false); return; }
+            // A parabola 1 high at its middle; the fish points along its path, nose up then down.
+            _jumper.SetPositionAndRotation(Vector3.Lerp(_jumpFrom, _jumpTo, u) + Vector3.up * (4f * u * (1f - u)),
+                Quaternion.LookRotation(_jumpTo - _jumpFrom + Vector3.up * (4f - 8f * u)));
+        }
+
         /// <summary>A visible patch of open water near the camera: far enough to read as "out there", not on
         /// top of it, and not inside an island - sampled a few times, first open-water answer wins.</summary>
         static Vector3 OpenWater(Vector3 eye)

@@ -1,4 +1,4 @@
-// Stands in for the engine: prefs kept in a file, JSON over public fields, the (empty) resources and layers.
+// Stands in for the engine: prefs kept in a file, JSON over public fields, resources (blank materials only) and layers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,10 +66,13 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>No asset ships with the player, so nothing loads; the engine's own primitive meshes are built in.</summary>
+    /// <summary>Only materials load: a file at Resources/&lt;path&gt;.mat beside the player gives a blank material
+    /// named after it; everything else is null. The engine's own primitive meshes are built in.</summary>
     public static class Resources
     {
-        public static T Load<T>(string path) where T : Object => null;
+        public static T Load<T>(string path) where T : Object =>
+            typeof(T) == typeof(Material) && File.Exists(Path.Combine(AppContext.BaseDirectory, "Resources", path + ".mat"))
+                ? (T)(Object)new Material(Shader.Find("Standard")) { name = Path.GetFileName(path) } : null;
 
         public static T GetBuiltinResource<T>(string path) where T : Object
         {
