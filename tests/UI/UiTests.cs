@@ -65,6 +65,7 @@ namespace FishOrDie.Tests.UI
         static void Solo()
         {
             ToMenu();
+            Wait(Limits.JoinCooldownMs / 1000f);
             Click("OfflineButton");
             Until(() => SceneManager.GetActiveScene().name == "World" && UIManager.I != null && PlayerAvatar.Local != null);
         }
