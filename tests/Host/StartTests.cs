@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using FishOrDie.Core.Net;
 using FishOrDie.Gameplay;
 using FishOrDie.Host;
@@ -76,6 +77,37 @@ namespace FishOrDie.Tests.Host
             Frames(() => World.Home.Seed == 42 && World.Home.Contains(PlayerAvatar.Local.transform.position));
             Assert.Equal(SpawnPoint.Get(World.Home, (int)(GameSession.I.Server.LocalPlayerId % 4)).transform.position,
                 PlayerAvatar.Local.transform.position);
+        }
+
+        [Fact]
+        public void Clouds_drift_with_the_wind_gulls_circle_and_flap_and_the_baitfish_jumps()
+        {
+            LaunchArgs.Mode = ServerMode.Offline;
+            LaunchArgs.AutoWorld = true;
+            SceneManager.LoadScene(GameSession.MenuScene);
+            Frames(() => PlayerAvatar.Local != null);
+
+            var life = Object.FindAnyObjectByType<AmbientLife>();
+            Assert.True(life.enabled);
+            var parts = life.GetComponentsInChildren<Transform>(true);
+            var clouds = parts.Where(t => t.name == "Cloud").ToArray();
+            Assert.Equal(AmbientLife.CloudCount, clouds.Length);
+            Assert.Equal(AmbientLife.GullCount, parts.Count(t => t.name == "Gull"));
+            Transform gull = parts.First(t => t.name == "Gull"), wing = gull.Find("WingR");
+            GameObject fish = parts.First(t => t.name == "Baitfish").gameObject;
+
+            EngineHost.Frame(0.05f);
+            var from = clouds.Select(c => c.position).ToArray();
+            Vector3 gullAt = gull.position;
+            Quaternion flap = wing.localRotation;
+            bool jumped = false;
+            for (int i = 0; i < 100; i++) { EngineHost.Frame(0.05f); jumped |= fish.activeSelf; }
+
+            // 5 s of a wind of (2.6, 0, 1.2); a cloud that wrapped round the camera meanwhile is let off.
+            Assert.True(clouds.Where((c, i) => Vector3.Distance(c.position - from[i], new Vector3(13f, 0f, 6f)) < 0.1f).Count() >= 12);
+            Assert.True(Vector3.Distance(gull.position, gullAt) > 5f);
+            Assert.True(wing.localRotation != flap);
+            Assert.True(jumped);
         }
     }
 }
