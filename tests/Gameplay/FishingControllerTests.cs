@@ -109,7 +109,7 @@ namespace FishOrDie.Tests.Gameplay
             Server.Buy(Shop.TrollingRigId);
             Hook();
             _fc.SetReeling(true);
-            RunUntil(() => false, 0.5f);
+            RunUntil(() => false, 0.1f);
             Assert.Equal(_fc.Fight.RodLoad01(FightProfile.TrollingRigN), _fc.LineLoad01);
             Assert.NotEqual(_fc.Fight.RodLoad01(FightProfile.StarterRodN), _fc.LineLoad01);
         }

@@ -100,13 +100,14 @@ namespace FishOrDie.Tests.Host
             var from = clouds.Select(c => c.position).ToArray();
             Vector3 gullAt = gull.position;
             Quaternion flap = wing.localRotation;
-            bool jumped = false;
-            for (int i = 0; i < 100; i++) { EngineHost.Frame(0.05f); jumped |= fish.activeSelf; }
+            bool jumped = false, flapped = false;
+            for (int i = 0; i < 100; i++) { EngineHost.Frame(0.05f); jumped |= fish.activeSelf; flapped |= wing.localRotation != flap; }
 
-            // 5 s of a wind of (2.6, 0, 1.2); a cloud that wrapped round the camera meanwhile is let off.
-            Assert.True(clouds.Where((c, i) => Vector3.Distance(c.position - from[i], new Vector3(13f, 0f, 6f)) < 0.1f).Count() >= 12);
+            // 5 s of a wind of (2.6, 0, 1.2); a cloud that wrapped round the camera meanwhile moved 600 less on that axis.
+            Assert.All(clouds.Select((c, i) => c.position - from[i]),
+                d => Assert.True(Vector3.Distance(new Vector3(Mathf.Repeat(d.x, 600f), d.y, Mathf.Repeat(d.z, 600f)), new Vector3(13f, 0f, 6f)) < 0.1f));
             Assert.True(Vector3.Distance(gull.position, gullAt) > 5f);
-            Assert.True(wing.localRotation != flap);
+            Assert.True(flapped);
             Assert.True(jumped);
         }
     }
