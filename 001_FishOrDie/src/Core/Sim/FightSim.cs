@@ -124,6 +124,7 @@ namespace FishOrDie.Core.Sim
             // TickFight.
             MaxStamina = cls == FishClass.Junk ? 0f : WeightKg * StaminaPerKg;
             Stamina = MaxStamina;
+            Dead = false;
             // The extra 0.05 s keeps the landing guard alive through the tick on which MinFightS
             // would otherwise just be reached.
             MinFightS = Economy.MinFightMs(Economy.KgToGrams(WeightKg)) / 1000f + 0.05f;
