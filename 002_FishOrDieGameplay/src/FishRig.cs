@@ -308,7 +308,7 @@ namespace FishOrDie.Gameplay
 
         void FixedUpdate()
         {
-            if (Physical && !HeadPinned) RollOntoFlank();
+            if (Physical && !HeadPinned && Count >= 2) RollOntoFlank();
             // The flop drive runs only for a pinned fish, so a free fish only rolls over.
             if (!Physical || !HeadPinned || Motion != FishMotion.Flop || Count < 2) return;
             // A travelling wave down the body — acceleration, so mass does not slow it.
