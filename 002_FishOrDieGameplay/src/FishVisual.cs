@@ -200,7 +200,7 @@ namespace FishOrDie.Gameplay
 
         void Update()
         {
-            if (Rig != null)
+            if (Rig != null || _renderer == null)
             {
                 if (_flash > 0f)
                 {
