@@ -62,7 +62,7 @@ namespace FishOrDie.Gameplay
         {
             _touchBound = true;
             // Pointer delta covers a finger drag, which never reaches Mouse delta.
-            _look?.ApplyBindingOverride("<Mouse>/delta", null, "<Pointer>/delta");
+            _look?.ApplyBindingOverride("<Pointer>/delta", null, "<Mouse>/delta");
             // An empty group means the override matches the binding with no group.
             _attack?.ApplyBindingOverride("", null, "<Touchscreen>/primaryTouch/tap");
         }
