@@ -43,9 +43,10 @@ namespace FishOrDie.Gameplay
             var go = new GameObject("Sea", typeof(MeshFilter), typeof(MeshRenderer));
             var s = go.AddComponent<SeaPlane>();
             // WaterSurface is added after SeaPlane, so SeaPlane.OnEnable runs Rebuild before the
-            // surface exists and skips the Push step; WaterSurface.OnEnable still has no material
-            // at that point.
+            // surface exists and skips the Push step; Rebuild runs again once the surface is there,
+            // to give it the material and push the waves.
             go.AddComponent<WaterSurface>();
+            s.Rebuild();
             return s;
         }
 
