@@ -97,7 +97,9 @@ namespace FishOrDie.Gameplay
             // so the pool grows to the peak number of overlapping sounds.
             foreach (var src in _pool)
                 if (src != null && !src.isPlaying) return src;
-            var s = _root.AddComponent<AudioSource>();
+            var go = new GameObject("SfxSource");
+            go.transform.SetParent(_root.transform, false);
+            var s = go.AddComponent<AudioSource>();
             s.playOnAwake = false;
             s.spatialBlend = 0f;
             _pool.Add(s);
