@@ -33,6 +33,7 @@ namespace FishOrDie.Gameplay {
         GameObject _demoRig;
         RemotePlayerView _view;
         bool _demoStarting;
+        ServerMode _liveMode;
         public string Status { get; private set; } = "";
         public string TargetName { get; private set; } = "";
 
@@ -245,7 +246,7 @@ namespace FishOrDie.Gameplay {
             _wanted = t;
             // The demo has torn down its live connection, so the only way to honour a new watch
             // request is to reload the scene.
-            if (State == SpectatorState.Demo) { SceneManager.LoadScene("Spectator"); return; }
+            if (State == SpectatorState.Demo) { _session.Mode = _liveMode; SceneManager.LoadScene("Spectator"); return; }
             if (_spectator != null && _spectator.HasRoster) Pick();
         }
 
@@ -267,6 +268,7 @@ namespace FishOrDie.Gameplay {
             // Pump after Disconnect so the disconnect is processed before the mode switches to
             // Offline.
             if (_session.Server is SpectatorGameServer s) { s.Disconnect(); s.Pump(); }
+            _liveMode = _session.Mode;
             _session.Mode = ServerMode.Offline;
             _session.JoinWorld(_wanted.Seed);
 
