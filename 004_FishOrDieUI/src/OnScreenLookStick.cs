@@ -91,7 +91,11 @@ namespace FishOrDie.UI
             var offset = Offset(e);
             // Until the finger leaves tapSlop, small drags neither move the knob nor cancel a
             // pending tap or hold; once looking, every drag counts.
-            if (_press != Press.Look && offset.magnitude < tapSlop) return; // a jittery tap stays a tap
+            if (_press != Press.Look && offset.magnitude < tapSlop)         // a jittery tap stays a tap
+            {
+                if (_press == Press.Hold) Move(Vector2.zero);               // back near centre: rest
+                return;
+            }
             // A Hold press stays a Hold while dragging, so loading and aiming can happen together.
             if (_press == Press.Pending) _press = Press.Look;               // moved: looking, not loading
             Move(offset);
@@ -117,7 +121,7 @@ namespace FishOrDie.UI
                 _rect, e.position, e.pressEventCamera, out var local);
             // Measured from the rect's centre, not the pivot, so the stick reads zero at its
             // visual middle whatever the pivot.
-            return local - _rect.rect.center;
+            return local - _rect.rect.center + (knob == _rect ? knob.anchoredPosition - _origin : Vector2.zero);
         }
 
         void Move(Vector2 offset)

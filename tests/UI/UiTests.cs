@@ -225,5 +225,31 @@ namespace FishOrDie.Tests.UI
             Click("Back");
             Assert.Equal(UIState.Menu, UIManager.I.State);
         }
+
+        [Fact]
+        public void The_touch_look_stick_held_presses_attack_turns_the_view_and_rests_back_at_its_centre()
+        {
+            FishOrDie.Host.Program.Setup();
+            LaunchArgs.Touch = true;
+            try
+            {
+                Solo();
+                var knob = Find("LookKnob");
+                var stick = knob.GetComponent<OnScreenLookStick>();
+                Vector2 centre = InputSystemUIInputModule.ScreenPoint(knob);
+                var e = InputSystemUIInputModule.Press(knob, centre, 0);
+                Wait(stick.holdAfter + 0.05f);
+                Assert.True(stick.Holding);
+                Assert.True(PlayerAvatar.Local.Input.AttackHeld);
+                InputSystemUIInputModule.Move(e, centre + new Vector2(30f, 0f));
+                Assert.NotEqual(Vector2.zero, stick.Deflection);
+                Wait(0.1f);
+                Assert.NotEqual(Vector2.zero, PlayerAvatar.Local.Input.Look);
+                InputSystemUIInputModule.Move(e, centre + new Vector2(2f, 0f));
+                Assert.Equal(Vector2.zero, stick.Deflection);
+                InputSystemUIInputModule.Release(e);
+            }
+            finally { LaunchArgs.Touch = false; }
+        }
     }
 }
