@@ -515,6 +515,7 @@ namespace FishOrDie.UI
                 b.Radius = 12f;
                 b.DropHeight = 3f;
                 btn.transform.Find("Face").GetComponent<Image>().sprite = Shapes.Fill(12f);
+                b.Border.sprite = Shapes.Ring(12f, 2f);
                 var dr = btn.transform.Find("Drop").GetComponent<Image>();
                 dr.sprite = Shapes.Fill(12f);
                 dr.rectTransform.offsetMin = new Vector2(0, -3f);
