@@ -2,7 +2,7 @@ using UnityEngine;
 namespace FishOrDie.Gameplay {
 /// <summary>
 /// Mouse look for first-person AND a tripod's seat: rotates the holder's yaw and tilts
-/// the eye by pitch, clamped. Sensitivity scales in one place so the settings UI (DAY4)
+/// the eye by pitch, clamped. Sensitivity scales in one place so the settings UI
 /// can change it — no other system reads Input.GetAxis for camera.
 /// </summary>
 [RequireComponent(typeof(PlayerInputReader))]
@@ -21,7 +21,7 @@ public class PlayerLook : MonoBehaviour
     public bool Frozen { get; set; } // tripod seat, menus
 
     /// <summary>Decaying kick that shots add: applied on top of _pitch for display only, so a
-    /// bounced camera never stores a lie (TARGETS §16 "The camera doesn't bounce").</summary>
+    /// bounced camera never stores a lie.</summary>
     public const float RecoilRecoverDegPerS = 12f;
 
     void Awake()
@@ -56,7 +56,7 @@ public class PlayerLook : MonoBehaviour
     }
 
     /// <summary>Set yaw+pitch to aim at a world point (cast snap, tripod seat entry). The kick
-    /// and any in-flight decay reset: a fresh aim is not under recoil (TARGETS §16).</summary>
+    /// and any in-flight decay reset: a fresh aim is not under recoil.</summary>
     public void AimAt(Vector3 worldPoint)
     {
         var origin = eye != null ? eye.position : transform.position;

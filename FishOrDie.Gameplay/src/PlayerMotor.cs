@@ -1,7 +1,7 @@
 using UnityEngine;
 namespace FishOrDie.Gameplay {
 /// <summary>
-/// Controller (not rigidbody — see ARCH §10). Walk/sprint in look-yaw direction; gravity +
+/// Controller (not rigidbody). Walk/sprint in look-yaw direction; gravity +
 /// jump; a water column overriding motion once depth passes swimDepth; footfall thumps
 /// scaled by the material under the feet (the interim audio palette). Disable the
 /// CharacterController to teleport (used by rod/tripod seats).
@@ -115,7 +115,7 @@ public class PlayerMotor : MonoBehaviour
         Sfx.PlayAt(StepSfx(), transform.position, Sprinting ? 0.35f : 0.25f, pitch);
     }
 
-    // The §5 palette in miniature: terrain, planks (decks) or sand (the rim delta).
+    // The palette in miniature: terrain, planks (decks) or sand (the rim delta).
     string StepSfx()
     {
         // The ray starts 0.3 m up so a foot slightly sunk into the ground still hits it; a miss of
@@ -129,7 +129,7 @@ public class PlayerMotor : MonoBehaviour
     }
 
     /// <summary>Mount/dismount a seat: disables the controller so the teleport sticks
-    /// (DAY1-PROMPT gotcha — a live CharacterController fights the move).</summary>
+    /// (a live CharacterController fights the move).</summary>
     public void Teleport(Vector3 position, Quaternion rotation)
     {
         _cc.enabled = false;

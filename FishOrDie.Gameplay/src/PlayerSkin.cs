@@ -5,7 +5,7 @@ using FishOrDie.Rules;
 
 namespace FishOrDie.Gameplay {
 /// <summary>
-/// Equipped skin palette (TARGETS §16): rod butt + character arms, from
+/// Equipped skin palette: rod butt + character arms, from
 /// whichever skin the server says this actor holds. Body capsule stays neutral
 /// so both stylings read on any skin. Attach at boot on every actor; re-reads
 /// on GearChanged.

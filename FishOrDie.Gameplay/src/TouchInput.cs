@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace FishOrDie.Gameplay {
 /// <summary>
-/// The phone test path (TOUCH-PROMPT §3): ONE switch decides whether the touch
+/// The phone test path: ONE switch decides whether the touch
 /// layer exists at all. Native mobile counts too — the device target is Android
 /// and the joystick is still the reason that build needs to exist.
 /// </summary>

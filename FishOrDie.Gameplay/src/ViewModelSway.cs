@@ -2,9 +2,9 @@ using UnityEngine;
 
 namespace FishOrDie.Gameplay {
 /// <summary>
-/// VIEWMODEL LIFE (DAY18-PROMPT §4). Attached to the PlayerCamera by SceneDirector (the same pattern
-/// as Crosshair, recoil-proof: nothing in this class names or writes toward a shoulder AIM pose —
-/// §4.5's one rule). It OBSERVES the
+/// VIEWMODEL LIFE. Attached to the PlayerCamera by SceneDirector (the same pattern
+/// as Crosshair, recoil-proof: nothing in this class names or writes toward a shoulder AIM pose).
+/// It OBSERVES the
 /// motor and the hands and leans/translates the camera, so the world holds still while the
 /// angler moves, breathes, plants, lands and snaps.
 ///
@@ -36,7 +36,7 @@ public class ViewModelSway : MonoBehaviour
         _eyeBase = eye != null ? eye.localPosition : Vector3.zero;
     }
 
-    /// <summary>The bob's stride model (TARGETS §16 "weapon reads as moving on legs"): the phase
+    /// <summary>The bob's stride model: the phase
     /// advances with distance walked, a step per stride.</summary>
     public const float WalkStrideM = 1.7f, SprintStrideM = 2.3f;
 
