@@ -67,11 +67,11 @@ namespace SpacetimeDB.Types
 
         public override int GetHashCode()
         {
-            int hashccode = 0;
-            hashccode ^= PlayerId.GetHashCode();
-            hashccode ^= AccountId.GetHashCode();
-            hashccode ^= LinkedAt.GetHashCode();
-            return hashccode;
+            int hashCode = 0;
+            hashCode ^= PlayerId.GetHashCode();
+            hashCode ^= AccountId.GetHashCode();
+            hashCode ^= LinkedAt.GetHashCode();
+            return hashCode;
         }
 
         public bool Equals(AccountLink that)

@@ -115,17 +115,17 @@ namespace SpacetimeDB.Types
 
         public override int GetHashCode()
         {
-            int hashccode = 0;
-            hashccode ^= Id.GetHashCode();
-            hashccode ^= PlayerId.GetHashCode();
-            hashccode ^= FishId.GetHashCode();
-            hashccode ^= SpeciesId.GetHashCode();
-            hashccode ^= WeightG.GetHashCode();
-            hashccode ^= Variant.GetHashCode();
-            hashccode ^= ValueCoins.GetHashCode();
-            hashccode ^= BankedBy.GetHashCode();
-            hashccode ^= LandedAt.GetHashCode();
-            return hashccode;
+            int hashCode = 0;
+            hashCode ^= Id.GetHashCode();
+            hashCode ^= PlayerId.GetHashCode();
+            hashCode ^= FishId.GetHashCode();
+            hashCode ^= SpeciesId.GetHashCode();
+            hashCode ^= WeightG.GetHashCode();
+            hashCode ^= Variant.GetHashCode();
+            hashCode ^= ValueCoins.GetHashCode();
+            hashCode ^= BankedBy.GetHashCode();
+            hashCode ^= LandedAt.GetHashCode();
+            return hashCode;
         }
 
         public bool Equals(CatchLog that)

@@ -60,10 +60,10 @@ namespace SpacetimeDB.Types
 
         public override int GetHashCode()
         {
-            int hashccode = 0;
-            hashccode ^= Id.GetHashCode();
-            hashccode ^= (MinVersion == null ? 0 : MinVersion.GetHashCode());
-            return hashccode;
+            int hashCode = 0;
+            hashCode ^= Id.GetHashCode();
+            hashCode ^= (MinVersion == null ? 0 : MinVersion.GetHashCode());
+            return hashCode;
         }
 
         public bool Equals(ClientGate that)

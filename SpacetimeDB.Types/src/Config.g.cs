@@ -75,12 +75,12 @@ namespace SpacetimeDB.Types
 
         public override int GetHashCode()
         {
-            int hashccode = 0;
-            hashccode ^= Id.GetHashCode();
-            hashccode ^= RouletteMin.GetHashCode();
-            hashccode ^= RouletteMax.GetHashCode();
-            hashccode ^= Admin.GetHashCode();
-            return hashccode;
+            int hashCode = 0;
+            hashCode ^= Id.GetHashCode();
+            hashCode ^= RouletteMin.GetHashCode();
+            hashCode ^= RouletteMax.GetHashCode();
+            hashCode ^= Admin.GetHashCode();
+            return hashCode;
         }
 
         public bool Equals(Config that)

@@ -92,14 +92,14 @@ namespace SpacetimeDB.Types
 
         public override int GetHashCode()
         {
-            int hashccode = (OriginalTransactionId == null ? 0 : OriginalTransactionId.GetHashCode())
+            int hashCode = (OriginalTransactionId == null ? 0 : OriginalTransactionId.GetHashCode())
                 ^ AccountId.GetHashCode()
                 ^ (Source == null ? 0 : Source.GetHashCode())
                 ^ (ProductId == null ? 0 : ProductId.GetHashCode())
                 ^ ActiveUntilMs.GetHashCode()
                 ^ Revoked.GetHashCode()
                 ^ SignedMs.GetHashCode();
-            return hashccode;
+            return hashCode;
         }
 
         public bool Equals(Entitlement that)

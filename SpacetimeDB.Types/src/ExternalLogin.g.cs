@@ -80,12 +80,12 @@ namespace SpacetimeDB.Types
 
         public override int GetHashCode()
         {
-            int hashccode = (Key == null ? 0 : Key.GetHashCode())
+            int hashCode = (Key == null ? 0 : Key.GetHashCode())
                 ^ AccountId.GetHashCode()
                 ^ (Provider == null ? 0 : Provider.GetHashCode())
                 ^ (Subject == null ? 0 : Subject.GetHashCode())
                 ^ LinkedAt.GetHashCode();
-            return hashccode;
+            return hashCode;
         }
 
         public bool Equals(ExternalLogin that)

@@ -167,7 +167,7 @@ namespace SpacetimeDB.Types
 
         public override int GetHashCode()
         {
-            int hashccode = Id.GetHashCode()
+            int hashCode = Id.GetHashCode()
                 ^ IslandId.GetHashCode()
                 ^ CellKey.GetHashCode()
                 ^ OwnerId.GetHashCode()
@@ -187,7 +187,7 @@ namespace SpacetimeDB.Types
                 ^ GrabbedBy.GetHashCode()
                 ^ HookedAt.GetHashCode()
                 ^ UpdatedAt.GetHashCode();
-            return hashccode;
+            return hashCode;
         }
 
         public bool Equals(Fish that)

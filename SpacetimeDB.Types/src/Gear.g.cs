@@ -71,11 +71,11 @@ namespace SpacetimeDB.Types
 
         public override int GetHashCode()
         {
-            int hashccode = Id.GetHashCode()
+            int hashCode = Id.GetHashCode()
                 ^ PlayerId.GetHashCode()
                 ^ ItemId.GetHashCode()
                 ^ Equipped.GetHashCode();
-            return hashccode;
+            return hashCode;
         }
 
         public bool Equals(Gear that)

@@ -156,18 +156,18 @@ namespace SpacetimeDB.Types
         /// </summary>
         public override int GetHashCode()
         {
-            int hashccode = PlayerId.GetHashCode();
-            hashccode ^= LastHookAt.GetHashCode();
-            hashccode ^= LastHitAt.GetHashCode();
-            hashccode ^= LastSpinAt.GetHashCode();
-            hashccode ^= LastSailAt.GetHashCode();
-            hashccode ^= LastJoinAt.GetHashCode();
-            hashccode ^= LastPresenceAt.GetHashCode();
-            hashccode ^= LastFishPoseAt.GetHashCode();
-            hashccode ^= LastSeenAccruedAt.GetHashCode();
-            hashccode ^= LandingWindowStart.GetHashCode();
-            hashccode ^= LandingsInWindow.GetHashCode();
-            return hashccode;
+            int hashCode = PlayerId.GetHashCode();
+            hashCode ^= LastHookAt.GetHashCode();
+            hashCode ^= LastHitAt.GetHashCode();
+            hashCode ^= LastSpinAt.GetHashCode();
+            hashCode ^= LastSailAt.GetHashCode();
+            hashCode ^= LastJoinAt.GetHashCode();
+            hashCode ^= LastPresenceAt.GetHashCode();
+            hashCode ^= LastFishPoseAt.GetHashCode();
+            hashCode ^= LastSeenAccruedAt.GetHashCode();
+            hashCode ^= LandingWindowStart.GetHashCode();
+            hashCode ^= LandingsInWindow.GetHashCode();
+            return hashCode;
         }
 
         /// <summary>

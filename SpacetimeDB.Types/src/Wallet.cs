@@ -106,11 +106,11 @@ namespace SpacetimeDB.Types
         /// </summary>
         public override int GetHashCode()
         {
-            int hashccode = PlayerId.GetHashCode();
-            hashccode ^= Coins.GetHashCode();
-            hashccode ^= Lifetime.GetHashCode();
-            hashccode ^= UpdatedAt.GetHashCode();
-            return hashccode;
+            int hashCode = PlayerId.GetHashCode();
+            hashCode ^= Coins.GetHashCode();
+            hashCode ^= Lifetime.GetHashCode();
+            hashCode ^= UpdatedAt.GetHashCode();
+            return hashCode;
         }
 
         /// <summary>
