@@ -49,10 +49,10 @@ namespace FishOrDie.Gameplay
             if (_sea == null) return;
             var p = PlayerAvatar.Local;
             // Height of the player above the water surface; with no local player this is 2 m.
-            float depth = p != null ? p.transform.position.y - WaterSurface.HeightAt(p.transform.position) : 2f;
+            float height = p != null ? p.transform.position.y - WaterSurface.HeightAt(p.transform.position) : 2f;
             // Full volume up to 1 m above the water, fading out by 9 m; being below the surface
             // counts as full.
-            float wet = Mathf.Clamp01(1f - Mathf.Max(0f, depth - 1f) / 8f);
+            float wet = Mathf.Clamp01(1f - Mathf.Max(0f, height - 1f) / 8f);
             bool alone = p == null;
             _target = Mix.Ambient * (alone ? 0.25f : Mathf.Lerp(0.15f, 0.5f, wet));
             // Unscaled time keeps the fade running while the game is paused; it moves at most 0.4

@@ -88,19 +88,19 @@ namespace FishOrDie.Gameplay
                 t = 0f;
                 while (_fc.Phase == CastPhase.Soaking && t < 12f) { t += Time.deltaTime; yield return null; }
                 // Hold for the whole fight — reeling a fish takes a while at these bite weights.
-                var spentT = 0f; var reel = true;
+                var decideIn = 0f; var reel = true;
                 while (_fc.Phase == CastPhase.Fighting)
                 {
                     var f = _fc.Fight;
-                    spentT -= Time.deltaTime;
+                    decideIn -= Time.deltaTime;
                     // Only switch a few times a second — scripting it raw oscillates at 50 Hz.
                     // Reel while the tension is safe and stop when it nears the break; once stopped,
                     // wait until it has dropped well back before reeling again. Always reel in the
                     // first half second and once the fish is spent.
-                    if (spentT <= 0f)
+                    if (decideIn <= 0f)
                     {
                         // Decisions are made every 0.25 s, four times a second.
-                        spentT = 0.25f;
+                        decideIn = 0.25f;
                         // While reeling, tension is rescaled by 1/1.6, and the test multiplies it
                         // back. Reeling therefore stops once raw tension reaches 0.95 and resumes
                         // once it falls below 0.95 again.

@@ -448,8 +448,8 @@ namespace FishOrDie.Gameplay
             // When the bow points straight up or down the projection vanishes, so world forward
             // stands in and normalising a zero vector is never needed.
             fwd = fwd.sqrMagnitude > 0.0001f ? fwd.normalized : Vector3.forward;
-            Vector3 vOnPlane = _rb.linearVelocity;
-            Vector3 flat = new Vector3(vOnPlane.x, 0f, vOnPlane.z);
+            Vector3 v = _rb.linearVelocity;
+            Vector3 flat = new Vector3(v.x, 0f, v.z);
             float along = Vector3.Dot(flat, fwd);
 
             if (Mathf.Abs(_throttle) > 0.01f)

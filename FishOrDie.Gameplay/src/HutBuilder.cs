@@ -78,13 +78,13 @@ namespace FishOrDie.Gameplay
             {
                 // Cylinder primitives are 2 units tall at scale 1, so a y scale of 0.9 gives 1.8
                 // m, centred 0.45 m up.
-                var felt0 = Box(t, "RouletteTable", new Vector3(3f, floorTop + 0.45f, -1.5f),
+                var table = Box(t, "RouletteTable", new Vector3(3f, floorTop + 0.45f, -1.5f),
                     new Vector3(2.2f, 0.9f, 2.2f), felt, type: PrimitiveType.Cylinder);
-                felt0.layer = iLayer;
-                felt0.AddComponent<RouletteTable>();
+                table.layer = iLayer;
+                table.AddComponent<RouletteTable>();
                 // The rim is parented to the scaled table, so its position and size are relative
                 // to it. Here 0.5 local is the cylinder's top cap at scale 1.
-                Box(felt0.transform, "Rim", new Vector3(0, 0.5f, 0), new Vector3(1.05f, 0.08f, 1.05f), wood,
+                Box(table.transform, "Rim", new Vector3(0, 0.5f, 0), new Vector3(1.05f, 0.08f, 1.05f), wood,
                     type: PrimitiveType.Cylinder);
             }
 

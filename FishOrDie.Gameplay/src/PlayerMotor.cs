@@ -55,14 +55,14 @@ public class PlayerMotor : MonoBehaviour
         float dt = Time.deltaTime;
         // Frozen zeroes the move input but gravity, water and the controller still run, so a
         // frozen player still falls and floats.
-        var look = Frozen ? Vector2.zero : _input.Move;
-        var wish = transform.right * look.x + transform.forward * look.y;
+        var move = Frozen ? Vector2.zero : _input.Move;
+        var wish = transform.right * move.x + transform.forward * move.y;
         // Only vectors longer than 1 are normalised, so diagonal input is not faster while analog
         // magnitudes below 1 keep partial speed.
         if (wish.sqrMagnitude > 1f) wish.Normalize();
         // Sprint needs forward input above 0.1; strafing or backing up with sprint held stays at
         // walk speed.
-        Sprinting = !Frozen && _input.Sprint && look.y > 0.1f;
+        Sprinting = !Frozen && _input.Sprint && move.y > 0.1f;
         float target = Sprinting ? sprintSpeed : walkSpeed;
         _horizontal = Vector3.MoveTowards(_horizontal, wish * target, acceleration * dt);
 

@@ -327,7 +327,7 @@ namespace FishOrDie.Gameplay
             if (onBoat && _boat == null) BuildBoat();
             if (_boat != null && _boat.activeSelf != onBoat) _boat.SetActive(onBoat);
 
-            bool mining = Anim == PlayerAnim.Dead;
+            bool dead = Anim == PlayerAnim.Dead;
             bool walking = !onBoat && (Anim == PlayerAnim.Walk || Anim == PlayerAnim.Sprint);
             if (_figure != null)
             {
@@ -353,10 +353,10 @@ namespace FishOrDie.Gameplay
             else
             {
                 _body.localRotation = Quaternion.Slerp(_body.localRotation,
-                    mining ? Quaternion.Euler(0f, 0f, 80f)
+                    dead ? Quaternion.Euler(0f, 0f, 80f)
                            : Quaternion.identity, Time.deltaTime * 6f);
                 // The bob used here is the previous frame's value; it is updated just below.
-                _body.localPosition = mining ? new Vec3(0f, 0.45f, 0f) : new Vec3(0f, 0.9f + _bob, 0f);
+                _body.localPosition = dead ? new Vec3(0f, 0.45f, 0f) : new Vec3(0f, 0.9f + _bob, 0f);
                 // Sprint bobs faster than walking
                 _bob = walking
                     ? Mathf.Sin(Time.time * (Anim == PlayerAnim.Sprint ? 14f : 9f)) * 0.03f

@@ -41,14 +41,14 @@ namespace FishOrDie.Gameplay
         }
 
         /// <summary>Play seconds. Zero in Edit Mode — the water still renders, it just does not move.</summary>
-        public static float Time01 => Application.isPlaying ? UnityEngine.Time.timeSinceLevelLoad : 0f;
+        public static float PlaySeconds => Application.isPlaying ? UnityEngine.Time.timeSinceLevelLoad : 0f;
 
         /// <summary>
         /// Uses the same wave function and time as the shader, so gameplay heights match what is
         /// rendered.
         /// </summary>
         public static float HeightAt(Vector3 worldPos)
-            => WaterMath.HeightAt(worldPos.x, worldPos.z, Time01);
+            => WaterMath.HeightAt(worldPos.x, worldPos.z, PlaySeconds);
 
         /// <summary>
         /// Positive when the point is under the surface.

@@ -51,11 +51,11 @@ namespace FishOrDie.UI
         {
             _ui = ui;
             var card = UIFactory.Dialog(ui.Canvas.transform, "RoulettePanel", "Roulette",
-                new Vector2(780, 350), out RectTransform panel, out RectTransform body, out _);
+                new Vector2(780, 350), out RectTransform body, out RectTransform footer, out _);
             ui.Register(UIState.Roulette, card.gameObject);
-            Transform p = panel.parent;
-            panel.gameObject.SetActive(false);
+            Transform p = body.parent;
             body.gameObject.SetActive(false);
+            footer.gameObject.SetActive(false);
 
             UIFactory.Anchor((RectTransform)UIFactory.IconButton(p, "Close", "x", () => _ui.Close(), 32).transform,
                 new Vector2(1, 1), new Vector2(-16, -16), new Vector2(32, 32));

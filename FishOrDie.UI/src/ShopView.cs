@@ -1,11 +1,10 @@
 using System.Collections.Generic;
+using FishOrDie.Core.Net;
 using FishOrDie.Gameplay;
 using FishOrDie.Rules;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using G = FishOrDie.Core.Net.IGameServer;
-using Item = FishOrDie.Core.Net.GearItem;
 
 namespace FishOrDie.UI
 {
@@ -21,34 +20,34 @@ namespace FishOrDie.UI
         private HudStatView _wallet, _doubloons;
         private ToastView _toast;
         private Transform _rows;
-        private G _bound;
+        private IGameServer _bound;
 
         public Vendor Vendor => _vendor;
 
         /// <summary>
         /// Null when there is no session, so every caller must handle a missing server.
         /// </summary>
-        private static G Server => GameSession.I != null ? GameSession.I.Server : null;
+        private static IGameServer Server => GameSession.I != null ? GameSession.I.Server : null;
 
         public void Build(UIManager ui)
         {
             _ui = ui;
 
             // The factory hands back the content root, the button strip and the title; the root's
-            // parent is the dialog body, which holds the close button and wallet stats.
+            // parent is the dialog card, which holds the close button and wallet stats.
             var panel = UIFactory.Dialog(ui.Canvas.transform, "ShopPanel", "", new Vector2(600, 350), out var root, out var buttons, out _title);
             ui.Register(UIState.Shop, panel.gameObject);
-            var dom = root.parent;
+            var card = root.parent;
             buttons.gameObject.SetActive(false); // rows carry their own buy buttons
             root.offsetMin = new Vector2(24, 20);
 
-            UIFactory.Anchor(UIFactory.IconButton(dom, "Close", "x", () => _ui.Close(),
+            UIFactory.Anchor(UIFactory.IconButton(card, "Close", "x", () => _ui.Close(),
                 box: 32, tone: Tone.Ghost).transform as RectTransform, new Vector2(1, 1), new Vector2(-16, -16), new Vector2(32, 32));
 
-            _wallet = UIFactory.HudStat(dom, "Wallet", "You have", "0", "coins", Accent.Rope, valueSize: 16, dark: false);
+            _wallet = UIFactory.HudStat(card, "Wallet", "You have", "0", "coins", Accent.Rope, valueSize: 16, dark: false);
             UIFactory.Anchor(_wallet.transform as RectTransform, new Vector2(1, 1), new Vector2(-60, -22), new Vector2(10, 32));
 
-            _doubloons = UIFactory.HudStat(dom, "Doubloons", "Doubloons", "0", "coins", Accent.Rope, valueSize: 16, dark: false);
+            _doubloons = UIFactory.HudStat(card, "Doubloons", "Doubloons", "0", "coins", Accent.Rope, valueSize: 16, dark: false);
             UIFactory.Anchor(_doubloons.transform as RectTransform, new Vector2(1, 1), new Vector2(-180, -22), new Vector2(10, 32));
 
             var rows = UIFactory.Rect(root, "Rows");
@@ -74,7 +73,7 @@ namespace FishOrDie.UI
             Unbind();
         }
 
-        private void Bind(G s)
+        private void Bind(IGameServer s)
         {
             // Unbinding first keeps a server from being subscribed twice when Bind is called with
             // the one already bound.
@@ -96,7 +95,7 @@ namespace FishOrDie.UI
             _bound = null;
         }
 
-        private void OnGear(IReadOnlyList<Item> g) { Refresh(); }
+        private void OnGear(IReadOnlyList<GearItem> g) { Refresh(); }
         private void OnWallet(long balance, long delta, FishOrDie.Core.Net.WalletReason r) { Refresh(); }
         private void OnError(string reason) { Say(reason); }
 

@@ -491,7 +491,7 @@ namespace FishOrDie.UI
             // LabelOf() returns null for icon buttons.
             var btn = Button(parent, name, "", onClick, new Vector2(box, box), tone, null);
             var content = btn.transform.Find("Face/Content");
-            ToneColors(tone, out _, out var content_, out _);
+            ToneColors(tone, out _, out var ink, out _);
             // Strip the label; the icon fills the square.
             var lab = content.Find("Label");
             // DestroyImmediate is used so the Label is gone before the icon is added and the row
@@ -501,7 +501,7 @@ namespace FishOrDie.UI
             var h = content.GetComponent<HorizontalLayoutGroup>();
             h.padding = new RectOffset(0, 0, 0, 0);
             // The glyph is half the box, for example 20 px in the default 40 px square.
-            Icon(content, "Icon", glyph, Mathf.Round(box * 0.5f), content_);
+            Icon(content, "Icon", glyph, Mathf.Round(box * 0.5f), ink);
 
             // Square control owns 12 px corners + 3 px drop. Only these fields are
             // re-set; everything else stays as Button() wired it.
