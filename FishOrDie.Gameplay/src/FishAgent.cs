@@ -842,8 +842,7 @@ namespace FishOrDie.Gameplay
             var health = other.GetComponent<PlayerHealth>();
             if (health == null || !health.Alive) return;
             _lastBiteAt = Time.time;
-            int dmg = FishCombat.ContactDamage(Info.SpeciesId, Info.WeightG);
-            health.Hurt(this, dmg);
+            health.Hurt(this, FishCombat.ContactDamage(Info.SpeciesId, Info.WeightG));
         }
     }
 }

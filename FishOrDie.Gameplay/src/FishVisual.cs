@@ -92,8 +92,7 @@ namespace FishOrDie.Gameplay
 
             // The cube is unit-sized, so it is squashed to a crate shape; the generated mesh is
             // already in length units and scales evenly.
-            var size = look.Box ? new Vector3(len * 0.45f, len * 0.5f, len) : Vector3.one * len;
-            bodyGo.transform.localScale = size;
+            bodyGo.transform.localScale = look.Box ? new Vector3(len * 0.45f, len * 0.5f, len) : Vector3.one * len;
 
             var fv = go.AddComponent<FishVisual>();
             fv.LengthM = len;

@@ -95,8 +95,7 @@ namespace FishOrDie.Gameplay
         public static GameSession Ensure()
         {
             if (I != null) return I;
-            var go = new GameObject("GameSession");
-            return go.AddComponent<GameSession>();
+            return new GameObject("GameSession").AddComponent<GameSession>();
         }
 
         void Awake()

@@ -167,8 +167,7 @@ namespace FishOrDie.Gameplay
 
             if (!full)
             {
-                var col = go.GetComponent<TerrainCollider>();
-                World.SafeDestroy(col);     // 遠景は視覚のみ
+                World.SafeDestroy(go.GetComponent<TerrainCollider>());     // 遠景は視覚のみ
             }
             island.Terrain = t;
             Tick();
@@ -328,7 +327,7 @@ namespace FishOrDie.Gameplay
                 // One key list per PropKind, indexed by the enum's numeric value. Kinds are
                 // therefore expected to be numbered 0..N-1.
                 var kindPick = new string[Enum.GetValues(typeof(PropKind)).Length][];
-                for (int k = 0; k < kindPick.Length; k++) kindPick[k] = IslandArt.Pick(island.Params.Biome, (PropKind)(byte)k, keySalt);
+                for (int k = 0; k < kindPick.Length; k++) kindPick[k] = IslandArt.Pick(island.Params.Biome, (PropKind)k, keySalt);
 
                 for (int i = 0; props != null && i < props.Count; i++)
                 {

@@ -205,8 +205,7 @@ namespace FishOrDie.Gameplay
             if (stage == FishStage.Pier) { Show(_shown); return; }
             if (stage == FishStage.Fight)
             {
-                var flesh = new GameObject("FightFish");
-                _fightFish = FishVisual.Attach(flesh, s.Id, f.WeightG, f.Variant);
+                _fightFish = FishVisual.Attach(new GameObject("FightFish"), s.Id, f.WeightG, f.Variant);
                 _fightAngler = RemotePlayerView.Create(990010, "", 700);
                 // Each fight gets a fresh random seed, so restarts do not replay the same fight.
                 _fight = new FightSim(UnityEngine.Random.Range(int.MinValue, int.MaxValue), 12f);

@@ -249,7 +249,7 @@ namespace FishOrDie.UI
             var all = Server?.NearbyIslands;
             // Zero is used when there is no home island; no island id equal to 0 is then drawn as
             // home.
-            ulong home = World.Home != null ? (ulong)World.Home.IslandId : 0;
+            ulong home = World.Home != null ? World.Home.IslandId : 0;
             if (all != null)
                 for (int i = 0; i < all.Count; i++)
                 {

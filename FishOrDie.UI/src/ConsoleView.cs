@@ -142,7 +142,7 @@ namespace FishOrDie.UI
             _protect = UIFactory.Button(footer, "Protect", "Get Protection",
                 () => ui.Store?.Open(StoreView.Tab.Protection, UIState.Gameplay),
                 new Vector2(132f, 30f), Tone.Secondary);
-            ((RectTransform)footer).offsetMax = new Vector2(((RectTransform)footer).offsetMax.x, 54f);
+            footer.offsetMax = new Vector2(footer.offsetMax.x, 54f);
         }
 
         public void Show(long coinsLost, float seconds)

@@ -939,9 +939,7 @@ namespace FishOrDie.UI
             // Footer children keep their own sizes, so buttons keep the size passed to Button()
             // instead of being stretched by the row.
             fr.childControlWidth = false;
-            // fr is already the HorizontalLayoutGroup, so this GetComponent finds the same
-            // component.
-            fr.GetComponent<HorizontalLayoutGroup>().childControlHeight = false;
+            fr.childControlHeight = false;
 
             return scrim;
         }

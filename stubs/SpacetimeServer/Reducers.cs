@@ -21,7 +21,7 @@ namespace FishOrDie.Server
         const string NotInWorld = "not in the world";
 
         void On<T>(Func<Identity, T, string> apply) where T : Reducer, IReducerArgs, IStructuralReadWrite, new() =>
-            reducers[((IReducerArgs)new T()).ReducerName] = (caller, args) => apply(caller, IStructuralReadWrite.FromBytes<T>(args));
+            reducers[new T().ReducerName] = (caller, args) => apply(caller, IStructuralReadWrite.FromBytes<T>(args));
 
         void RegisterReducers()
         {
@@ -294,8 +294,7 @@ namespace FishOrDie.Server
             if (m == null) return NotInWorld;
             if (states.Find(me.Id)?.Alive != true) return "you're dead";
             if (Within(ThrottleOf(me.Id).LastHookAt, Limits.HookCooldownMs)) return "too soon — let the water settle";
-            ulong id = me.Id;
-            if (fish.Count(f => f.OwnerId == id && Alive(f)) >= Limits.MaxLiveFishPerPlayer) return "deal with the fish you have first";
+            if (fish.Count(f => f.OwnerId == me.Id && Alive(f)) >= Limits.MaxLiveFishPerPlayer) return "deal with the fish you have first";
             var here = m;
             bool crowded = here.AtSea
                 ? fish.Count(f => Alive(f) && f.CellKey == here.CellKey && seaFish.Find(f.Id) != null) >= Limits.MaxLiveFishPerSeaCell

@@ -24,7 +24,7 @@ namespace FishOrDie.Tests.Net
             probe.Stop();
             listener.Prefixes.Add(Uri);
             listener.Start();
-            socket = Task.Run(async () => (WebSocket)(await (await listener.GetContextAsync()).AcceptWebSocketAsync(null)).WebSocket);
+            socket = Task.Run(async () => (await (await listener.GetContextAsync()).AcceptWebSocketAsync(null)).WebSocket);
         }
 
         public ClientMessage Receive()

@@ -279,9 +279,8 @@ namespace FishOrDie.Core.Sim
             // Fish drifts off the cast axis: the bearing turns toward its target, faster in a
             // run, slower on a long line.
             float turnRate = (Running ? (Profile.RunSpeedMps > 0f ? Profile.RunSpeedMps : 2f) : 0.6f) * dt / Math.Max(1f, LineOut);
-            float maxTurn = turnRate;
             float hd = _headingTarget - HeadingRad;
-            HeadingRad += Math.Max(-maxTurn, Math.Min(maxTurn, hd));
+            HeadingRad += Math.Max(-turnRate, Math.Min(turnRate, hd));
 
             // Line out: reeling takes line in unless the tension is over the break edge; a
             // running fish under high tension strips line, half as fast against the reel.

@@ -237,11 +237,8 @@ namespace FishOrDie.Core.Sim
         private static bool Excluded(in IslandParams p, float x, float z, float extraM,
                                      List<LandmarkPlacement> plots, float pierExtraM)
         {
-            const float hutClearM = IslandLayout.HutClearM, spawnClearM = IslandLayout.SpawnClearM,
-                        pierClearM = IslandLayout.PierClearM;
-
-            if (Within(x, z, p.PadCenterX, p.PadCenterZ, hutClearM + extraM)) return true;
-            if (Within(x, z, p.SpawnCenterX, p.SpawnCenterZ, spawnClearM + extraM)) return true;
+            if (Within(x, z, p.PadCenterX, p.PadCenterZ, HutClearM + extraM)) return true;
+            if (Within(x, z, p.SpawnCenterX, p.SpawnCenterZ, SpawnClearM + extraM)) return true;
             // Each pier: a clearance around the segment running PierLengthM out from its
             // local end along its bearing from the centre.
             var prof = p.Profile;
@@ -256,10 +253,10 @@ namespace FishOrDie.Core.Sim
                 float ux = rx / rlen, uz = rz / rlen;
                 float proj = (x - rx) * ux + (z - rz) * uz;
                 // The near end is extended by the extra clearance, but the far end is not.
-                if (proj < -pierClearM - extraM || proj > pierLen + pierClearM) continue;
+                if (proj < -PierClearM - extraM || proj > pierLen + PierClearM) continue;
                 float clamped = proj < 0f ? 0f : (proj > pierLen ? pierLen : proj);
                 if (Within(x, z, rx + ux * clamped, rz + uz * clamped,
-                           pierClearM + extraM + pierExtraM)) return true;
+                           PierClearM + extraM + pierExtraM)) return true;
             }
             // Landmark plots, each with its own clearance.
             if (plots != null)

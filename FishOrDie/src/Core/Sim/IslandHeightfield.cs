@@ -569,7 +569,7 @@ namespace FishOrDie.Core.Sim
                 float n = (float)(rng.NextDouble() * 2 - 1);
                 y += (n - y) * (0.05f + 0.40f * t);
                 float win = (float)Math.Sin(Math.PI * t / 0.5);
-                a[i] = (float)(y * win * 0.7f);
+                a[i] = y * win * 0.7f;
             }
 
             return a;

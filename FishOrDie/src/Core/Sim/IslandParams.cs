@@ -292,7 +292,7 @@ namespace FishOrDie.Core.Sim
             float acrossM = -1.5f * SideStep + SideStep * slot;
             // For slots 0..3 this gives 0.9, 0.3, 0.3 and 0.9 m outward, so the outer pair sits
             // further forward.
-            float forwardM = (float)Math.Abs(slot - (SpawnCount - 1) / 2f) * 0.6f;
+            float forwardM = Math.Abs(slot - (SpawnCount - 1) / 2f) * 0.6f;
 
             x = SpawnCenterX + sx * acrossM + tx * forwardM;
             z = SpawnCenterZ + sz * acrossM + tz * forwardM;
