@@ -361,10 +361,10 @@ namespace FishOrDie.Gameplay
             // Points within 0.15 m of the bow and stern stations, outside the tapered half-width,
             // or within 0.15 m of a console or outboard block are off the deck, so a foot never
             // overlaps the rail or the console.
-            if (local.z < DeckZ[0] + .15f || local.z > DeckZ[DeckZ.Length - 1] - .15f
+            if (local.z < DeckZ[0] + DeckMarginM || local.z > DeckZ[DeckZ.Length - 1] - DeckMarginM
                 || Mathf.Abs(local.x) > HalfWidthAt(local.z)) return false;
             foreach (var b in DeckBlocks)
-                if (local.x > b.xMin - .15f && local.x < b.xMax + .15f && local.z > b.yMin - .15f && local.z < b.yMax + .15f) return false;
+                if (local.x > b.xMin - DeckMarginM && local.x < b.xMax + DeckMarginM && local.z > b.yMin - DeckMarginM && local.z < b.yMax + DeckMarginM) return false;
             return true;
         }
 
@@ -378,7 +378,7 @@ namespace FishOrDie.Gameplay
             // The 0.15 m inset keeps feet off the rail. For z = 0, between stations -0.23 and
             // 0.35: t ≈ 0.40, so the width is 1.08 + (1.05 - 1.08) * 0.40 ≈ 1.068, and the
             // half-width is ≈ 0.918 m.
-            return Mathf.Lerp(DeckHalfX[i - 1], DeckHalfX[i], Mathf.InverseLerp(DeckZ[i - 1], DeckZ[i], z)) - .15f;
+            return Mathf.Lerp(DeckHalfX[i - 1], DeckHalfX[i], Mathf.InverseLerp(DeckZ[i - 1], DeckZ[i], z)) - DeckMarginM;
         }
 
         /// <summary>

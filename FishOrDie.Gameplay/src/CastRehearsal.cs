@@ -2,6 +2,7 @@ using UnityEngine;
 using FishOrDie.Core.Net;
 using FishOrDie.Core.Sim;
 using FishOrDie.Core.Sim.Launch;
+using FishOrDie.Rules;
 
 namespace FishOrDie.Gameplay
 {
@@ -99,7 +100,7 @@ namespace FishOrDie.Gameplay
             X = _feet.x, Y = _feet.y, Z = _feet.z,
             Yaw = Quaternion.LookRotation(_fwd).eulerAngles.y,
             Pitch = AimDownDeg,
-            Anim = Anim, HeldItemId = 100,
+            Anim = Anim, HeldItemId = Shop.StarterRodId,
             LureX = Lure.x, LureY = Lure.y, LureZ = Lure.z,
             Tension = (byte)Mathf.RoundToInt((Anim == PlayerAnim.Charging ? _chargePower
                 : Anim == PlayerAnim.Casting ? Power : Tension01) * 255),

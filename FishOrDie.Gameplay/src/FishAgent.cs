@@ -272,7 +272,7 @@ namespace FishOrDie.Gameplay
             {
                 // The arc takes DeckArcS (0.7 s) from 0 to 1. While it runs, no AI and no bites
                 // happen.
-                _arc = Mathf.Min(1f, _arc + dt / 0.7f);
+                _arc = Mathf.Min(1f, _arc + dt / DeckArcS);
                 var p = Vector3.Lerp(_arcFrom, _deckPos, _arc);
                 // The sine peaks at the middle of the arc, so the fish rises 1.5 m above the
                 // straight line halfway through.
@@ -341,13 +341,12 @@ namespace FishOrDie.Gameplay
             if (grounded2) { np.y = rest; _deckVel = new Vector3(_deckVel.x * 0.6f, 0f, _deckVel.z * 0.6f); }
             _deckPos = np;
             transform.localPosition = _deckPos;
-            // Horizontal deck speed stands in for closing speed in the bite check below. 1.5
-            // matches ContactSpeed and 0.8 matches BiteCooldownS.
+            // Horizontal deck speed stands in for closing speed in the bite check below.
             float lateral = new Vector2(_deckVel.x, _deckVel.z).magnitude;
 
             // A flopping fish on the deck is a fish flopping at you. Damage needs closing speed.
             if (hooked && (State == FishAgentState.Flopping || State == FishAgentState.Lunging)
-                && lateral >= 1.5f && Time.time - _lastBiteAt >= 0.8f
+                && lateral >= ContactSpeed && Time.time - _lastBiteAt >= BiteCooldownS
                 && dist < Visual.LengthM * 0.5f + 0.6f
                 && Mathf.Abs(target.y - _deckPos.y) < 1.6f)
             {
@@ -815,7 +814,7 @@ namespace FishOrDie.Gameplay
         {
             // The bite needs ContactSpeed (1.5) and waits out BiteCooldownS between bites. Reach
             // is half the fish's length plus 0.6 m, and the height gap must be under 1.6 m.
-            if (Time.time - _lastBiteAt < BiteCooldownS || velocity.magnitude < 1.5f) return;
+            if (Time.time - _lastBiteAt < BiteCooldownS || velocity.magnitude < ContactSpeed) return;
             var me = PlayerHealth.Local;
             if (me == null || !me.Alive) return;
             var to = me.transform.position - transform.position;
@@ -838,7 +837,7 @@ namespace FishOrDie.Gameplay
             if (Time.time - _lastBiteAt < BiteCooldownS) return;
             // A slow contact still bites if the fish itself is moving fast enough, for example
             // when a player walks into a lunging fish.
-            if (speed < 1.5f) { if (Body.linearVelocity.magnitude < 1.5f) return; }
+            if (speed < ContactSpeed) { if (Body.linearVelocity.magnitude < ContactSpeed) return; }
             var health = other.GetComponent<PlayerHealth>();
             if (health == null || !health.Alive) return;
             _lastBiteAt = Time.time;

@@ -76,10 +76,9 @@ namespace FishOrDie.Gameplay
             var go = new GameObject(name);
             var lr = go.AddComponent<LineRenderer>();
             lr.sharedMaterial = Mats.Get("Line");
-            // Same values as FishingLine.TipWidth and LureWidth: thin at the rod tip, thicker at
-            // the lure end.
-            lr.startWidth = 0.008f;
-            lr.endWidth = 0.03f;
+            // Thin at the rod tip, thicker at the lure end.
+            lr.startWidth = FishingLine.TipWidth;
+            lr.endWidth = FishingLine.LureWidth;
             lr.useWorldSpace = true;
             lr.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
             lr.receiveShadows = false;

@@ -51,8 +51,7 @@ namespace FishOrDie.Gameplay
                 var body = Object.Instantiate(shell, t, false);
                 body.name = "Shell";
                 body.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
-                // Matches IslandArt.HutFloorM, so change both together.
-                floorTop = 0.2f;  // the model's floor stands 0.2 m up
+                floorTop = IslandArt.HutFloorM;  // the model's floor stands 0.2 m up
             }
             else
             {

@@ -134,7 +134,7 @@ namespace FishOrDie.Gameplay
             float under = WaterSurface.DepthAt(transform.position);
             // Shallow means 0.15m to 1.5m deep at the player's position; dry land and deep water
             // both refuse.
-            if (under < 0.15f || under > 1.5f) return false;
+            if (under < BoatController.FeetDepthMinM || under > BoatController.FeetDepthMaxM) return false;
 
             var fwd = cam.forward;
             fwd.y = 0f;
@@ -148,9 +148,9 @@ namespace FishOrDie.Gameplay
             for (int i = 0; i < 3; i++)
             {
                 // The samples sit at 3m, 5.5m and 8m; the middle one is where the boat goes.
-                float d = Mathf.Lerp(3f, 8f, i * 0.5f);
+                float d = Mathf.Lerp(BoatController.LaunchNearM, BoatController.LaunchFarM, i * 0.5f);
                 var p = transform.position + fwd * d;
-                if (!BoatController.WaterDeeperThan(p, 1f, _groundMask)) return false;
+                if (!BoatController.WaterDeeperThan(p, BoatController.LaunchWaterM, _groundMask)) return false;
                 if (i == 1) spot = p;
             }
 

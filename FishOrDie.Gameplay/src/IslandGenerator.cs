@@ -131,7 +131,7 @@ namespace FishOrDie.Gameplay
             data.heightmapResolution = heightRes;
             // 280 m square with 62 m of height range. The Terrain is shifted by half of 280 below
             // so the island origin sits at its centre.
-            data.size = new Vector3(280f, 62f, 280f);
+            data.size = new Vector3(IslandShape.SizeM, IslandShape.HeightRangeM, IslandShape.SizeM);
             // Heights are set with LOD deferred. SyncHeightmap, run a few steps later, brings the
             // heightmap and collider up to date.
             data.SetHeightsDelayLOD(0, 0, bake.Heights);
@@ -154,7 +154,7 @@ namespace FishOrDie.Gameplay
             go.transform.SetParent(island.transform, true);
             // -140 is half the 280 m size, so the terrain is centred on Origin. -36 lowers the
             // terrain so part of its height range sits below y = 0.
-            go.transform.position = island.Origin + new Vector3(-140f, -36f, -140f);
+            go.transform.position = island.Origin + new Vector3(-Island.HalfSizeM, IslandShape.FloorM, -Island.HalfSizeM);
             var t = go.GetComponent<Terrain>();
             t.drawInstanced = true;
             t.heightmapPixelError = full ? FullPixelError : FarPixelError;
@@ -237,7 +237,7 @@ namespace FishOrDie.Gameplay
                     string head = art.PierHead[rng.Next(art.PierHead.Length)];
                     float w = side == 0 ? -1.6f : 1.6f;
                     Dress(head, pier.transform,
-                        new Vector3(w, 0.55f, pierEnd + 0.4f + (float)rng.NextDouble()), (float)rng.NextDouble() * 360f);
+                        new Vector3(w, IslandArt.PierDeckM, pierEnd + 0.4f + (float)rng.NextDouble()), (float)rng.NextDouble() * 360f);
                 }
                 // 桟橋の先の沖合の飾り
                 for (int k = 0; k < 2; k++)
@@ -319,7 +319,7 @@ namespace FishOrDie.Gameplay
             if (useScatter)
             {
                 var scatter = propsRoot.gameObject.AddComponent<PropScatter>();
-                scatter.Init(island.Origin, 280f, LayerMask.NameToLayer("Props"));
+                scatter.Init(island.Origin, IslandShape.SizeM, LayerMask.NameToLayer("Props"));
                 island.Scatter = scatter;
                 Material litMat = FodArt.Rarity(0);
                 Material windMat = FodArt.Wind ?? litMat;

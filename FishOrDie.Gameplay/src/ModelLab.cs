@@ -206,7 +206,7 @@ namespace FishOrDie.Gameplay
             if (stage == FishStage.Fight)
             {
                 _fightFish = FishVisual.Attach(new GameObject("FightFish"), s.Id, f.WeightG, f.Variant);
-                _fightAngler = RemotePlayerView.Create(990010, "", 700);
+                _fightAngler = RemotePlayerView.Create(990010, "", Skins.DefaultId);
                 // Each fight gets a fresh random seed, so restarts do not replay the same fight.
                 _fight = new FightSim(UnityEngine.Random.Range(int.MinValue, int.MaxValue), 12f);
                 _fight.Hook(_weightKg, s.Class, FightProfile.For(s.Id));
@@ -216,9 +216,9 @@ namespace FishOrDie.Gameplay
                 _dist = 14f; _yaw = 125f; _pitch = 12f;
                 return;
             }
-            _bait = RemotePlayerView.Create(990011, "target", 700);
+            _bait = RemotePlayerView.Create(990011, "target", Skins.DefaultId);
             _bait.Apply(new PresenceSnapshot { X = 0f, Y = PierTop, Z = -5f,
-                Anim = PlayerAnim.Idle, HeldItemId = 100 });
+                Anim = PlayerAnim.Idle, HeldItemId = Shop.StarterRodId });
             _landed = FishAgent.Create(f, true);
             _landed.Fling(new Vector3(0f, 0f, 7f), new Vector3(0.5f, 1.5f, 1f), 0.9f);
             _focus = new Vector3(0f, 1.7f, -1f);
@@ -257,9 +257,9 @@ namespace FishOrDie.Gameplay
             // The rated rod force uses item 110 with the trolling toggle and item 100 without it.
             // The panel uses the same choice, so its bend figure matches this one.
             float load = _fight.RodLoad01(FightProfile.RodRatedN(_trollingRig
-                ? (ushort)110 : (ushort)100));
+                ? Shop.TrollingRigId : Shop.StarterRodId));
             _fightAngler.Apply(new PresenceSnapshot { X = pivot.x, Y = pivot.y, Z = pivot.z,
-                Anim = pull > 0f ? PlayerAnim.Reeling : PlayerAnim.Fighting, HeldItemId = 100,
+                Anim = pull > 0f ? PlayerAnim.Reeling : PlayerAnim.Fighting, HeldItemId = Shop.StarterRodId,
                 LureX = mouth.x, LureY = _fightFish.transform.position.y, LureZ = mouth.z,
                 Tension = (byte)Mathf.RoundToInt(Mathf.Clamp01(load) * 255f) });
         }
@@ -269,7 +269,7 @@ namespace FishOrDie.Gameplay
             WeaponDef wp = _weapon.Value;
             ClearStage();
             Vector3 shoulder = new Vector3(0f, PierTop, 2.4f);
-            _shooter = RemotePlayerView.Create(990020, "", 700);
+            _shooter = RemotePlayerView.Create(990020, "", Skins.DefaultId);
             _shotSeq = 0;
             AimShooter(PlayerAnim.Idle);
             if (wp.Melee)
@@ -401,7 +401,7 @@ namespace FishOrDie.Gameplay
             _clips = new AnimationClip[0];
             _species = null;
             Vector3 shoulder = new Vector3(0f, PierTop, 2.4f);
-            _angler = RemotePlayerView.Create(990001, "rehearsal", 700);
+            _angler = RemotePlayerView.Create(990001, "rehearsal", Skins.DefaultId);
             _rehearsal = new CastRehearsal(shoulder, Vector3.forward);
             _angler.Apply(_rehearsal.Snapshot());
             _lureDot = GameObject.CreatePrimitive(PrimitiveType.Sphere);
@@ -648,7 +648,7 @@ namespace FishOrDie.Gameplay
                     {
                         FightProfile fp = _fight.Profile;
                         float rated = FightProfile.RodRatedN(_trollingRig
-                            ? (ushort)110 : (ushort)100);
+                            ? Shop.TrollingRigId : Shop.StarterRodId);
                         string ph = _fight.Phase == FightPhase.Landed ? "LANDED"
                             : (_fight.Phase == FightPhase.Lost ? "SNAPPED"
                             : (_breach.Active ? "LEAPING" : (_fight.Spent ? "spent"

@@ -2,6 +2,8 @@ using System.Collections;
 using UnityEngine;
 using FishOrDie.Core;
 using FishOrDie.Core.Net;
+using FishOrDie.Core.Sim;
+using FishOrDie.Rules;
 using UI = UnityEngine.UI;
 
 namespace FishOrDie.Gameplay
@@ -16,7 +18,7 @@ namespace FishOrDie.Gameplay
 
         IGameServer _bound;
 
-        public int Hp { get; private set; } = 100;
+        public int Hp { get; private set; } = FishCombat.PlayerMaxHp;
         public bool Alive { get; private set; } = true;
 
         PlayerMotor _motor;
@@ -132,9 +134,9 @@ namespace FishOrDie.Gameplay
         {
             if (Server == null || playerId != Server.LocalPlayerId) return;
             Alive = true;
-            Hp = 100;
+            Hp = FishCombat.PlayerMaxHp;
             // Players are spread across four spawn points by id, e.g. id 6 takes point 2.
-            int i = (int)(Server.LocalPlayerId % 4);
+            int i = (int)(Server.LocalPlayerId % IslandParams.SpawnCount);
             var spawn = SpawnPoint.Get(World.Current ?? World.Home, i);
             // Without a spawn point the player respawns where they died, but still unfrozen.
             if (spawn != null && _motor != null) _motor.Teleport(spawn.transform.position, spawn.transform.rotation);

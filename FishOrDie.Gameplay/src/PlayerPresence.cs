@@ -1,5 +1,6 @@
 using UnityEngine;
 using FishOrDie.Core.Net;
+using FishOrDie.Rules;
 
 namespace FishOrDie.Gameplay {
 /// <summary>
@@ -61,7 +62,7 @@ public class PlayerPresence : MonoBehaviour
             Pitch = _avatar != null && _avatar.Look != null ? _avatar.Look.Pitch : 0f,
             Vx = vel.x, Vy = vel.y, Vz = vel.z, Anim = CurrentAnim(),
             // 100 = the fishing rod, the starting tool
-            HeldItemId = _weapons != null ? _weapons.CurrentItem : (ushort)100,
+            HeldItemId = _weapons != null ? _weapons.CurrentItem : Shop.StarterRodId,
             LureX = lure.x, LureY = lure.y, LureZ = lure.z,
             Tension = (byte)Mathf.Clamp(Mathf.RoundToInt(TensionOrPower() * 255f), 0, 255),
             ShotSeq = _weapons != null ? _weapons.ShotSeq : (ushort)0 };

@@ -13,7 +13,7 @@ namespace FishOrDie.Gameplay {
 public class PlayerSkin : MonoBehaviour
 {
     /// <summary>Item id of the equipped skin; 700 is the default.</summary>
-    public ushort SkinItemId { get; private set; } = 700;
+    public ushort SkinItemId { get; private set; } = Skins.DefaultId;
     IGameServer _bound;
     Renderer _butt;             // the rod path's recolourable part (may reveal late, after FishingController)
     FodTintPart _rodAccent;     // asset path: the whole rod is one recolourable part
@@ -51,7 +51,7 @@ public class PlayerSkin : MonoBehaviour
     void Apply()
     {
         var gear = Server != null ? Server.Gear : NoGear;
-        ushort skin = 700; SkinDef def = default;
+        ushort skin = Skins.DefaultId; SkinDef def = default;
         // When several equipped items are skins, the last one in gear order wins; with none, the
         // default 700 stays.
         foreach (var g in gear) if (g.Equipped && Skins.IsSkin(g.ItemId)) skin = g.ItemId;

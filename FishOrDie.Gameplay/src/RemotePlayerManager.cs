@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using FishOrDie.Core.Net;
+using FishOrDie.Rules;
 
 namespace FishOrDie.Gameplay {
 /// <summary>
@@ -92,7 +93,7 @@ public class RemotePlayerManager : MonoBehaviour
         {
             // Presences can outrace the roster: a row without a name beats no row
             // at all, and PlayerSeen names it when it lands.
-            string nm = "angler"; ushort skin = 700;
+            string nm = "angler"; ushort skin = Skins.DefaultId;
             WorldPlayer rp = default;
             // Falls back to the placeholder name and default skin when the roster has no row yet.
             if (_server != null && _server.TryGetPlayer(pid, out rp)) { nm = rp.Name; skin = rp.SkinItemId; }

@@ -18,8 +18,8 @@ namespace FishOrDie.Gameplay
     {
         public ulong PlayerId { get; private set; }
         public string PlayerName { get; private set; } = "";
-        public ushort SkinItemId { get; private set; } = 700;
-        public ushort HeldItemId { get; private set; } = 100;
+        public ushort SkinItemId { get; private set; } = Skins.DefaultId;
+        public ushort HeldItemId { get; private set; } = Shop.StarterRodId;
         /// <summary>The peer's animation state — drives the figure, the walk bob, the rod and the line.</summary>
         public PlayerAnim Anim { get; private set; }
         /// <summary>Last reported line tension, 0..1.</summary>
@@ -548,7 +548,7 @@ namespace FishOrDie.Gameplay
         {
             // The streamer makes the new island Home on the same event; waiting a frame doesn't hang on their order.
             do yield return null; while (!World.Streamer.HomeReady);
-            var spawn = SpawnPoint.Get(World.Home, (int)(_server.LocalPlayerId % 4ul));
+            var spawn = SpawnPoint.Get(World.Home, (int)(_server.LocalPlayerId % IslandParams.SpawnCount));
             var motor = LocalPlayer.GetComponent<PlayerMotor>();
             if (spawn != null && !World.Home.Contains(motor.transform.position))
                 motor.Teleport(spawn.transform.position, spawn.transform.rotation);
@@ -557,7 +557,7 @@ namespace FishOrDie.Gameplay
         void SpawnLocalPlayer(IGameServer server)
         {
             // each player id maps to one of four spawn slots on the home island
-            int slot = server != null ? (int)(server.LocalPlayerId % 4ul) : 0;
+            int slot = server != null ? (int)(server.LocalPlayerId % IslandParams.SpawnCount) : 0;
             var spawn = SpawnPoint.Get(World.Home, slot);
             // With no spawn point found the player is placed at a fixed position and facing.
             var at = spawn != null ? spawn.transform.position : new Vec3(12f, 3f, 30f);

@@ -278,7 +278,7 @@ namespace FishOrDie.Gameplay {
             while (!_session.InWorld && t < 5f) { t += Time.unscaledDeltaTime; yield return null; }
             _streamer.Bind(_session.Server);
             t = 0f;
-            while (!_streamer.HomeReady && t < 15f) { t += Time.unscaledDeltaTime; yield return null; }
+            while (!_streamer.HomeReady && t < GameBootstrap.HomeReadyTimeoutS) { t += Time.unscaledDeltaTime; yield return null; }
             // The director may be destroyed, or the state changed, during the waits. If so, it
             // stops before building the rig.
             if (this == null || State != SpectatorState.Demo) { _demoStarting = false; yield break; }

@@ -37,7 +37,7 @@ namespace FishOrDie.Gameplay
             // Only the first two entries of WaterMath.Waves reach the shader.
             material.SetVector("_Wave0", new Vector4(w[0].DirX, w[0].DirZ, w[0].Amplitude, w[0].Wavelength));
             material.SetVector("_Wave1", new Vector4(w[1].DirX, w[1].DirZ, w[1].Amplitude, w[1].Wavelength));
-            material.SetFloat("_Gravity", 9.81f);
+            material.SetFloat("_Gravity", WaterMath.Gravity);
         }
 
         /// <summary>Play seconds. Zero in Edit Mode — the water still renders, it just does not move.</summary>

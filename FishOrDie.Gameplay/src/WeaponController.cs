@@ -19,11 +19,11 @@ namespace FishOrDie.Gameplay
         /// 100 is the rod item; it is also reported when the slot list is empty. The index is
         /// clamped because _slots can shrink on a gear refresh.
         /// </summary>
-        public ushort CurrentItem => _slots.Count > 0 ? _slots[Mathf.Clamp(_index, 0, _slots.Count - 1)] : (ushort)100;
+        public ushort CurrentItem => _slots.Count > 0 ? _slots[Mathf.Clamp(_index, 0, _slots.Count - 1)] : Shop.StarterRodId;
         /// <summary>
         /// Any non-weapon item counts as the rod, so an unknown id never reaches the firing code.
         /// </summary>
-        public bool HoldingRod => CurrentItem == 100 || !Weapons.IsWeapon(CurrentItem);
+        public bool HoldingRod => CurrentItem == Shop.StarterRodId || !Weapons.IsWeapon(CurrentItem);
         /// <summary>Bumps on every gunshot that fired. Fish decisions read "somebody close, recently."</summary>
         public ushort ShotSeq { get; private set; }
 
@@ -46,7 +46,7 @@ namespace FishOrDie.Gameplay
         /// <summary>
         /// Starts with the rod so CurrentItem is valid before the first RefreshSlots.
         /// </summary>
-        private readonly List<ushort> _slots = new List<ushort> { 100 };
+        private readonly List<ushort> _slots = new List<ushort> { Shop.StarterRodId };
         /// <summary>
         /// Magazine counts persist per item across slot switches and gear refreshes; a weapon is
         /// filled to d.Mag only the first time it appears.
@@ -118,7 +118,7 @@ namespace FishOrDie.Gameplay
             // otherwise falls back to slot 0.
             var keep = CurrentItem;
             _slots.Clear();
-            _slots.Add(100);
+            _slots.Add(Shop.StarterRodId);
             if (Server != null)
             {
                 var weapons = new List<ushort>();

@@ -125,7 +125,7 @@ namespace FishOrDie.Gameplay
             return new IslandInfo
             {
                 Id = id, Seed = seed, CellX = cx, CellZ = cz, OriginX = ox, OriginZ = oz,
-                Name = IslandNames.For(seed), PlayerCount = 0, Capacity = 12,
+                Name = IslandNames.For(seed), PlayerCount = 0, Capacity = Limits.MaxIslandPlayers,
             };
         }
 

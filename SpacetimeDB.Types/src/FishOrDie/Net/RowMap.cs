@@ -15,7 +15,7 @@ namespace FishOrDie.Net
             // The world origin comes from the grid cell, not the row, so it always matches the
             // client's own WorldGrid layout.
             WorldGrid.Origin(r.CellX, r.CellZ, out ox, out oz);
-            // Capacity is set here as 12 for every island, whatever the row says.
+            // Capacity is set here as Limits.MaxIslandPlayers for every island, whatever the row says.
             return new IslandInfo
             {
                 Id = r.Id,
@@ -29,7 +29,7 @@ namespace FishOrDie.Net
                 // on the client and would otherwise have to cross the wire.
                 Name = IslandNames.For(r.Seed),
                 PlayerCount = r.PlayerCount,
-                Capacity = 12,
+                Capacity = Limits.MaxIslandPlayers,
             };
         }
 
