@@ -149,25 +149,25 @@ namespace FishOrDie.UI
         {
             // The protection level comes from the server.
             var server = GameSession.I != null ? GameSession.I.Server : null;
-            byte level = server != null ? server.Protection : (byte)0;
+            byte level = server != null ? server.Protection : ServerPerks.None;
             // pct is the share of the pocket lost at this level. It must be non-zero for the
             // divisions below.
             int pct = Store.DeathLossPercent(level);
 
             _body.text = coinsLost <= 0 ? "At least your pockets were empty."
-                : level == 0 ? "Everything in your pockets went with you."
+                : level == ServerPerks.None ? "Everything in your pockets went with you."
                 : $"Protection kept {coinsLost * (100 - pct) / pct:N0} of your pocket.";
             _lost.Set(coinsLost > 0 ? $"−{coinsLost:N0}" : "0");
             _lost.SetTone(coinsLost > 0 ? Theme.Buoy : Theme.Ink2);
 
             // Level 2 is treated as the top level, so no upgrade is offered there.
-            bool upgradeable = coinsLost > 0 && level != 2;
+            bool upgradeable = coinsLost > 0 && level != ServerPerks.PremiumProtection;
             // coinsLost * 100 / pct rebuilds the whole pocket, which is then priced at level 2.
             // For example, losing 1000 at 100% with level 2 losing 25% gives 1000 - 250 = 750
             // saved.
-            long saved = coinsLost - Store.DeathLoss(coinsLost * 100 / pct, 2);
+            long saved = coinsLost - Store.DeathLoss(coinsLost * 100 / pct, ServerPerks.PremiumProtection);
             _insurance.text = upgradeable
-                ? $"Premium Protection would have kept {saved:N0}{(level == 0 ? "" : " more")} fish bucks."
+                ? $"Premium Protection would have kept {saved:N0}{(level == ServerPerks.None ? "" : " more")} fish bucks."
                 : "";
             // The button is hidden where the platform store cannot sell protection.
             _protect.gameObject.SetActive(upgradeable && PlatformStore.Supported);

@@ -435,10 +435,10 @@ namespace FishOrDie.UI
             byte cover = server.Protection;
             // SetActive is called only when the state changes, so the stats row is not dirtied
             // every frame.
-            if (_cover.gameObject.activeSelf != (cover != 0)) _cover.gameObject.SetActive(cover != 0);
+            if (_cover.gameObject.activeSelf != (cover != ServerPerks.None)) _cover.gameObject.SetActive(cover != ServerPerks.None);
             // The figure shown is the share kept on death, which is 100 minus the loss percentage
             // for this protection level.
-            if (cover != 0) _cover.Set((100 - Store.DeathLossPercent(cover)) + "%");
+            if (cover != ServerPerks.None) _cover.Set((100 - Store.DeathLossPercent(cover)) + "%");
 
             if (server.Island is { } isl)
             {

@@ -398,7 +398,7 @@ namespace FishOrDie.UI
             if (_wallet != null)
             {
                 _wallet.text = server != null
-                    ? $"{server.Coins:N0} · MIN {10L} · MAX {5000L:N0}"
+                    ? $"{server.Coins:N0} · MIN {Limits.RouletteMinBet} · MAX {Limits.RouletteMaxBet:N0}"
                     : "";
             }
         }

@@ -273,7 +273,7 @@ namespace FishOrDie.UI
                 return $"{w.Damage} dmg × {w.Pellets}  ·  {w.Rpm} rpm  ·  mag {w.Mag}";
             if (Store.DoubloonPrice(item.Id) > 0) return "outfit  ·  doubloons";
             if (Skins.IsSkin(item.Id)) return "outfit";
-            if (item.Id == 110) return "boat troll  ·  deep  ·  2–7 m/s";
+            if (item.Id == Shop.TrollingRigId) return "boat troll  ·  deep  ·  2–7 m/s";
             return "";
         }
     }

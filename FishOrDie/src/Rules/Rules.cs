@@ -239,9 +239,6 @@ namespace FishOrDie.Rules
         public const float TrollMinSpeedMps = 2f;    // trolling needs way on
         public const float TrollMaxSpeedMps = 7f;
         public const float TrollCruiseMps = 5f;      // sweet spot
-        /// <summary>
-        /// Not referenced by OnIsland, which writes 110 out; change both together.
-        /// </summary>
         public const float ShoreReachM = 110f;       // shore reach (m)
         public const float MaxLineM = 60f;           // furthest a lure may be from its caster
         public const float TrollLineM = 22f;         // trolling line length (m)
@@ -320,7 +317,7 @@ namespace FishOrDie.Rules
         {
             float dx = px - ox, dz = pz - oz;
             // Inclusive; compares squared distances to avoid a square root.
-            return dx * dx + dz * dz <= 110f * 110f;
+            return dx * dx + dz * dz <= ShoreReachM * ShoreReachM;
         }
 
         /// <summary>Planar speed. Vertical velocity (waves) is

@@ -106,6 +106,6 @@ namespace FishOrDie.Core.Sim
 
         /// <summary>Load rating of a rod item, newtons.</summary>
         public static float RodRatedN(ushort rodItemId)
-            => rodItemId == 110 ? TrollingRigN : StarterRodN;
+            => rodItemId == Shop.TrollingRigId ? TrollingRigN : StarterRodN;
     }
 }

@@ -189,7 +189,7 @@ namespace FishOrDie.Core.Sim
                     _timer += dt;
                     // No bite comes while the line is reeled in to 2 m or less. The timer keeps
                     // running, so a bite follows as soon as line is let out.
-                    if (_timer >= _biteWait && LineOut > 2f)
+                    if (_timer >= _biteWait && LineOut > LandDistance)
                     { Phase = FightPhase.Approaching; _timer = 0f; }
                     break;
                 case FightPhase.Approaching:
@@ -278,7 +278,7 @@ namespace FishOrDie.Core.Sim
 
             // Fish drifts off the cast axis: the bearing turns toward its target, faster in a
             // run, slower on a long line.
-            float turnRate = (Running ? (Profile.RunSpeedMps > 0f ? Profile.RunSpeedMps : 2f) : 0.6f) * dt / Math.Max(1f, LineOut);
+            float turnRate = (Running ? (Profile.RunSpeedMps > 0f ? Profile.RunSpeedMps : StripSpeed) : 0.6f) * dt / Math.Max(1f, LineOut);
             float hd = _headingTarget - HeadingRad;
             HeadingRad += Math.Max(-turnRate, Math.Min(turnRate, hd));
 
@@ -288,7 +288,7 @@ namespace FishOrDie.Core.Sim
             // Over the break edge the reel cannot gain line, so only the snap timer decides the
             // outcome.
             if (reeling && Tension <= 1f) LineOut -= ReelSpeed * reel01 * dt;
-            float strip = Profile.RunSpeedMps > 0f ? Profile.RunSpeedMps : 2f;
+            float strip = Profile.RunSpeedMps > 0f ? Profile.RunSpeedMps : StripSpeed;
             if (Running && Tension > 0.7f && !reeling) LineOut += strip * dt;           // bolts, unreeled
             if (Running && Tension > 0.7f && reeling) LineOut += strip * 0.5f * dt;     // drag cedes half to the fish
             LineOut = Math.Max(0f, Math.Min(MaxLineOut, LineOut));

@@ -16,7 +16,7 @@ namespace FishOrDie.Core.Sim
         private float _telegraphLeft;
         public bool Telegraphing { get; private set; }
         public float TimeAlive { get; private set; }
-        public float EscapeAfterS { get; set; } = 40f; // the fish gets away after this long
+        public float EscapeAfterS { get; set; } = Limits.FishEscapeS; // the fish gets away after this long
 
         /// <summary>
         /// Dwell after landing before the first hop.

@@ -40,7 +40,7 @@ namespace FishOrDie.Core.Sim
             if (bake.Props == null) bake.Props = new List<PropPlacement>(1200);
             if (bake.Landmarks == null) bake.Landmarks = new List<LandmarkPlacement>();
 
-            const float size = 280f;
+            const float size = IslandShape.SizeM;
             // Heights sample the 280 m square edge to edge, so heightRes must be at least 2.
             float step = size / (heightRes - 1);
             for (int row = 0; row < heightRes; row++)
@@ -134,8 +134,8 @@ namespace FishOrDie.Core.Sim
                 bool found = false;
                 for (int i = 0; i < 1500; i++)
                 {
-                    float x = (float)(rng.NextDouble() * 70.0 * 2.0 - 70.0);
-                    float z = (float)(rng.NextDouble() * 70.0 * 2.0 - 70.0);
+                    float x = (float)(rng.NextDouble() * LandBoxM * 2.0 - LandBoxM);
+                    float z = (float)(rng.NextDouble() * LandBoxM * 2.0 - LandBoxM);
                     float hNorm = IslandShape.Height(p, x, z);
                     if (hNorm < site.MinH || hNorm > site.MaxH) continue;
                     // dst already holds the plots placed earlier, so later sites keep clear of

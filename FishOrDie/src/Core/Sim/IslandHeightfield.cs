@@ -34,7 +34,7 @@ namespace FishOrDie.Core.Sim
             float dome = p.PeakM * (1f - t * t) * (1f - t * t);
             // The shelf is the negated water depth at this radius, so it lowers the terrain
             // outward past the shore.
-            float shelf = -WaterDepth.AtRadius(r, 1800f);
+            float shelf = -WaterDepth.AtRadius(r, WaterDepth.FalloffM);
 
             float kx = x - p.KnollX;
             float kz = z - p.KnollZ;
@@ -98,7 +98,7 @@ namespace FishOrDie.Core.Sim
         /// Sea level is zero, so "land" means strictly above the water line.
         /// </summary>
         public static bool IsLand(in IslandParams p, float x, float z) =>
-            Height(in p, x, z) > 0f;
+            Height(in p, x, z) > SeaLevel;
 
         /// <summary>Slope in degrees from central differences one metre apart.</summary>
         public static float SlopeDeg(in IslandParams p, float x, float z)
@@ -248,7 +248,7 @@ namespace FishOrDie.Core.Sim
         public float FloorDragPerS = 30f;
 
         /// <summary>Seconds the last substep simulated, for start-of-frame velocity.</summary>
-        float _lastSub = 1f / 120f;
+        float _lastSub = MaxSubstepS;
 
         /// <param name="segments">Links; node count is <paramref name="segments"/> + 1.</param>
         public RopeSim(int segments = DefaultSegments)
