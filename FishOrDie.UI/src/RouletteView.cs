@@ -207,7 +207,7 @@ namespace FishOrDie.UI
                 return;
             l.font = Theme.Mono;
             l.fontSize = size;
-            l.characterSpacing = 2;
+            l.characterSpacing = Theme.TrackingMono;
         }
 
         /// <summary>

@@ -320,7 +320,7 @@ namespace FishOrDie.UI
                 _group.alpha = a;
 
             if (_t >= 1) return;
-            _t = Mathf.Min(1, _t + Time.unscaledDeltaTime / 0.12f);
+            _t = Mathf.Min(1, _t + Time.unscaledDeltaTime / Theme.DurFast);
             SetPress(Current);
         }
 

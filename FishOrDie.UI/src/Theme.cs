@@ -57,9 +57,7 @@ namespace FishOrDie.UI
 
         public static float EaseOut(float t)
         {
-            // The first control point uses DurBase's value 0.2 as a curve coordinate, not as a
-            // duration.
-            return Bezier(t, DurBase, 0.8f, 0.3f, 1f);
+            return Bezier(t, 0.2f, 0.8f, 0.3f, 1f);
         }
 
         public static float EaseSnap(float t)

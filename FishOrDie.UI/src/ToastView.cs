@@ -62,7 +62,7 @@ namespace FishOrDie.UI
 
             var now = Time.unscaledTime;
             // Hidden only after the 0.2 s fade-out has finished.
-            if (now > _until + 0.2f)
+            if (now > _until + Theme.DurBase)
             {
                 Hide();
                 return;
@@ -70,9 +70,9 @@ namespace FishOrDie.UI
 
             // Sits in for 200 ms, holds, out for another 200. Unscaled, since the game
             // can be paused while the message still has to be read.
-            var into = Theme.EaseOut((now - _born) / 0.2f);
+            var into = Theme.EaseOut((now - _born) / Theme.DurBase);
             // Past the deadline alpha drops linearly: 0.1 s past gives 0.5.
-            var out_ = now > _until ? 1f - (now - _until) / 0.2f : 1f;
+            var out_ = now > _until ? 1f - (now - _until) / Theme.DurBase : 1f;
             Group.alpha = Mathf.Clamp01(Mathf.Min(into, out_));
             if (Body != null)
             {

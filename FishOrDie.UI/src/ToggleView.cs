@@ -72,7 +72,7 @@ namespace FishOrDie.UI
             }
 
             // A 0.2 s slide, on unscaled time so it animates while paused.
-            _t = Mathf.Min(1f, _t + Time.unscaledDeltaTime / 0.2f);
+            _t = Mathf.Min(1f, _t + Time.unscaledDeltaTime / Theme.DurBase);
             // Unclamped, so EaseSnap's overshoot carries the knob past its end before it settles.
             Knob.anchoredPosition = new Vector2(Mathf.LerpUnclamped(_from, _to, Theme.EaseSnap(_t)), 0f);
         }

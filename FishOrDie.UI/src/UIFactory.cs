@@ -319,7 +319,7 @@ namespace FishOrDie.UI
             t.fontStyle = FontStyles.UpperCase;
             // The display face is tracked tighter at -1; Caps() then overrides this with +8 for
             // micro-copy.
-            t.characterSpacing = -1f;
+            t.characterSpacing = Theme.TrackingDisplay;
             return t;
         }
 
@@ -333,7 +333,7 @@ namespace FishOrDie.UI
             Color color, TextAlignmentOptions align = TextAlignmentOptions.Left)
         {
             var t = Display(parent, name, text, size, color, align);
-            t.characterSpacing = 8f;
+            t.characterSpacing = Theme.TrackingWide;
             return t;
         }
 
@@ -346,7 +346,7 @@ namespace FishOrDie.UI
         {
             var t = Text(parent, name, text, size, color, align);
             t.font = Theme.Mono;
-            t.characterSpacing = 2f;
+            t.characterSpacing = Theme.TrackingMono;
             return t;
         }
 
