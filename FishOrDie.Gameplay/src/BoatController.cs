@@ -210,7 +210,7 @@ namespace FishOrDie.Gameplay
             // Idle fades from 0.35 to 0.105 as the throttle rises, while the full-power loop takes
             // over. Both loops only play while someone is at the helm.
             Sfx.Hold(ref _engineIdle, Sfx.EngineIdle, AtHelm, .35f * (1f - .7f * thrust), .9f + .2f * speed);
-            Sfx.Hold(ref _engineFull, Sfx.EngineFull, AtHelm && thrust > .05f, DraftM * thrust, .85f + .3f * speed);
+            Sfx.Hold(ref _engineFull, Sfx.EngineFull, AtHelm && thrust > .05f, .45f * thrust, .85f + .3f * speed);
         }
 
         /// <summary>Drives the boat without a rider's input.</summary>
@@ -428,7 +428,7 @@ namespace FishOrDie.Gameplay
                 _afloat = true;
                 // Soft spring + point damping = the bob. Depth is clamped so a dunked or capsized
                 // buoy cannot invent an ever larger force.
-                float buoy = spring * Mathf.Min(depth, CastingDeckY);
+                float buoy = spring * Mathf.Min(depth, 0.9f);
                 // The damping is clamped to ±3433.5 N, the hull's weight, so a fast plunge cannot
                 // fling the hull upward.
                 float damp = Mathf.Clamp(BuoyDampingNsPerM * _rb.GetPointVelocity(p).y, -maxForce, maxForce);

@@ -47,12 +47,12 @@ namespace FishOrDie.Gameplay
                 case PlayerAnim.Charging:
                     // Charging: the lure stays on the tip while the hold builds.
                     Lure = rodTip;
-                    // Charge builds at 1 per IdleS and stops at Power. With Power 0.7 it reaches
+                    // Charge builds at 1 per ChargeS and stops at Power. With Power 0.7 it reaches
                     // 0.7 after 0.7 s.
-                    _chargePower = Mathf.Min(Power, _t / IdleS);
+                    _chargePower = Mathf.Min(Power, _t / FishingController.ChargeS);
                     // Release comes once the charge time matches Power, but never sooner than 0.15
                     // s, so a tiny Power still shows a charge.
-                    if (_t >= Mathf.Max(0.15f, Power * IdleS))
+                    if (_t >= Mathf.Max(0.15f, Power * FishingController.ChargeS))
                     {
                         CastCharge.Launch(Style, Power, out var cms, out var cpitch);
                         float p = cpitch * Mathf.Deg2Rad;

@@ -388,9 +388,9 @@ namespace FishOrDie.Gameplay
             var b = rs[0].bounds;
             foreach (var r in rs) b.Encapsulate(r.bounds);
             _focus = b.center;
-            // The camera backs off 2.6 times the bounds' half-diagonal, clamped between PierTop
-            // (1.2 m) and 80 m. A half-diagonal of 1 m gives 2.6 m.
-            _dist = Mathf.Clamp(b.extents.magnitude * 2.6f, PierTop, 80f);
+            // The camera backs off 2.6 times the bounds' half-diagonal, clamped between 1.2 m and
+            // 80 m. A half-diagonal of 1 m gives 2.6 m.
+            _dist = Mathf.Clamp(b.extents.magnitude * 2.6f, 1.2f, 80f);
         }
 
         void StartRehearsal()

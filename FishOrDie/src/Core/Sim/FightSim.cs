@@ -197,8 +197,7 @@ namespace FishOrDie.Core.Sim
                     if (_timer >= ApproachS) { Phase = FightPhase.Nibbling; _timer = 0f; _events.Add(FightEvent.Bite); }
                     break;
                 case FightPhase.Nibbling:
-                    // The tug phase is driven by MaxLineOut as a frequency of 40 rad/s.
-                    Tension = 0.2f + 0.1f * (float)Math.Sin(_timer * MaxLineOut); // little tugs
+                    Tension = 0.2f + 0.1f * (float)Math.Sin(_timer * 40f); // little tugs
                     _timer += dt;
                     if (_timer >= NibbleS) { Phase = FightPhase.WaitingForHook; _timer = 0f; }
                     break;
@@ -245,7 +244,7 @@ namespace FishOrDie.Core.Sim
             }
 
             // How hard the fish pulls within the run band, saturating at 1.
-            float demand = Math.Min(WeightKg * Profile.Power / MaxBiteWaitS, 1f);
+            float demand = Math.Min(WeightKg * Profile.Power / 10f, 1f);
             float pull = Running ? RunPullMin + (RunPullMax - RunPullMin) * demand : IdlePull;
             // At full reel the tension is pull·1.6, so a run pull above 0.625 exceeds 1 and
             // strains the line.
