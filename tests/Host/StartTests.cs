@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using FishOrDie.Core.Net;
+using FishOrDie.Core.Sim;
 using FishOrDie.Gameplay;
 using FishOrDie.Host;
 using FishOrDie.Rules;
@@ -59,7 +60,7 @@ namespace FishOrDie.Tests.Host
             Assert.True(World.Home.Ready);
             Vector3 at = PlayerAvatar.Local.transform.position;
             Assert.True(World.Home.Contains(at));
-            Assert.Equal(at, SpawnPoint.Get(World.Home, (int)(GameSession.I.Server.LocalPlayerId % 4)).transform.position);
+            Assert.Equal(at, SpawnPoint.Get(World.Home, (int)(GameSession.I.Server.LocalPlayerId % IslandParams.SpawnCount)).transform.position);
         }
 
         [Fact]
@@ -75,7 +76,7 @@ namespace FishOrDie.Tests.Host
             Assert.Equal("going to island 42", DevCommands.Run("island 42"));
 
             Frames(() => World.Home.Seed == 42 && World.Home.Contains(PlayerAvatar.Local.transform.position));
-            Assert.Equal(SpawnPoint.Get(World.Home, (int)(GameSession.I.Server.LocalPlayerId % 4)).transform.position,
+            Assert.Equal(SpawnPoint.Get(World.Home, (int)(GameSession.I.Server.LocalPlayerId % IslandParams.SpawnCount)).transform.position,
                 PlayerAvatar.Local.transform.position);
         }
 
