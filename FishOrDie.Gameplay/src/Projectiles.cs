@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace FishOrDie.Gameplay
 {
-    /// MVP-B: pooled linecast bullets with gravity/drag + casing rigidbodies.
+    /// Pooled linecast bullets with gravity/drag + casing rigidbodies.
     public static class Projectiles
     {
         /// <summary>
